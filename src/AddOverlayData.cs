@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AddOverlayData : MonoBehaviour {
+
+	public UILabel Name;
+	public UILabel Email;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Day : MonoBehaviour {
+	
+	public int thisDay;
+	public string DayOfWeek;
+	
+}

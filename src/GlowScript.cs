@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GlowScript : MonoBehaviour {
+	
+	public GameObject Glow;
+}

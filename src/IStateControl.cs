@@ -1,0 +1,10 @@
+interface IStateControl
+{
+	void Activate ();
+
+	void Deactivate ();
+
+	void CompletedTransition ();
+
+	void SeeAndDoPush ();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+interface ITimeOutControl
+{
+	void ActivateTimeOut (GameObject callBackTarget, float Duration);
+
+	void DeactivateTimeOut ();
+}

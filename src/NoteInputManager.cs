@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NoteInputManager : MonoBehaviour {
+	
+	public UILabel Description;
+}
