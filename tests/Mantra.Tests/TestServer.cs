@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+
+// Starts the server replacement (stubs/ApiServer) once on a free loopback port, points MANTRA_SERVER at it and
+// keeps PlayerPrefs in a fresh folder; Run steps the engine's frames until a condition holds.
+public static class TestServer
+{
+	static readonly Lazy<string> address = new Lazy<string> (Start);
+
+	public static string Address { get { return address.Value; } }
+
+	static string Start ()
+	{
+		string root = AppContext.BaseDirectory;
+		while (!File.Exists (Path.Combine (root, "Mantra.sln"))) root = Path.GetDirectoryName (root);
+		string dll = Directory.GetFiles (Path.Combine (root, "stubs/ApiServer/bin"), "ApiServer.dll", SearchOption.AllDirectories)[0];
+		var process = Process.Start (new ProcessStartInfo ("dotnet", "\"" + dll + "\" --port 0") { RedirectStandardOutput = true });
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill ();
+		string line = process.StandardOutput.ReadLine ();
+		string url = line.Split (' ')[3];
+		Environment.SetEnvironmentVariable ("MANTRA_SERVER", url);
+		Environment.SetEnvironmentVariable ("MANTRA_DATA", Directory.CreateTempSubdirectory ("mantra").FullName);
+		return url;
+	}
+
+	/// <summary>A session of that account, from the account API's login.</summary>
+	public static JsonElement Login (string email, string password)
+	{
+		var body = new StringContent ("{\"email\":\"" + email + "\",\"password\":\"" + password + "\",\"install_guid\":\"test\"}", Encoding.UTF8);
+		string text = new HttpClient ().PostAsync (Address + "/api/login", body).Result.Content.ReadAsStringAsync ().Result;
+		return JsonDocument.Parse (text).RootElement;
+	}
+
+	public static void Run (Func<bool> done, float seconds = 10f)
+	{
+		var clock = Stopwatch.StartNew ();
+		while (!done ())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException ();
+			Engine.Step (1f / 30f);
+			System.Threading.Thread.Sleep (2);
+		}
+	}
+}
