@@ -1,19 +1,99 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using JsonFx.Json;
 using UnityEngine;
 
+/// <summary>
+/// What the states hand on to each other (the party, mantra and note in hand), the party API adapter,
+/// and the helpers that turn the services' answers into the app's objects.
+/// </summary>
 public class PersistenceManager : MonoBehaviour
 {
 	public static PersistenceManager Instance;
 
+	public ApiAdapter adapter;
+	public GameObject ExitButton;
+	public List<GameObject> Icons;				//Party icons, named after their difficulty and visibility
 	public bool LoggedIn;
+	public string _Data;
+
+	//The party, mantra, session and note in hand
+	public Note TempNote;
+	public Note currentParty;
+	public Party TempParty;
+	public int TempPartyID;
+	public string TempNoteID;
+	public string TempSessionID;
+	public string TempMantraID;
+	public string TempMantraTitle;
+	public string TempMantraDifficulty;
+	public Definition TempDefinition;
+	public DateTime currentPartyDate;
+	public List<GameObject> tempSessionMantras = new List<GameObject> ();
+	public bool SeeAndDoSessionReady;
+	public int UserLocation;
+	public TimeSpan Offset;
+
+	//Finding a party
+	public string TempDifficulty;
+	public DateTime TempDateTime;
+	public int TempStartHour;
+	public int TempEndHour;
+	public bool FromFindAnEvent;
+	public bool FeatureEventSelected;
+	public bool FromEventManager;
+	public int filesDownloaded;
+
+	//Creating a party
+	public List<string> IndividualEmails = new List<string> ();
+	public List<string> emailNames = new List<string> ();
+	public bool mantraDataDirty = true;
+
+	//The practice log
+	public GameObject LogState;
 
 	private void Awake ()
 	{
 		Instance = this;
 	}
 
+	/* ---------------STATES--------------- */
+	public void PopOutOfSeeAndDo ()
+	{
+		AppStateManager.Instance.ReturnToMantra ();
+	}
+
+	public void PopToRoot ()
+	{
+		AppStateManager.Instance.PopToRoot ();
+	}
+
+	public void PopToMain (int delay)
+	{
+		// TODO(issue 8)
+		AppStateManager.Instance.ReturnToMantra ();
+	}
+
+	public void ActivateExitButton ()
+	{
+		ExitButton.SetActive (true);
+	}
+
+	public void DeactivateExitButton ()
+	{
+		ExitButton.SetActive (false);
+	}
+
+	public void DelayDeactivateExitButton ()
+	{
+		// TODO(issue 8)
+		DeactivateExitButton ();
+	}
+
+	/* ---------------SERVICE ANSWERS--------------- */
 	public List<Party> GetPartiesFromResponse (string response)
 	{
 		List<Party> parties = new List<Party> ();
@@ -52,5 +132,141 @@ public class PersistenceManager : MonoBehaviour
 			values[kv.Key] = System.Convert.ToString (kv.Value, CultureInfo.InvariantCulture);
 		}
 		return values;
+	}
+
+	//A string escaped to stand inside a JSON string
+	public string stringWithinAString (string text)
+	{
+		StringBuilder escaped = new StringBuilder ();
+		foreach (char c in text)
+		{
+			switch (c)
+			{
+			case '\\': escaped.Append ("\\\\"); break;
+			case '"': escaped.Append ("\\\""); break;
+			case '\n': escaped.Append ("\\n"); break;
+			case '\r': escaped.Append ("\\r"); break;
+			case '\t': escaped.Append ("\\t"); break;
+			default: escaped.Append (c); break;
+			}
+		}
+		return escaped.ToString ();
+	}
+
+	/* ---------------NAMES AND NUMBERS--------------- */
+	public string GetMonth (int month)
+	{
+		return CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName (month);
+	}
+
+	public int ConvertHourToTwelve (int hour)
+	{
+		return hour % 12 == 0 ? 12 : hour % 12;
+	}
+
+	public int GetDifficulty (string difficulty)
+	{
+		switch (difficulty)
+		{
+		case "Beginner": return 1;
+		case "Intermediate": return 2;
+		case "Advanced": return 3;
+		default: return 4;
+		}
+	}
+
+	public string GetDifficultyName (int difficulty)
+	{
+		return APIManager.Instance.GetDifficulty (difficulty);
+	}
+
+	public string GetVisibility (bool isPublic)
+	{
+		return isPublic ? "Public" : "Private";
+	}
+
+	public GameObject GetIcon (string difficulty, string visibility)
+	{
+		return Icons.Find (icon => icon.name.Contains (difficulty) && icon.name.Contains (visibility));
+	}
+
+	/* ---------------FINDING AND JOINING A PARTY--------------- */
+	public bool CheckForCustomMantra (string agenda)
+	{
+		// TODO(issue 5)
+		return false;
+	}
+
+	public List<GameObject> GetMantrasFromAgenda (string agenda)
+	{
+		// TODO(issue 5)
+		return new List<GameObject> ();
+	}
+
+	public IEnumerator DownloadCustomFile (string agenda, string url, string id)
+	{
+		// TODO(issue 5)
+		yield break;
+	}
+
+	public void PartyJoin (int partyID, GameObject target)
+	{
+		// TODO(issue 5)
+	}
+
+	/* ---------------CREATING A PARTY--------------- */
+	public void SetTarget (GameObject target)
+	{
+		// TODO(issue 7)
+	}
+
+	public void CreateDictionary ()
+	{
+		// TODO(issue 7)
+	}
+
+	public void CreateRSVP (string email)
+	{
+		// TODO(issue 7)
+	}
+
+	public string GetSessionJSON (string id)
+	{
+		// TODO(issue 7)
+		return string.Empty;
+	}
+
+	public void GetMantraData (GameObject target)
+	{
+		// TODO(issue 7)
+	}
+
+	public IEnumerator GetMantrasFromData (string data, GameObject target)
+	{
+		// TODO(issue 7)
+		yield break;
+	}
+
+	/* ---------------MANTRA PRACTICE--------------- */
+	public string GetCustomJSON (string id, string kind)
+	{
+		// TODO(issue 8)
+		return string.Empty;
+	}
+
+	/* ---------------THE PRACTICE LOG--------------- */
+	public void GetLogData (GameObject target)
+	{
+		// TODO(issue 9)
+	}
+
+	public void GetNotesFromLog (string log)
+	{
+		// TODO(issue 9)
+	}
+
+	public void EditNote (string id, string description, string position, string attentiveness)
+	{
+		// TODO(issue 9)
 	}
 }

@@ -105,6 +105,8 @@ namespace UnityEngine
 	{
 		public float length { get; private set; }
 
+		public int samples { get { return (int) (length * 44100f); } }
+
 		/// <summary>A blank clip of that length (the player's placeholder for the missing audio).</summary>
 		public static AudioClip Create (string name, float length) { return new AudioClip { name = name, length = length }; }
 	}
@@ -178,6 +180,8 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 
 		public Texture2D mainTexture { get; set; }
+
+		public Color color { get; set; }
 	}
 
 	public class GUIContent

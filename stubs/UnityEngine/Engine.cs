@@ -182,6 +182,11 @@ namespace UnityEngine
 
 		internal static Coroutine Start (MonoBehaviour owner, IEnumerator body, string name)
 		{
+			if (!owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError ("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
 			var routine = new Routine { name = name, frame = Time.frameCount };
 			routine.stack.Push (body);
 			if (!routine.Advance ()) owner.routines.Add (routine);

@@ -11,6 +11,14 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2 (0f, 0f); } }
 
+		public static bool operator == (Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
+
+		public static bool operator != (Vector2 a, Vector2 b) { return !(a == b); }
+
+		public override bool Equals (object other) { return other is Vector2 v && this == v; }
+
+		public override int GetHashCode () { return x.GetHashCode () ^ y.GetHashCode () << 2; }
+
 		public static implicit operator Vector3 (Vector2 v) { return new Vector3 (v.x, v.y, 0f); }
 
 		public static implicit operator Vector2 (Vector3 v) { return new Vector2 (v.x, v.y); }

@@ -11,8 +11,13 @@ namespace UnityEngine
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-	[AttributeUsage (AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
+
+	public class HideInInspector : Attribute { }
+
+	public class AddComponentMenu : Attribute { public AddComponentMenu (string menuName) { } }
+
+	public class RequireComponent : Attribute { public RequireComponent (Type type) { } }
 
 	public class Object
 	{
@@ -64,13 +69,16 @@ namespace UnityEngine
 
 		public GameObject () : this ("New Game Object") { }
 
-		public GameObject (string name)
+		public GameObject (string name, params Type[] components)
 		{
 			this.name = name;
 			transform = new Transform { gameObject = this };
-			components.Add (transform);
+			this.components.Add (transform);
 			Engine.objects.Add (this);
+			foreach (Type type in components) AddComponent (type);
 		}
+
+		public GameObject gameObject { get { return this; } }
 
 		public Transform transform { get; private set; }
 
@@ -167,6 +175,8 @@ namespace UnityEngine
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+
+		public Collider collider { get { return gameObject.collider; } }
 
 		public Component GetComponent (Type type) { return gameObject.GetComponent (type); }
 

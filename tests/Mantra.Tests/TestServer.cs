@@ -36,6 +36,24 @@ public static class TestServer
 		return JsonDocument.Parse (text).RootElement;
 	}
 
+	/// <summary>Starts the app as the player does, with empty PlayerPrefs unless kept, and lets its first frames run.</summary>
+	public static void StartApp (bool keepPrefs = false)
+	{
+		string server = Address;
+		Engine.Reset ();
+		if (!keepPrefs) PlayerPrefs.DeleteAll ();
+		Scene.Build ();
+		Run (() => Time.frameCount > 3);
+	}
+
+	/// <summary>Clicks the object as the player's `click` does, and lets the frames run until the condition holds.</summary>
+	public static void Click (string name, Func<bool> done = null)
+	{
+		Display.Click (Display.Find (name, 1));
+		int frame = Time.frameCount;
+		Run (() => Time.frameCount > frame + 2 && (done == null || done ()));
+	}
+
 	public static void Run (Func<bool> done, float seconds = 10f)
 	{
 		var clock = Stopwatch.StartNew ();

@@ -1,0 +1,155 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The party API calls as the states make them: each call goes through the ApiAdapter and ends in a message
+/// (or an IPartyControl call) to the state that asked.
+/// </summary>
+public class APIManager : MonoBehaviour, ITimeOutControl
+{
+	public static APIManager Instance;
+
+	public int Invitations;						//The user's pending invitations in the coming week
+	public bool PartyWaiting;					//While a login is under way (or a party session is pending)
+	public bool ServerTimeOffsetReceived;
+
+	private GameObject TimeOutTarget;
+
+	private void Awake ()
+	{
+		Instance = this;
+	}
+
+	private ApiAdapter adapter
+	{
+		get { return PersistenceManager.Instance.adapter; }
+	}
+
+	public string GetDifficulty (int difficulty)
+	{
+		switch (difficulty)
+		{
+		case 1: return "Beginner";
+		case 2: return "Intermediate";
+		case 3: return "Advanced";
+		default: return "Custom";
+		}
+	}
+
+	/* ---------------SERVER TIME AND INVITATIONS--------------- */
+	public void GetServerTime ()
+	{
+		adapter.serverTime.Call (new Dictionary<string, string> (), null, delegate (Dictionary<string, object> times, object tag, ExceptionWithCode error) {
+			if (error == null && times.ContainsKey ("time"))
+			{
+				DateTime serverTime = DateTime.SpecifyKind (DateTime.Parse (times["time"].ToString ()), DateTimeKind.Utc);
+				PersistenceManager.Instance.Offset = serverTime - DateTime.UtcNow;
+				ServerTimeOffsetReceived = true;
+			}
+		}, true);
+	}
+
+	public void GetInvitations (GameObject target)
+	{
+		DateTime now = DateTime.Now;
+		DateTime toDate = now.AddDays (7);
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("product", "mantra");
+		args.Add ("range_start", now.ToUniversalTime ().ToString ());
+		args.Add ("range_end", new DateTime (toDate.Year, toDate.Month, toDate.Day, 23, 59, 59).ToUniversalTime ().ToString ());
+		args.Add ("status", "0");
+		adapter.userParties.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
+			if (error == null)
+			{
+				Invitations = parties.Count;
+				target.SendMessage ("SetStateVaribles", SendMessageOptions.DontRequireReceiver);
+			}
+		}, true);
+	}
+
+	/* ---------------FINDING AND JOINING A PARTY--------------- */
+	public void GetFeatures (GameObject target)
+	{
+		// TODO(issue 5)
+	}
+
+	public void GetPublicParties (bool party, bool sortParty, bool invitationParty, GameObject target, DateTime rangeStart, DateTime rangeEnd, string difficulty, bool skipCache)
+	{
+		// TODO(issue 5)
+	}
+
+	public void GetRSVPAndPartyCount (string difficulty, GameObject target, DateTime firstDay, DateTime lastDay)
+	{
+		// TODO(issue 5)
+	}
+
+	public void GetRSVPAndPartyCountDLS (string difficulty, GameObject target, DateTime firstDay, DateTime lastDay)
+	{
+		// TODO(issue 5)
+	}
+
+	public void GetPartyInfo (int partyID, GameObject target, string errorText)
+	{
+		// TODO(issue 5)
+	}
+
+	/* ---------------MY PARTIES, INVITATIONS, LEAVING--------------- */
+	public void GetParties (bool party, bool sortParty, bool invitationParty, GameObject target, DateTime rangeStart, DateTime rangeEnd, int status, bool skipCache)
+	{
+		// TODO(issue 6)
+	}
+
+	public void GetRsvpID (int partyID, GameObject target)
+	{
+		// TODO(issue 6)
+	}
+
+	public void RsvpRespond (int rsvpID, int response, GameObject target, string errorText)
+	{
+		// TODO(issue 6)
+	}
+
+	/* ---------------CREATING A PARTY--------------- */
+	public void VerifyUser (string email, GameObject target)
+	{
+		// TODO(issue 7)
+	}
+
+	public void GetListFromParty (string partyID, GameObject target)
+	{
+		// TODO(issue 7)
+	}
+
+	public void ActivateTimeOut (GameObject callBackTarget, float Duration)
+	{
+		TimeOutTarget = callBackTarget;
+		StartCoroutine ("TimeOut", Duration);
+	}
+
+	public void DeactivateTimeOut ()
+	{
+		StopCoroutine ("TimeOut");
+	}
+
+	private IEnumerator TimeOut (float time)
+	{
+		yield return new WaitForSeconds (time);
+		if (TimeOutTarget != null)
+		{
+			(TimeOutTarget.GetComponent (typeof (ITimeOutControl)) as ITimeOutControl).DeactivateTimeOut ();
+		}
+	}
+
+	/* ---------------THE PARTY SESSION--------------- */
+	public void RemovePartyMantras ()
+	{
+		// TODO(issue 8)
+	}
+
+	public void apiAdapterError ()
+	{
+		// TODO(issue 8)
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The invitations of a month.
+/// </summary>
+public class InvitationList : MonoBehaviour {
+}
