@@ -18,7 +18,15 @@ public static partial class Scene
 		Add<LocationManager> (Root ("LocationManager"));
 		Add<AudioManager> (Root ("AudioManager"));
 		Add<DefinitionManager> (Root ("DefinitionManager"));
-		Add<LogManager> (Root ("LogManager"));
+		LogManager log = Add<LogManager> (Root ("LogManager"));
+		log.Months = new System.Collections.Generic.List<GameObject> ();
+		for (int month = 1; month <= 12; month++)
+		{
+			GameObject holder = Child (log.gameObject, System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName (month));
+			Add<NoteManager> (holder);
+			Add<PartyList> (holder);
+			log.Months.Add (holder);
+		}
 		ClientServerAPI clientServerAPI = Add<ClientServerAPI> (Root ("ClientServerAPI"));
 		clientServerAPI.serverEventController = Add<ServerEventController> (Root ("ServerEventController"));
 
