@@ -1,4 +1,5 @@
 // The scene: the managers, the UI camera, the overlays, the login form, the main menu and help.
+using System;
 using UnityEngine;
 
 public static partial class Scene
@@ -17,7 +18,7 @@ public static partial class Scene
 		Add<UtilitiesManager> (Root ("UtilitiesManager"));
 		Add<LocationManager> (Root ("LocationManager"));
 		Add<AudioManager> (Root ("AudioManager"));
-		Add<DefinitionManager> (Root ("DefinitionManager"));
+		Add<DefinitionManager> (Root ("DefinitionManager")).MantraData = new TextAsset (System.IO.File.ReadAllText (System.IO.Path.Combine (AppContext.BaseDirectory, "Resources", "Mantras.json")));
 		LogManager log = Add<LogManager> (Root ("LogManager"));
 		log.Months = new System.Collections.Generic.List<GameObject> ();
 		for (int month = 1; month <= 12; month++)

@@ -230,10 +230,46 @@ public class PersistenceManager : MonoBehaviour
 		// TODO(issue 7)
 	}
 
+	//The agenda of a mantra or of a session of mantras, as the party views read it
 	public string GetSessionJSON (string id)
 	{
-		// TODO(issue 7)
+		DefinitionManager defs = DefinitionManager.Instance;
+		foreach (List<GameObject> list in new List<GameObject>[] { defs.BeginnerDefs, defs.IntermediateDefs, defs.AdvancedDefs, defs.SessionDefs })
+		{
+			foreach (GameObject defObject in list)
+			{
+				Definition def = defObject.GetComponent<Definition> ();
+				if (def.ID != id)
+				{
+					continue;
+				}
+				if (def.Mantras.Count == 0)
+				{
+					return JsonWriter.Serialize (GetMantraDictionary (def));
+				}
+				Dictionary<string, object> mantras = new Dictionary<string, object> ();
+				for (int i = 0; i < def.Mantras.Count; i++)
+				{
+					mantras[i.ToString ()] = GetMantraDictionary (def.Mantras[i].GetComponent<Definition> ());
+				}
+				Dictionary<string, object> session = new Dictionary<string, object> ();
+				session["session_mantras"] = mantras;
+				return JsonWriter.Serialize (session);
+			}
+		}
 		return string.Empty;
+	}
+
+	private Dictionary<string, object> GetMantraDictionary (Definition def)
+	{
+		Dictionary<string, object> mantra = new Dictionary<string, object> ();
+		mantra["id"] = def.ID;
+		mantra["difficulty"] = def.Difficulty;
+		mantra["title"] = def.Title;
+		mantra["beads"] = def.MaxBeads;
+		mantra["malas"] = def.MaxMalas;
+		mantra["clip_length"] = def.Clip != null ? def.Clip.length : 0f;
+		return mantra;
 	}
 
 	public void GetMantraData (GameObject target)

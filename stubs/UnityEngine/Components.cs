@@ -103,12 +103,25 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; private set; }
+		public int samples { get; private set; }
 
-		public int samples { get { return (int) (length * 44100f); } }
+		public int frequency { get; private set; }
 
-		/// <summary>A blank clip of that length (the player's placeholder for the missing audio).</summary>
-		public static AudioClip Create (string name, float length) { return new AudioClip { name = name, length = length }; }
+		public float length { get { return (float) samples / frequency; } }
+
+		/// <summary>A clip of that many samples; no sound is kept (blank).</summary>
+		public static AudioClip Create (string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
+		}
+	}
+
+	/// <summary>The text of a data file of the project.</summary>
+	public class TextAsset : Object
+	{
+		public TextAsset (string text) { this.text = text; }
+
+		public string text { get; private set; }
 	}
 
 	public class AudioSource : Behaviour
