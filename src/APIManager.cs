@@ -114,12 +114,27 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	/* ---------------CREATING A PARTY--------------- */
 	public void VerifyUser (string email, GameObject target)
 	{
-		// TODO(issue 7)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("email", email);
+		adapter.userIsValid.Call (args, null, delegate (int valid, object tag, ExceptionWithCode error) {
+			if (error == null)
+			{
+				DeactivateTimeOut ();
+				target.SendMessage ("ValidUser", valid);
+			}
+		}, true);
 	}
 
 	public void GetListFromParty (string partyID, GameObject target)
 	{
-		// TODO(issue 7)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID);
+		adapter.userListForParty.Call (args, null, delegate (List<Rsvp> rsvps, object tag, ExceptionWithCode error) {
+			if (error == null)
+			{
+				target.SendMessage ("SetInvitationList", rsvps);
+			}
+		}, true);
 	}
 
 	public void ActivateTimeOut (GameObject callBackTarget, float Duration)

@@ -55,6 +55,8 @@ public class PersistenceManager : MonoBehaviour
 	//The practice log
 	public GameObject LogState;
 
+	private GameObject Target;				//The state that creates the party (SetTarget)
+
 	private void Awake ()
 	{
 		Instance = this;
@@ -217,17 +219,75 @@ public class PersistenceManager : MonoBehaviour
 	/* ---------------CREATING A PARTY--------------- */
 	public void SetTarget (GameObject target)
 	{
-		// TODO(issue 7)
+		Target = target;
 	}
 
+	//Creates the party in hand (currentParty), invites IndividualEmails to it, then returns to My Events
 	public void CreateDictionary ()
 	{
-		// TODO(issue 7)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("name", currentParty.Title);
+		args.Add ("description", currentParty.Description);
+		args.Add ("start_time", currentParty.Date.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+		args.Add ("duration", GetAgendaDuration (currentParty.Agenda).ToString ());
+		args.Add ("public", (currentParty.Visibility == "Public").ToString ().ToLower ());
+		args.Add ("agenda", currentParty.Agenda);
+		args.Add ("product", "mantra");
+		args.Add ("difficulty", GetDifficulty (currentParty.Difficulty).ToString ());
+		adapter.partyCreate.Call (args, null, delegate (int partyID, object tag, ExceptionWithCode error) {
+			Target.GetComponent<InviteIndividualsState> ().DeactivateTimeOut ();
+			if (error != null)
+			{
+				PopUpManager.Instance.RemoveStatus ();
+				PopUpManager.Instance.CreateErrorOverlay (error.Message);
+				return;
+			}
+			TempPartyID = partyID;
+			foreach (string email in IndividualEmails)
+			{
+				CreateRSVP (email);
+			}
+			IndividualEmails.Clear ();
+			emailNames.Clear ();
+			PopUpManager.Instance.Success ();
+			Target.SendMessage ("RemoveOverlay");
+			AppStateManager.Instance.PopTo (Target.GetComponent<InviteIndividualsState> ().MyEvents);
+		}, true);
 	}
 
+	//The session's length in seconds: each mantra's clip for its beads and malas
+	private int GetAgendaDuration (string agenda)
+	{
+		Dictionary<string, object> mantra = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
+		List<object> mantras = new List<object> ();
+		if (mantra.ContainsKey ("session_mantras"))
+		{
+			mantras.AddRange (((Dictionary<string, object>) mantra["session_mantras"]).Values);
+		}
+		else
+		{
+			mantras.Add (mantra);
+		}
+		float seconds = 0f;
+		foreach (Dictionary<string, object> m in mantras)
+		{
+			seconds += System.Convert.ToSingle (m["clip_length"]) * System.Convert.ToInt32 (m["beads"]) * System.Convert.ToInt32 (m["malas"]);
+		}
+		return (int) Math.Ceiling (seconds);
+	}
+
+	//An invitation to the party in hand (TempPartyID) for that e-mail
 	public void CreateRSVP (string email)
 	{
-		// TODO(issue 7)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", TempPartyID.ToString ());
+		args.Add ("email", email);
+		adapter.rsvpCreate.Call (args, null, delegate (int rsvpID, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				PopUpManager.Instance.CreateErrorOverlay (error.Message);
+			}
+		}, true);
 	}
 
 	//The agenda of a mantra or of a session of mantras, as the party views read it
@@ -272,15 +332,67 @@ public class PersistenceManager : MonoBehaviour
 		return mantra;
 	}
 
+	//The account API's preferences, handed to the target as RetrievedData (or FailedToRetrieveData)
 	public void GetMantraData (GameObject target)
 	{
-		// TODO(issue 7)
+		LoginManager.Instance.clientServerAPI.uniMedGetData (delegate {
+			target.SendMessage ("RetrievedData", _Data);
+		}, delegate {
+			target.SendMessage ("FailedToRetrieveData");
+		});
 	}
 
+	//The custom sessions of the preferences ({"sessions": [{"id", "title", "mantras": [mantra as in an agenda]}]})
+	//into DefinitionManager.SessionDefs, then gotMantras on the target
 	public IEnumerator GetMantrasFromData (string data, GameObject target)
 	{
-		// TODO(issue 7)
+		DefinitionManager defs = DefinitionManager.Instance;
+		foreach (GameObject session in defs.SessionDefs)
+		{
+			Destroy (session);
+		}
+		defs.SessionDefs.Clear ();
+		Dictionary<string, object> prefs = string.IsNullOrEmpty (data) ? new Dictionary<string, object> () : JsonReader.Deserialize<Dictionary<string, object>> (data);
+		if (prefs.ContainsKey ("sessions"))
+		{
+			foreach (Dictionary<string, object> session in (System.Array) prefs["sessions"])
+			{
+				Definition sessionDef = NewDefinition (session, defs.transform);
+				sessionDef.Difficulty = "Custom";
+				foreach (Dictionary<string, object> mantra in (System.Array) session["mantras"])
+				{
+					Definition def = NewDefinition (mantra, sessionDef.transform);
+					Definition builtIn = defs.GetDefinition (def.ID, def.Difficulty, false);
+					def.MaxBeads = System.Convert.ToInt32 (mantra["beads"]);
+					def.MaxMalas = System.Convert.ToInt32 (mantra["malas"]);
+					if (builtIn != null)
+					{
+						def.Clip = builtIn.Clip;
+						def.Affirmation = builtIn.Affirmation;
+					}
+					else
+					{
+						def.CustomURL = mantra.ContainsKey ("url") ? mantra["url"].ToString () : string.Empty;
+						def.Clip = AudioClip.Create (def.Title, (int) (System.Convert.ToSingle (mantra["clip_length"]) * 44100), 1, 44100, false);
+					}
+					sessionDef.Mantras.Add (def.gameObject);
+				}
+				defs.SessionDefs.Add (sessionDef.gameObject);
+			}
+		}
+		target.SendMessage ("gotMantras");
 		yield break;
+	}
+
+	private Definition NewDefinition (Dictionary<string, object> values, Transform parent)
+	{
+		GameObject defObject = new GameObject (values["title"].ToString ());
+		defObject.transform.parent = parent;
+		Definition def = defObject.AddComponent<Definition> ();
+		def.ID = values["id"].ToString ();
+		def.Title = values["title"].ToString ();
+		def.Difficulty = values.ContainsKey ("difficulty") ? values["difficulty"].ToString () : "Custom";
+		return def;
 	}
 
 	/* ---------------MANTRA PRACTICE--------------- */

@@ -1,5 +1,5 @@
 // Replacement for NGUI's panels and tweens and for iTween (not those libraries), written from Mantra's calls:
-// UIPanel, UIDraggablePanel, UICenterOnChild, SpringPanel, UITweener, TweenColor, NGUITools, iTween. Values move
+// UIPanel, UIDraggablePanel, UICenterOnChild, UICenterOnClick, SpringPanel, UITweener, TweenColor, NGUITools, iTween. Values move
 // over their time frame by frame, and iTween sends its oncomplete message at the end.
 using System.Collections;
 using UnityEngine;
@@ -18,6 +18,17 @@ public class UIDraggablePanel : MonoBehaviour
 
 public class UICenterOnChild : MonoBehaviour
 {
+}
+
+// A click on a child of a vertical draggable panel scrolls the panel so that the child sits at the panel's centre:
+// the place of the panel at rest (where ResetPosition puts it).
+public class UICenterOnClick : MonoBehaviour
+{
+	void OnClick ()
+	{
+		UIDraggablePanel panel = NGUITools.FindInParents<UIDraggablePanel> (gameObject);
+		if (panel != null) panel.Scroll (panel.transform.parent.position.y - transform.position.y);
+	}
 }
 
 public class SpringPanel : MonoBehaviour
