@@ -50,7 +50,7 @@ namespace UnityEngine
 			for (Type type = source.GetType (); type.Assembly != typeof (Object).Assembly; type = type.BaseType)
 				foreach (var field in type.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined (typeof (SerializeField), false);
+					bool serialized = (field.IsPublic && !field.IsDefined (typeof (NonSerializedAttribute), false)) || field.IsDefined (typeof (SerializeField), false);
 					if (serialized && !field.IsInitOnly && Serializable (field.FieldType)) field.SetValue (copy, Remap (field.GetValue (source), map));
 				}
 		}
