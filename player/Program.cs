@@ -62,7 +62,9 @@ public static class Program
 				Console.Write (Display.Show ());
 				return 0f;
 			case "click":
-				Display.Click (Display.Find (words[1], words.Length > 2 ? int.Parse (words[2]) : 1));
+				//The name may hold spaces ("click Om Namah Shivaya"); a number at the end is N
+				var click = System.Text.RegularExpressions.Regex.Match (line, @"^click (.+?)(?: (\d+))?$");
+				Display.Click (Display.Find (click.Groups[1].Value, click.Groups[2].Success ? int.Parse (click.Groups[2].Value) : 1));
 				return 0.6f;
 			case "type":
 				Display.Type (Display.Find (words[1], 1), words.Length > 2 ? words[2] : string.Empty);
