@@ -342,8 +342,8 @@ public class PersistenceManager : MonoBehaviour
 		});
 	}
 
-	//The custom sessions of the preferences ({"sessions": [{"id", "title", "mantras": [mantra as in an agenda]}]})
-	//into DefinitionManager.SessionDefs, then gotMantras on the target
+	//The custom sessions of the preferences into DefinitionManager.SessionDefs, then gotMantras on the target:
+	//{"sessions": [{"id", "title", "mantras": [{"id", "difficulty", "beads", "malas"} of a built-in mantra]}]}
 	public IEnumerator GetMantrasFromData (string data, GameObject target)
 	{
 		DefinitionManager defs = DefinitionManager.Instance;
@@ -357,42 +357,31 @@ public class PersistenceManager : MonoBehaviour
 		{
 			foreach (Dictionary<string, object> session in (System.Array) prefs["sessions"])
 			{
-				Definition sessionDef = NewDefinition (session, defs.transform);
+				GameObject sessionObject = new GameObject (session["title"].ToString ());
+				sessionObject.transform.parent = defs.transform;
+				Definition sessionDef = sessionObject.AddComponent<Definition> ();
+				sessionDef.ID = session["id"].ToString ();
+				sessionDef.Title = sessionObject.name;
 				sessionDef.Difficulty = "Custom";
 				foreach (Dictionary<string, object> mantra in (System.Array) session["mantras"])
 				{
-					Definition def = NewDefinition (mantra, sessionDef.transform);
-					Definition builtIn = defs.GetDefinition (def.ID, def.Difficulty, false);
+					Definition builtIn = defs.GetDefinition (mantra["id"].ToString (), mantra["difficulty"].ToString (), false);
+					if (builtIn == null)
+					{
+						continue;				//A mantra of another app
+					}
+					Definition def = (Instantiate (builtIn.gameObject) as GameObject).GetComponent<Definition> ();
+					def.name = builtIn.name;
+					def.transform.parent = sessionObject.transform;
 					def.MaxBeads = System.Convert.ToInt32 (mantra["beads"]);
 					def.MaxMalas = System.Convert.ToInt32 (mantra["malas"]);
-					if (builtIn != null)
-					{
-						def.Clip = builtIn.Clip;
-						def.Affirmation = builtIn.Affirmation;
-					}
-					else
-					{
-						def.CustomURL = mantra.ContainsKey ("url") ? mantra["url"].ToString () : string.Empty;
-						def.Clip = AudioClip.Create (def.Title, (int) (System.Convert.ToSingle (mantra["clip_length"]) * 44100), 1, 44100, false);
-					}
 					sessionDef.Mantras.Add (def.gameObject);
 				}
-				defs.SessionDefs.Add (sessionDef.gameObject);
+				defs.SessionDefs.Add (sessionObject);
 			}
 		}
 		target.SendMessage ("gotMantras");
 		yield break;
-	}
-
-	private Definition NewDefinition (Dictionary<string, object> values, Transform parent)
-	{
-		GameObject defObject = new GameObject (values["title"].ToString ());
-		defObject.transform.parent = parent;
-		Definition def = defObject.AddComponent<Definition> ();
-		def.ID = values["id"].ToString ();
-		def.Title = values["title"].ToString ();
-		def.Difficulty = values.ContainsKey ("difficulty") ? values["difficulty"].ToString () : "Custom";
-		return def;
 	}
 
 	/* ---------------MANTRA PRACTICE--------------- */

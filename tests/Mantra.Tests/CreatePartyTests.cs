@@ -90,8 +90,8 @@ public class CreatePartyTests
 	public void CreatesAPrivatePartyWithACustomSessionAndInvitesBob ()
 	{
 		string session = TestServer.Login ("alice@example.com", "alice123").GetProperty ("session_id").GetString ();
-		string prefs = "{\"sessions\":[{\"id\":\"evening\",\"title\":\"Evening\",\"mantras\":[{\"id\":\"beginner-om\",\"difficulty\":\"Beginner\",\"title\":\"Om\",\"beads\":9,\"malas\":2},"
-			+ "{\"id\":\"my-hum\",\"title\":\"My Hum\",\"beads\":3,\"malas\":1,\"clip_length\":4.0,\"url\":\"https://files.example/hum.wav\"}]}]}";
+		string prefs = "{\"sessions\":[{\"id\":\"evening\",\"title\":\"Evening\",\"mantras\":[{\"id\":\"beginner-om\",\"difficulty\":\"Beginner\",\"beads\":9,\"malas\":2},"
+			+ "{\"id\":\"recorded-1\",\"difficulty\":\"Custom\",\"beads\":1,\"malas\":1},{\"id\":\"advanced-gayatri\",\"difficulty\":\"Advanced\",\"beads\":3,\"malas\":1}]}]}";
 		Post ("/api/set_preferences", "{\"session_id\":\"" + session + "\",\"app\":\"universal_meditation\",\"prefs\":" + JsonSerializer.Serialize (prefs) + "}");
 		NewEvent ();
 		DateTime start = DateTime.Today.AddDays (1).AddHours (10).AddMinutes (30);
@@ -122,11 +122,11 @@ public class CreatePartyTests
 		Assert.Equal (start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss"), party.GetProperty ("start_time").GetString ());
 		Assert.Equal ("false", party.GetProperty ("public").GetString ());
 		Assert.Equal ("4", party.GetProperty ("difficulty").GetString ());	//Custom
-		Assert.Equal ("48", party.GetProperty ("duration").GetString ());	//2 s x 9 x 2 + 4 s x 3 x 1
+		Assert.Equal ("60", party.GetProperty ("duration").GetString ());	//2 s x 9 x 2 + 8 s x 3 x 1
 		Assert.Equal ("101", party.GetProperty ("created_by_user_id").GetString ());
 		Assert.Equal ("{\"session_mantras\":{"
 			+ "\"0\":{\"id\":\"beginner-om\",\"difficulty\":\"Beginner\",\"title\":\"Om\",\"beads\":9,\"malas\":2,\"clip_length\":2},"
-			+ "\"1\":{\"id\":\"my-hum\",\"difficulty\":\"Custom\",\"title\":\"My Hum\",\"beads\":3,\"malas\":1,\"clip_length\":4}}}", party.GetProperty ("agenda").GetString ());
+			+ "\"1\":{\"id\":\"advanced-gayatri\",\"difficulty\":\"Advanced\",\"title\":\"Gayatri\",\"beads\":3,\"malas\":1,\"clip_length\":8}}}", party.GetProperty ("agenda").GetString ());
 	}
 
 	[Fact]
