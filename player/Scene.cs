@@ -27,6 +27,7 @@ public static partial class Scene
 		prefabs.SetActive (false);
 		font = prefabs.AddComponent<UIFont> ();
 		BuildMain ();
+		BuildText ();
 		BuildSeeAndDo ();
 		BuildMyEvents ();
 		BuildCreate ();
@@ -36,6 +37,7 @@ public static partial class Scene
 		foreach (GameObject root in active) root.SetActive (true);
 	}
 
+	static partial void BuildText ();
 	static partial void BuildSeeAndDo ();
 	static partial void BuildMyEvents ();
 	static partial void BuildCreate ();

@@ -357,22 +357,16 @@ public class UIInputExtended : MonoBehaviour
 			UpdateCaratChar();
 			
 			#region Carat Hold
-			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
-			{
-				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratLeft ();
-			}
-			
 			if (Input.GetKeyDown(KeyCode.LeftArrow))
 			{
 				mKeyPress = Time.time + mHoldKeyTime;
 				MoveCaratLeft ();
 			}
 			
-			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratRight ();
+				MoveCaratLeft ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.RightArrow))
@@ -381,10 +375,10 @@ public class UIInputExtended : MonoBehaviour
 				MoveCaratRight();
 			}
 			
-			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratUp ();
+				MoveCaratRight ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.UpArrow))
@@ -393,16 +387,22 @@ public class UIInputExtended : MonoBehaviour
 				MoveCaratUp ();
 			}
 			
-			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratDown ();
+				MoveCaratUp ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.DownArrow))
 			{
 				mKeyPress = Time.time + mHoldKeyTime;
 				MoveCaratDown();
+			}
+			
+			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			{
+				mKeyUpdate = Time.time + mKeyRate;
+				MoveCaratDown ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.Home))
@@ -414,7 +414,7 @@ public class UIInputExtended : MonoBehaviour
 			if (Input.GetKeyDown(KeyCode.End))
 			{
 				ShiftSelection();
-				SetCaratTo(mInput.text.Length + 1);
+				SetCaratTo(mInput.text.Length);
 			}
 			
 			// mouse hold down ; for text selection
@@ -1360,7 +1360,7 @@ public class UIInputExtended : MonoBehaviour
 	public void SelectAll()
 	{
 		selectionStart = 0;
-		SetCaratTo(mInput.text.Length + 1);
+		SetCaratTo(mInput.text.Length);
 	}
 	
 	public void Reset()

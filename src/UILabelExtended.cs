@@ -368,16 +368,6 @@ public class UILabelExtended : MonoBehaviour
 				UpdateCaratChar();
 			
 			// Check for key mods.
-			// LeftArrow
-			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
-			{
-				// Update the hold key time.
-				mKeyUpdate = Time.time + mKeyRate;
-				
-				// Move the carat to the left
-				MoveCaratLeft();
-			}
-			
 			// KeyDown for Left Arrow
 			if (Input.GetKeyDown(KeyCode.LeftArrow))
 			{
@@ -388,15 +378,16 @@ public class UILabelExtended : MonoBehaviour
 				MoveCaratLeft();
 			}
 			
-			// RightArrow
-			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			// LeftArrow
+			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat to the right
-				MoveCaratRight();
+				// Move the carat to the left
+				MoveCaratLeft();
 			}
+			
 			// KeyDown for Right Arrow
 			if (Input.GetKeyDown(KeyCode.RightArrow))
 			{
@@ -406,15 +397,14 @@ public class UILabelExtended : MonoBehaviour
 				// Move the carat to the right
 				MoveCaratRight();
 			}
-			
-			// UpArrow
-			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			// RightArrow
+			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat up
-				MoveCaratUp();
+				// Move the carat to the right
+				MoveCaratRight();
 			}
 			
 			// KeyDown for Up Arrow
@@ -427,20 +417,30 @@ public class UILabelExtended : MonoBehaviour
 				MoveCaratUp();
 			}
 			
-			// DownArrow
-			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			// UpArrow
+			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat down
-				MoveCaratDown();
+				// Move the carat up
+				MoveCaratUp();
 			}
+			
 			// KeyDown for Down Arrow
 			if (Input.GetKeyDown(KeyCode.DownArrow))
 			{
 				// Update the hold key time.
 				mKeyPress = Time.time + mHoldKeyTime;
+				
+				// Move the carat down
+				MoveCaratDown();
+			}
+			// DownArrow
+			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			{
+				// Update the hold key time.
+				mKeyUpdate = Time.time + mKeyRate;
 				
 				// Move the carat down
 				MoveCaratDown();
