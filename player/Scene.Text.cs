@@ -23,12 +23,14 @@ public static partial class Scene
 
 	/// <summary>
 	/// Makes a TextInput an extended input (caret, selection, copy, cut, paste, the text menu): its box is width by
-	/// height (in its label's units; a line is 1 high, a glyph 0.5 wide) with the label at the top left.
+	/// height (in its label's units; a line is 1 high, a glyph 0.5 wide) with the label at the top left, multi-line
+	/// when more than a line high.
 	/// </summary>
 	public static UIInputExtended ExtendInput (UIInput input, float width = 40f, float height = 1f)
 	{
 		input.GetComponent<BoxCollider> ().size = new Vector3 (width, height, 1f);
 		input.label.transform.localPosition = new Vector3 (-width / 2f, height / 2f, 0f);
+		input.label.multiLine = height > 1f;
 		UIInputExtended extended = Add<UIInputExtended> (input.gameObject);
 		extended.selectionShader = Shader.Find ("Particles/Multiply");
 		return extended;
