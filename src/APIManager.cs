@@ -103,12 +103,38 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 
 	public void GetRsvpID (int partyID, GameObject target)
 	{
-		// TODO(issue 6)
+		// TODO(issue 6): the least for leaving the party session (issue 8)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID.ToString ());
+		adapter.rsvpForParty.Call (args, null, delegate (int rsvpID, object tag, ExceptionWithCode error) {
+			if (error == null)
+			{
+				target.SendMessage ("rsvpIDRetrieved", rsvpID);
+			}
+			else
+			{
+				target.SendMessage ("failedToGetRSVPID");
+			}
+		}, true);
 	}
 
 	public void RsvpRespond (int rsvpID, int response, GameObject target, string errorText)
 	{
-		// TODO(issue 6)
+		// TODO(issue 6): the least for leaving the party session (issue 8)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("rsvp", rsvpID.ToString ());
+		args.Add ("response", response.ToString ());
+		adapter.rsvpRespond.Call (args, null, delegate (int id, object tag, ExceptionWithCode error) {
+			if (error == null)
+			{
+				target.SendMessage ("Responded", id);
+			}
+			else
+			{
+				PopUpManager.Instance.CreateErrorOverlay (errorText);
+				target.SendMessage ("RespondedError");
+			}
+		}, true);
 	}
 
 	/* ---------------CREATING A PARTY--------------- */
@@ -143,13 +169,69 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	}
 
 	/* ---------------THE PARTY SESSION--------------- */
-	public void RemovePartyMantras ()
+	public GameObject Mantra;					//The mantra state prefab: a joined party's session plays in a new one
+	private GameObject thisMantra;
+	private float PartyTimer;
+
+	//Every ten seconds, logged in and with no session pending: is one of the user's parties about to start?
+	private void Update ()
 	{
-		// TODO(issue 8)
+		if (PersistenceManager.Instance.LoggedIn && ServerTimeOffsetReceived && !PersistenceManager.Instance.SeeAndDoSessionReady)
+		{
+			PartyTimer -= Time.deltaTime;
+			if (PartyTimer <= 0)
+			{
+				PartyTimer = 10;
+				GetStartingParty ();
+			}
+		}
 	}
 
+	//The user's accepted parties starting in the next half minute of server time
+	private void GetStartingParty ()
+	{
+		DateTime now = DateTime.Now.Add (PersistenceManager.Instance.Offset);
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("product", "mantra");
+		args.Add ("range_start", now.ToUniversalTime ().ToString ());
+		args.Add ("range_end", now.AddSeconds (30).ToUniversalTime ().ToString ());
+		args.Add ("status", "1");
+		adapter.userParties.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
+			if (error == null && parties.Count > 0 && !PersistenceManager.Instance.SeeAndDoSessionReady)
+			{
+				StartPartySession (parties[0]);
+			}
+		}, true);
+	}
+
+	//The party's session: its mantras in a new mantra state, which counts down to the start and plays them
+	private void StartPartySession (Party party)
+	{
+		PersistenceManager.Instance.TempParty = party;
+		PersistenceManager.Instance.currentPartyDate = party.StartTime;
+		PersistenceManager.Instance.tempSessionMantras = PersistenceManager.Instance.GetMantrasFromAgenda (party.Agenda);
+		PersistenceManager.Instance.SeeAndDoSessionReady = true;
+		AudioManager.Instance.InitializeSchedule (party.Agenda);
+
+		if (thisMantra != null)
+		{
+			Destroy (thisMantra);
+		}
+		thisMantra = Instantiate (Mantra) as GameObject;
+		AppStateManager.Instance.PushState (thisMantra);
+	}
+
+	//The party session is over (left or ended)
+	public void RemovePartyMantras ()
+	{
+		PersistenceManager.Instance.tempSessionMantras = new List<GameObject> ();
+		PersistenceManager.Instance.SeeAndDoSessionReady = false;
+	}
+
+	//Leaving the party session failed: the session is dropped all the same
 	public void apiAdapterError ()
 	{
-		// TODO(issue 8)
+		RemovePartyMantras ();
+		PopUpManager.Instance.CreateErrorOverlay ("Unable to connect to the server.");
 	}
 }

@@ -20,8 +20,17 @@ public class LocationManager : MonoBehaviour {
 		// TODO(issue 6)
 	}
 	
+	//The party session: this user arrives (at the location kept from an earlier arrival; 0: the server gives one), then the points
 	public void PrepareLocations (Party party, GameObject earthMap, GameObject target, int userLocation) {
-		// TODO(issue 8)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", party.Id.ToString ());
+		args.Add ("location", userLocation.ToString ());
+		PersistenceManager.Instance.adapter.rsvpArrive.Call (args, null, delegate (int location, object tag, ExceptionWithCode error) {
+			if (error == null) {
+				PersistenceManager.Instance.UserLocation = location;
+				PrepareLocations (party.Id, earthMap, target);
+			}
+		}, true);
 	}
 	
 	public void ClearPoints () {

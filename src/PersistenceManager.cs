@@ -73,7 +73,12 @@ public class PersistenceManager : MonoBehaviour
 
 	public void PopToMain (int delay)
 	{
-		// TODO(issue 8)
+		StartCoroutine (DelayPopToMain (delay));
+	}
+
+	private IEnumerator DelayPopToMain (int delay)
+	{
+		yield return new WaitForSeconds (delay);
 		AppStateManager.Instance.ReturnToMantra ();
 	}
 
@@ -87,9 +92,15 @@ public class PersistenceManager : MonoBehaviour
 		ExitButton.SetActive (false);
 	}
 
+	//The Exit button goes once the state pushed over See & Do has come in
 	public void DelayDeactivateExitButton ()
 	{
-		// TODO(issue 8)
+		StartCoroutine (DelayDeactivate ());
+	}
+
+	private IEnumerator DelayDeactivate ()
+	{
+		yield return new WaitForSeconds (AppStateManager.Instance.TransitionTime);
 		DeactivateExitButton ();
 	}
 
@@ -199,8 +210,15 @@ public class PersistenceManager : MonoBehaviour
 
 	public List<GameObject> GetMantrasFromAgenda (string agenda)
 	{
-		// TODO(issue 5)
-		return new List<GameObject> ();
+		// TODO(issue 5): the least for the party session (issue 8): the built-in mantras of the agenda
+		Dictionary<string, object> session = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
+		ICollection<object> mantras = session.ContainsKey ("session_mantras") ? ((Dictionary<string, object>) session["session_mantras"]).Values : new object[] { session };
+		List<GameObject> defs = new List<GameObject> ();
+		foreach (Dictionary<string, object> mantra in mantras)
+		{
+			defs.Add (DefinitionManager.Instance.GetDefinition (mantra["id"].ToString (), mantra["difficulty"].ToString (), false).gameObject);
+		}
+		return defs;
 	}
 
 	public IEnumerator DownloadCustomFile (string agenda, string url, string id)
@@ -284,10 +302,10 @@ public class PersistenceManager : MonoBehaviour
 	}
 
 	/* ---------------MANTRA PRACTICE--------------- */
+	//The agenda of a custom mantra or session: the same JSON as the built-in ones'
 	public string GetCustomJSON (string id, string kind)
 	{
-		// TODO(issue 8)
-		return string.Empty;
+		return GetSessionJSON (id);
 	}
 
 	/* ---------------THE PRACTICE LOG--------------- */

@@ -222,6 +222,7 @@ namespace UnityEngine
 						Debug.LogException (e);
 						return Finish ();
 					}
+					if (stack.Count == 0) return true;	// it stopped itself (StopCoroutine by its name)
 					if (!more)
 					{
 						stack.Pop ();
