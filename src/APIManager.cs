@@ -72,27 +72,108 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	/* ---------------FINDING AND JOINING A PARTY--------------- */
 	public void GetFeatures (GameObject target)
 	{
-		// TODO(issue 5)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("product", "mantra");
+		adapter.partyListFeatured.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
+			PartiesTo (target, parties, error);
+		}, true);
 	}
 
+	//The difficulty comes as a name ("Beginner") or as its number ("1")
 	public void GetPublicParties (bool party, bool sortParty, bool invitationParty, GameObject target, DateTime rangeStart, DateTime rangeEnd, string difficulty, bool skipCache)
 	{
-		// TODO(issue 5)
+		Dictionary<string, string> args = RangeArgs (rangeStart, rangeEnd);
+		args.Add ("difficulty", DifficultyNumber (difficulty));
+		adapter.partyListPublicWithProductAndDifficulty.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
+			PartiesTo (target, parties, error);
+		}, skipCache);
 	}
 
 	public void GetRSVPAndPartyCount (string difficulty, GameObject target, DateTime firstDay, DateTime lastDay)
 	{
-		// TODO(issue 5)
+		GetCount (difficulty, target, firstDay, lastDay, delegate (Dictionary<string, object> count) {
+			target.SendMessage ("SetCount", count, SendMessageOptions.DontRequireReceiver);
+		});
 	}
 
+	//A week across a daylight saving change: the days before the change and the days from it are counted each with their own offset
 	public void GetRSVPAndPartyCountDLS (string difficulty, GameObject target, DateTime firstDay, DateTime lastDay)
 	{
-		// TODO(issue 5)
+		DateTime change = firstDay.Date.AddDays (1);
+		while (change < lastDay && UtcOffset (change) == UtcOffset (firstDay))
+		{
+			change = change.AddDays (1);
+		}
+		GetCount (difficulty, target, firstDay, change.AddSeconds (-1), delegate (Dictionary<string, object> before) {
+			GetCount (difficulty, target, change, lastDay, delegate (Dictionary<string, object> after) {
+				foreach (KeyValuePair<string, object> day in after)
+				{
+					before[day.Key] = day.Value;
+				}
+				target.SendMessage ("SetCount", before, SendMessageOptions.DontRequireReceiver);
+			});
+		});
 	}
 
 	public void GetPartyInfo (int partyID, GameObject target, string errorText)
 	{
-		// TODO(issue 5)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID.ToString ());
+		adapter.partyInfo.Call (args, null, delegate (Party party, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				PopUpManager.Instance.RemoveStatus ();
+				PopUpManager.Instance.CreateErrorOverlay (errorText);
+				return;
+			}
+			target.SendMessage ("PartyInfo", party, SendMessageOptions.DontRequireReceiver);
+		}, true);
+	}
+
+	private Dictionary<string, string> RangeArgs (DateTime rangeStart, DateTime rangeEnd)
+	{
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("product", "mantra");
+		args.Add ("range_start", rangeStart.ToUniversalTime ().ToString ());
+		args.Add ("range_end", rangeEnd.ToUniversalTime ().ToString ());
+		return args;
+	}
+
+	private string DifficultyNumber (string difficulty)
+	{
+		int number;
+		return int.TryParse (difficulty, out number) ? difficulty : PersistenceManager.Instance.GetDifficulty (difficulty).ToString ();
+	}
+
+	private int UtcOffset (DateTime localTime)
+	{
+		return (int) TimeZoneInfo.Local.GetUtcOffset (localTime).TotalMinutes;
+	}
+
+	//Counts per local day: {"YYYY-MM-DD": {"parties": n, "rsvps": n}}
+	private void GetCount (string difficulty, GameObject target, DateTime firstDay, DateTime lastDay, Action<Dictionary<string, object>> counted)
+	{
+		Dictionary<string, string> args = RangeArgs (firstDay, lastDay);
+		args.Add ("difficulty", DifficultyNumber (difficulty));
+		args.Add ("utc_offset", UtcOffset (firstDay).ToString ());
+		adapter.partyAndRSVPPublicCountWithProductAndDifficulty.Call (args, null, delegate (Dictionary<string, object> count, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				target.SendMessage ("ErrorRetrievingCount", SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			counted (count);
+		}, true);
+	}
+
+	private void PartiesTo (GameObject target, List<Party> parties, ExceptionWithCode error)
+	{
+		if (error != null)
+		{
+			target.SendMessage ("ErrorRetrievingParty", SendMessageOptions.DontRequireReceiver);
+			return;
+		}
+		target.SendMessage ("PartyReady", parties, SendMessageOptions.DontRequireReceiver);
 	}
 
 	/* ---------------MY PARTIES, INVITATIONS, LEAVING--------------- */

@@ -158,13 +158,13 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         {
             PopSort.transform.Rotate(0, 0, -180f);
             TogglePopulation = !TogglePopulation;
-            FilteredParties.Sort((a,b)=>a.Rsvps.Count.CompareTo(b.Rsvps.Count)*-1);
+            FilteredParties.Sort((a,b)=>a.NumberParticipants.CompareTo(b.NumberParticipants)*-1);
         }
         else
         {
             PopSort.transform.Rotate(0, 0, 180f);
             TogglePopulation = !TogglePopulation;
-            FilteredParties.Sort((a,b)=>a.Rsvps.Count.CompareTo(b.Rsvps.Count));
+            FilteredParties.Sort((a,b)=>a.NumberParticipants.CompareTo(b.NumberParticipants));
         }
         
         BuildButtons();

@@ -270,7 +270,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 					return;
 				}
 				Double endTime = newParties[i].Duration/60;
-				Double currentPartyEnd = (currentParty.Duration/60f);
+				Double currentPartyEnd = currentParty.Duration;
 				if(newParties[i].StartTime >= today){
 					if((currentPartyStartTime >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) <= newParties[i].StartTime.AddMinutes(endTime))){
 						PopUpManager.Instance.CreateErrorOverlay("The party can not be joined. \nParty duration overlaps another party.");

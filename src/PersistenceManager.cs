@@ -193,25 +193,78 @@ public class PersistenceManager : MonoBehaviour
 	/* ---------------FINDING AND JOINING A PARTY--------------- */
 	public bool CheckForCustomMantra (string agenda)
 	{
-		// TODO(issue 5)
-		return false;
+		return AgendaMantras (agenda).Exists (mantra => mantra["difficulty"].ToString () == "Custom");
 	}
 
+	//A Definition for each mantra of the party's agenda; a custom one carries the address of its recording
 	public List<GameObject> GetMantrasFromAgenda (string agenda)
 	{
-		// TODO(issue 5)
-		return new List<GameObject> ();
+		List<GameObject> mantras = new List<GameObject> ();
+		foreach (Dictionary<string, object> mantra in AgendaMantras (agenda))
+		{
+			Definition definition = new GameObject (mantra["title"].ToString ()).AddComponent<Definition> ();
+			definition.transform.parent = transform;
+			definition.ID = mantra["id"].ToString ();
+			definition.Title = mantra["title"].ToString ();
+			definition.Difficulty = mantra["difficulty"].ToString ();
+			definition.MaxBeads = System.Convert.ToInt32 (mantra["beads"]);
+			definition.MaxMalas = System.Convert.ToInt32 (mantra["malas"]);
+			definition.CustomURL = mantra.ContainsKey ("url") ? mantra["url"].ToString () : string.Empty;
+			mantras.Add (definition.gameObject);
+		}
+		return mantras;
 	}
 
+	//The recording of a custom mantra, kept as RecordedAudio/<id>.wav; counted in filesDownloaded even when it fails
 	public IEnumerator DownloadCustomFile (string agenda, string url, string id)
 	{
-		// TODO(issue 5)
-		yield break;
+		WWW download = new WWW (url);
+		yield return download;
+		if (download.error == null)
+		{
+			string folder = Application.persistentDataPath + "/RecordedAudio/";
+			System.IO.Directory.CreateDirectory (folder);
+			System.IO.File.WriteAllBytes (folder + (id.Contains (".wav") ? id : id + ".wav"), download.bytes);
+		}
+		filesDownloaded++;
 	}
 
+	//Joins a public party (partyJoin), then accepts the RSVP as the target's SetRSVP does; ErrorRSVP looks the RSVP up instead
 	public void PartyJoin (int partyID, GameObject target)
 	{
-		// TODO(issue 5)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID.ToString ());
+		adapter.partyJoin.Call (args, null, delegate (int rsvpID, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				target.SendMessage ("ErrorRSVP", partyID, SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			target.SendMessage ("SetRSVP", rsvpID, SendMessageOptions.DontRequireReceiver);
+		}, true);
+	}
+
+	//The mantras of an agenda: one mantra, or a session with its "session_mantras"
+	private List<Dictionary<string, object>> AgendaMantras (string agenda)
+	{
+		List<Dictionary<string, object>> mantras = new List<Dictionary<string, object>> ();
+		if (string.IsNullOrEmpty (agenda))
+		{
+			return mantras;
+		}
+		Dictionary<string, object> definition = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
+		if (definition.ContainsKey ("session_mantras"))
+		{
+			foreach (KeyValuePair<string, object> mantra in (Dictionary<string, object>) definition["session_mantras"])
+			{
+				mantras.Add ((Dictionary<string, object>) mantra.Value);
+			}
+		}
+		else if (definition.ContainsKey ("id"))
+		{
+			mantras.Add (definition);
+		}
+		return mantras;
 	}
 
 	/* ---------------CREATING A PARTY--------------- */

@@ -14,6 +14,8 @@ public class SelectATimeState : MonoBehaviour, IPartyControl, IStateControl {
 
     private void Initialize() {
         TurnOffBadges();
+        CountOne = CountTwo = CountThree = CountFour = CountFive = CountSix = 0;
+        PrepareTime();
     }
 
     private void TurnOffBadges () {

@@ -38,6 +38,12 @@ namespace UnityEngine
 			{
 				var added = copy.AddComponent (c.GetType ());
 				if (c is Behaviour b) ((Behaviour) added).enabled = b.enabled;
+				if (c is BoxCollider box)
+				{
+					((BoxCollider) added).center = box.center;
+					((BoxCollider) added).size = box.size;
+					((BoxCollider) added).enabled = box.enabled;
+				}
 				map[c] = added;
 			}
 			foreach (Transform child in source.transform)
