@@ -21,7 +21,10 @@ public class FieldManager : MonoBehaviour {
 		return SpawnLocs.Find(spawnLoc => spawnLoc.name.Contains(dayOfWeek));
 	}
 	
+	//Shows the hour over the day's spawn location
 	public void TurnOnTime (string dayOfWeek, string time, int hour) {
-		// TODO(issue 9)
+		GameObject day = DaysOfTheWeek.Find(dayTime => dayTime.name.Contains(dayOfWeek));
+		day.SetActive(true);
+		day.GetComponent<UILabel>().text = time;
 	}
 }

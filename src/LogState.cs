@@ -2127,6 +2127,7 @@ public class LogState : MonoBehaviour, IStateControl
     //------------------------------------------------------
     public void CompletedTransition()
     {
+        OnComplete();
     }
 
     public void SeeAndDoPush() {}

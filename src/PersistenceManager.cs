@@ -54,6 +54,7 @@ public class PersistenceManager : MonoBehaviour
 
 	//The practice log
 	public GameObject LogState;
+	private GameObject logTarget;
 
 	private void Awake ()
 	{
@@ -255,18 +256,119 @@ public class PersistenceManager : MonoBehaviour
 	}
 
 	/* ---------------THE PRACTICE LOG--------------- */
+	//The log of the last twelve months, one month object each; the answer goes to the target's RetrievedData
 	public void GetLogData (GameObject target)
 	{
-		// TODO(issue 9)
+		logTarget = target;
+		DateTime now = DateTime.Now;
+		LoginManager.Instance.clientServerAPI.uniMedGetLog (new DateTime (now.Year, now.Month, 1).AddMonths (-11), now, LogRetrieved, LogNotRetrieved);
 	}
 
+	private void LogRetrieved ()
+	{
+		logTarget.SendMessage ("RetrievedData", _Data);
+	}
+
+	private void LogNotRetrieved ()
+	{
+		logTarget.SendMessage ("FailedToRetrieveData");
+	}
+
+	//Events: {"id", "name", "timestamp" (local time), "data"}. A "workoutDidEnd" is a practice (data: title, difficulty,
+	//beads, malas, description, position, attentiveness, and party when it was a See & Do session); a "noteEdited"
+	//replaces the text of the practice whose id is its data's note.
 	public void GetNotesFromLog (string log)
 	{
-		// TODO(issue 9)
+		foreach (object entry in JsonReader.Deserialize<System.Array> (log))
+		{
+			Dictionary<string, object> logEvent = (Dictionary<string, object>) entry;
+			Dictionary<string, object> data = logEvent.ContainsKey ("data") ? (Dictionary<string, object>) logEvent["data"] : new Dictionary<string, object> ();
+			if (logEvent["name"].ToString () == "workoutDidEnd")
+			{
+				DateTime time = DateTime.Parse (logEvent["timestamp"].ToString ());
+				GameObject month = LogManager.Instance.Months.Find (m => m.name.Contains (GetMonth (time.Month)));
+				GameObject noteObject = new GameObject ("Note");
+				noteObject.transform.parent = month.transform;
+				Note note = noteObject.AddComponent<Note> ();
+				note.ID = logEvent["id"].ToString ();
+				note.Year = time.Year;
+				note.Month = time.Month;
+				note.Day = time.Day;
+				note.DayOfWeek = time.DayOfWeek.ToString ();
+				note.Hour = time.Hour;
+				note.Minute = time.Minute;
+				note.Second = time.Second;
+				note.TT = time.Hour < 12 ? "am" : "pm";
+				note.Title = LogText (data, "title");
+				note.Difficulty = LogText (data, "difficulty");
+				note.Beads = System.Convert.ToInt32 (data.ContainsKey ("beads") ? data["beads"] : 0);
+				note.Malas = System.Convert.ToInt32 (data.ContainsKey ("malas") ? data["malas"] : 0);
+				note.MantraNote = LogText (data, "party") == string.Empty || LogText (data, "party") == "0";
+				SetNoteText (note, data);
+				month.GetComponent<NoteManager> ().Notes.Add (noteObject);
+			}
+			else if (logEvent["name"].ToString () == "noteEdited")
+			{
+				Note note = FindNote (LogText (data, "note"));
+				if (note != null)
+				{
+					SetNoteText (note, data);
+				}
+			}
+		}
 	}
 
+	//Stores the note's text back to the account log (a "noteEdited" event), and into the note at once
 	public void EditNote (string id, string description, string position, string attentiveness)
 	{
-		// TODO(issue 9)
+		Dictionary<string, object> data = new Dictionary<string, object> ();
+		data["note"] = id;
+		data["description"] = description;
+		data["position"] = position;
+		data["attentiveness"] = attentiveness;
+		Note note = FindNote (id);
+		if (note != null)
+		{
+			SetNoteText (note, data);
+		}
+		Dictionary<string, object> edit = new Dictionary<string, object> ();
+		edit["name"] = "noteEdited";
+		edit["timestamp"] = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		edit["data"] = data;
+		LoginManager.Instance.clientServerAPI.uniMedSendEvents (JsonWriter.Serialize (edit), "noteEdited", NoteEdited, NoteNotEdited);
+	}
+
+	private void NoteEdited ()
+	{
+	}
+
+	private void NoteNotEdited ()
+	{
+		PopUpManager.Instance.CreateErrorOverlay (LoginManager.Instance.clientServerAPI.error);
+	}
+
+	private Note FindNote (string id)
+	{
+		foreach (GameObject month in LogManager.Instance.Months)
+		{
+			GameObject found = month.GetComponent<NoteManager> ().Notes.Find (n => n.GetComponent<Note> ().ID == id);
+			if (found != null)
+			{
+				return found.GetComponent<Note> ();
+			}
+		}
+		return null;
+	}
+
+	private void SetNoteText (Note note, Dictionary<string, object> data)
+	{
+		note.Description = LogText (data, "description");
+		note.Position = LogText (data, "position");
+		note.Attentiveness = LogText (data, "attentiveness");
+	}
+
+	private string LogText (Dictionary<string, object> data, string key)
+	{
+		return data.ContainsKey (key) && data[key] != null ? System.Convert.ToString (data[key], CultureInfo.InvariantCulture) : string.Empty;
 	}
 }
