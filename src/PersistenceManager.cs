@@ -276,15 +276,29 @@ public class PersistenceManager : MonoBehaviour
 
 	//Events: {"id", "name", "timestamp" (local time), "data"}. A "workoutDidEnd" is a practice (data: title, difficulty,
 	//beads, malas, description, position, attentiveness, and party when it was a See & Do session); a "noteEdited"
-	//replaces the text of the practice whose id is its data's note.
+	//(read after the practices) replaces the text of the practice whose id is its data's note.
 	public void GetNotesFromLog (string log)
 	{
-		foreach (object entry in JsonReader.Deserialize<System.Array> (log))
+		System.Array events = JsonReader.Deserialize<System.Array> (log);
+		foreach (string name in new string[] { "workoutDidEnd", "noteEdited" })
 		{
-			Dictionary<string, object> logEvent = (Dictionary<string, object>) entry;
-			Dictionary<string, object> data = logEvent.ContainsKey ("data") ? (Dictionary<string, object>) logEvent["data"] : new Dictionary<string, object> ();
-			if (logEvent["name"].ToString () == "workoutDidEnd")
+			foreach (object entry in events)
 			{
+				Dictionary<string, object> logEvent = (Dictionary<string, object>) entry;
+				Dictionary<string, object> data = logEvent.ContainsKey ("data") ? (Dictionary<string, object>) logEvent["data"] : new Dictionary<string, object> ();
+				if (logEvent["name"].ToString () != name)
+				{
+					continue;
+				}
+				if (name == "noteEdited")
+				{
+					Note edited = FindNote (LogText (data, "note"));
+					if (edited != null)
+					{
+						SetNoteText (edited, data);
+					}
+					continue;
+				}
 				DateTime time = DateTime.Parse (logEvent["timestamp"].ToString ());
 				GameObject month = LogManager.Instance.Months.Find (m => m.name.Contains (GetMonth (time.Month)));
 				GameObject noteObject = new GameObject ("Note");
@@ -306,14 +320,6 @@ public class PersistenceManager : MonoBehaviour
 				note.MantraNote = LogText (data, "party") == string.Empty || LogText (data, "party") == "0";
 				SetNoteText (note, data);
 				month.GetComponent<NoteManager> ().Notes.Add (noteObject);
-			}
-			else if (logEvent["name"].ToString () == "noteEdited")
-			{
-				Note note = FindNote (LogText (data, "note"));
-				if (note != null)
-				{
-					SetNoteText (note, data);
-				}
 			}
 		}
 	}
