@@ -1,6 +1,5 @@
 // The practice log: LogState (the main menu's Log), with the week, month, note and note input views it instantiates,
 // the hour row (Field), the note rows, the practice icons and the day highlight.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,8 +20,7 @@ public static partial class Scene
 		//The week: a label, the arrows, the seven days and the grid of hour rows
 		WeekViewState week = Add<WeekViewState> (Prefab ("WeekView"));
 		week.WeekLabel = Label (week.gameObject, "WeekLabel");
-		Button (week.gameObject, "LeftArrow", state, "OnLeftArrowButton");
-		Button (week.gameObject, "RightArrow", state, "OnRightArrowButton");
+		Arrows (week.gameObject, string.Empty, state);
 		week.TheseDaysOfTheWeek = new List<GameObject> ();
 		week.DaysOfTheWeekLabel = new List<UILabel> ();
 		foreach (string day in WeekDays)
@@ -50,8 +48,7 @@ public static partial class Scene
 		//The month: a label, the arrows and a grid of 42 days (a date label in each cell, the practices beside it)
 		MonthViewState month = Add<MonthViewState> (Prefab ("MonthView"));
 		month.MonthLabel = Label (month.gameObject, "MonthLabel");
-		Button (month.gameObject, "LogMonthLeftArrow", state, "OnLogMonthLeftArrowButton");
-		Button (month.gameObject, "LogMonthRightArrow", state, "OnLogMonthRightArrowButton");
+		Arrows (month.gameObject, "LogMonth", state);
 		month.DayNumbers = new List<GameObject> ();
 		month.Days = new List<GameObject> ();
 		for (int i = 0; i < 42; i++)
@@ -99,6 +96,11 @@ public static partial class Scene
 		log.NoteInputViewPopup = input.gameObject;
 
 		Fill (log);
+	}
+
+	static void Arrows (GameObject view, string prefix, GameObject state)
+	{
+		foreach (string arrow in new[] { "LeftArrow", "RightArrow" }) Button (view, prefix + arrow, state, "On" + prefix + arrow + "Button");
 	}
 
 	static GameObject NoteRow (GameObject state)
