@@ -332,11 +332,7 @@ public class PersistenceManager : MonoBehaviour
 		data["description"] = description;
 		data["position"] = position;
 		data["attentiveness"] = attentiveness;
-		Note note = FindNote (id);
-		if (note != null)
-		{
-			SetNoteText (note, data);
-		}
+		SetNoteText (FindNote (id), data);
 		Dictionary<string, object> edit = new Dictionary<string, object> ();
 		edit["name"] = "noteEdited";
 		edit["timestamp"] = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
