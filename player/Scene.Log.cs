@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static partial class Scene
 {
-	static readonly string[] WeekDays = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };
+	static readonly string[] DayNames = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };
 
 	static partial void BuildLog ()
 	{
@@ -23,7 +23,7 @@ public static partial class Scene
 		Arrows (week.gameObject, string.Empty, state);
 		week.TheseDaysOfTheWeek = new List<GameObject> ();
 		week.DaysOfTheWeekLabel = new List<UILabel> ();
-		foreach (string day in WeekDays)
+		foreach (string day in DayNames)
 		{
 			DateButton date = Add<DateButton> (Child (week.gameObject, day));
 			week.TheseDaysOfTheWeek.Add (date.gameObject);
@@ -37,7 +37,7 @@ public static partial class Scene
 		FieldManager field = Add<FieldManager> (Prefab ("Field"));
 		field.SpawnLocs = new List<GameObject> ();
 		field.DaysOfTheWeek = new List<GameObject> ();
-		foreach (string day in WeekDays)
+		foreach (string day in DayNames)
 		{
 			field.DaysOfTheWeek.Add (Label (field.gameObject, day + "Time").gameObject);
 			field.DaysOfTheWeek[field.DaysOfTheWeek.Count - 1].SetActive (false);
@@ -54,8 +54,8 @@ public static partial class Scene
 		for (int i = 0; i < 42; i++)
 		{
 			GameObject cell = Child (month.gameObject, "Cell" + (i + 1));
-			UILabel date = Label (cell, WeekDays[i % 7].Substring (0, 3));
-			Add<Day> (date.gameObject).DayOfWeek = WeekDays[i % 7];
+			UILabel date = Label (cell, DayNames[i % 7].Substring (0, 3));
+			Add<Day> (date.gameObject).DayOfWeek = DayNames[i % 7];
 			month.DayNumbers.Add (cell);
 			month.Days.Add (date.gameObject);
 		}

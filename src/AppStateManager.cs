@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The state stack. A state is a GameObject with a component implementing IStateControl; the top one is shown.
-/// A state pushed over stays active (Deactivate suspends it); a popped state goes inactive once its transition is over.
+/// A state pushed over stays active (Deactivate suspends it); a popped state goes inactive once its transition is over,
+/// and the state on top hears OnComplete (as from its tween) and CompletedTransition.
 /// </summary>
 public class AppStateManager : MonoBehaviour
 {
@@ -128,6 +129,7 @@ public class AppStateManager : MonoBehaviour
 		{
 			Transitioning = false;
 			TransitioningToMantra = false;
+			top.SendMessage ("OnComplete", SendMessageOptions.DontRequireReceiver);
 			Control (top).CompletedTransition ();
 		}
 	}

@@ -2127,7 +2127,6 @@ public class LogState : MonoBehaviour, IStateControl
     //------------------------------------------------------
     public void CompletedTransition()
     {
-        OnComplete();
     }
 
     public void SeeAndDoPush() {}

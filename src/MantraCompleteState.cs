@@ -36,14 +36,17 @@ public class MantraCompleteState : MonoBehaviour {
 		Title.text = title;
 		Summary.text = difficulty + "\n" + malas + " Malas " + beads + " Beads\n" + duration / 60 + ":" + (duration % 60).ToString ("00");
 		
+		Dictionary<string, object> practice = new Dictionary<string, object> ();
+		practice["title"] = title;
+		practice["difficulty"] = difficulty;
+		practice["beads"] = beads;
+		practice["malas"] = malas;
+		practice["duration"] = duration;
+		practice["party"] = persistence.SeeAndDoSessionReady ? persistence.TempParty.Id : 0;
 		Dictionary<string, object> workout = new Dictionary<string, object> ();
 		workout["name"] = "workoutDidEnd";
 		workout["timestamp"] = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss");
-		workout["title"] = title;
-		workout["difficulty"] = difficulty;
-		workout["beads"] = beads;
-		workout["malas"] = malas;
-		workout["duration"] = duration;
+		workout["data"] = practice;
 		
 		PopUpManager.Instance.CreateStatusOverlay ("Saving to your log");
 		LoginManager.Instance.clientServerAPI.uniMedSendEvents (JsonWriter.Serialize (workout), "workoutDidEnd", Sent, NotSent);

@@ -63,7 +63,7 @@ public class LogTests
 	{
 		DateTime lastSunday = Sunday.AddDays (-7);
 		Practice ("carol@example.com", "carol123", Today.AddHours (15.33), "Shanti", "Beginner");
-		Practice ("carol@example.com", "carol123", lastSunday.AddHours (7.17), "Om", "Intermediate", 7);
+		Practice ("carol@example.com", "carol123", lastSunday.AddHours (7.17), "Aum", "Intermediate", 7);
 		Practice ("carol@example.com", "carol123", lastSunday.AddDays (2).AddHours (7.5), "Ram", "Advanced");
 		Practice ("carol@example.com", "carol123", lastSunday.AddDays (2).AddHours (7.75), "Seven", "Guided");
 		LogIn ("carol@example.com", "carol123");
@@ -76,14 +76,14 @@ public class LogTests
 		TestServer.Click ("LeftArrow", () => Seen ("Ram") != null);
 		Assert.Equal ("Week of " + Month (lastSunday) + " " + lastSunday.Day + ", " + lastSunday.Year, Log.WeekLabel.text);
 		Assert.Null (Seen ("Shanti"));
-		Assert.Same (Row ("Om"), Row ("Ram"));					//one hour, one row
+		Assert.Same (Row ("Aum"), Row ("Ram"));					//one hour, one row
 		Assert.Same (Row ("Ram"), Row ("Seven"));
-		Assert.Equal ("SundaySpawn", Seen ("Om").transform.parent.name);
+		Assert.Equal ("SundaySpawn", Seen ("Aum").transform.parent.name);
 		Assert.Same (Seen ("Ram").transform.parent, Seen ("Seven").transform.parent);
 		Assert.Equal ("TuesdaySpawn", Seen ("Ram").transform.parent.name);
-		Assert.Equal ("7 am", TimeOf ("Om"));
+		Assert.Equal ("7 am", TimeOf ("Aum"));
 		Assert.Equal ("7 am", TimeOf ("Ram"));
-		Assert.False (Seen ("Om").GetComponent<Note> ().MantraNote);	//a See & Do session
+		Assert.False (Seen ("Aum").GetComponent<Note> ().MantraNote);	//a See & Do session
 		Assert.True (Seen ("Ram").GetComponent<Note> ().MantraNote);
 
 		TestServer.Click ("RightArrow", () => Seen ("Shanti") != null);

@@ -103,11 +103,11 @@ public class MantraTests
 		JsonElement workout = Log ("carol@example.com", "carol123").Last ();
 		Assert.Equal ("workoutDidEnd", workout.GetProperty ("name").GetString ());
 		Assert.True ((DateTime.Now - DateTime.Parse (workout.GetProperty ("timestamp").GetString ())).TotalSeconds < 30);
-		Assert.Equal ("So Ham", workout.GetProperty ("title").GetString ());
-		Assert.Equal ("Beginner", workout.GetProperty ("difficulty").GetString ());
-		Assert.Equal (9, workout.GetProperty ("beads").GetInt32 ());
-		Assert.Equal (2, workout.GetProperty ("malas").GetInt32 ());
-		Assert.True (workout.GetProperty ("duration").GetInt32 () >= 0);
+		Assert.Equal ("So Ham", workout.GetProperty ("data").GetProperty ("title").GetString ());
+		Assert.Equal ("Beginner", workout.GetProperty ("data").GetProperty ("difficulty").GetString ());
+		Assert.Equal (9, workout.GetProperty ("data").GetProperty ("beads").GetInt32 ());
+		Assert.Equal (2, workout.GetProperty ("data").GetProperty ("malas").GetInt32 ());
+		Assert.True (workout.GetProperty ("data").GetProperty ("duration").GetInt32 () >= 0);
 
 		TestServer.Click ("Done", () => Shown ("MantraSelectState") && !Shown ("MantraComplete(Clone)"));
 	}
@@ -207,8 +207,8 @@ public class MantraTests
 		Assert.Equal ("1", Rsvps (party).Single (r => r.GetProperty ("email").GetString () == "alice@example.com").GetProperty ("arrived").GetString ());
 		TestServer.Run (() => PopUpManager.Instance.StatusLabel.text == "Success");
 		JsonElement workout = Log ("alice@example.com", "alice123").Last ();
-		Assert.Equal ("Dawn", workout.GetProperty ("title").GetString ());
-		Assert.Equal (21, workout.GetProperty ("beads").GetInt32 ());
+		Assert.Equal ("Dawn", workout.GetProperty ("data").GetProperty ("title").GetString ());
+		Assert.Equal (21, workout.GetProperty ("data").GetProperty ("beads").GetInt32 ());
 
 		TestServer.Click ("Done", () => Top ("MainState") && !Shown ("MantraState(Clone)"));
 		Assert.False (PersistenceManager.Instance.SeeAndDoSessionReady);
