@@ -54,6 +54,7 @@ public class PersistenceManager : MonoBehaviour
 
 	//The practice log
 	public GameObject LogState;
+	private GameObject logTarget;
 
 	private GameObject Target;				//The state that creates the party (SetTarget)
 
@@ -206,32 +207,81 @@ public class PersistenceManager : MonoBehaviour
 	/* ---------------FINDING AND JOINING A PARTY--------------- */
 	public bool CheckForCustomMantra (string agenda)
 	{
-		// TODO(issue 5)
-		return false;
+		return AgendaMantras (agenda).Exists (mantra => mantra["difficulty"].ToString () == "Custom");
 	}
 
+	//A Definition for each mantra of the party's agenda; a custom one carries the address of its recording
 	public List<GameObject> GetMantrasFromAgenda (string agenda)
 	{
-		// TODO(issue 5): the least for the party session (issue 8): the built-in mantras of the agenda
-		Dictionary<string, object> session = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
-		ICollection<object> mantras = session.ContainsKey ("session_mantras") ? ((Dictionary<string, object>) session["session_mantras"]).Values : new object[] { session };
-		List<GameObject> defs = new List<GameObject> ();
-		foreach (Dictionary<string, object> mantra in mantras)
+		List<GameObject> mantras = new List<GameObject> ();
+		foreach (Dictionary<string, object> mantra in AgendaMantras (agenda))
 		{
-			defs.Add (DefinitionManager.Instance.GetDefinition (mantra["id"].ToString (), mantra["difficulty"].ToString (), false).gameObject);
+			Definition definition = new GameObject (mantra["title"].ToString ()).AddComponent<Definition> ();
+			definition.transform.parent = transform;
+			definition.ID = mantra["id"].ToString ();
+			definition.Title = mantra["title"].ToString ();
+			definition.Difficulty = mantra["difficulty"].ToString ();
+			definition.MaxBeads = System.Convert.ToInt32 (mantra["beads"]);
+			definition.MaxMalas = System.Convert.ToInt32 (mantra["malas"]);
+			definition.CustomURL = mantra.ContainsKey ("url") ? mantra["url"].ToString () : string.Empty;
+			Definition builtIn = DefinitionManager.Instance.GetDefinition (definition.ID, definition.Difficulty, false);
+			float clipLength = mantra.ContainsKey ("clip_length") ? float.Parse (mantra["clip_length"].ToString (), CultureInfo.InvariantCulture) : 0f;
+			definition.Clip = builtIn != null ? builtIn.Clip : AudioClip.Create (definition.Title, (int) (clipLength * 44100), 1, 44100, false);
+			mantras.Add (definition.gameObject);
 		}
-		return defs;
+		return mantras;
 	}
 
+	//The recording of a custom mantra, kept as RecordedAudio/<id>.wav; counted in filesDownloaded even when it fails
 	public IEnumerator DownloadCustomFile (string agenda, string url, string id)
 	{
-		// TODO(issue 5)
-		yield break;
+		WWW download = new WWW (url);
+		yield return download;
+		if (download.error == null)
+		{
+			string folder = Application.persistentDataPath + "/RecordedAudio/";
+			System.IO.Directory.CreateDirectory (folder);
+			System.IO.File.WriteAllBytes (folder + (id.Contains (".wav") ? id : id + ".wav"), download.bytes);
+		}
+		filesDownloaded++;
 	}
 
+	//Joins a public party (partyJoin), then accepts the RSVP as the target's SetRSVP does; ErrorRSVP looks the RSVP up instead
 	public void PartyJoin (int partyID, GameObject target)
 	{
-		// TODO(issue 5)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID.ToString ());
+		adapter.partyJoin.Call (args, null, delegate (int rsvpID, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				target.SendMessage ("ErrorRSVP", partyID, SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			target.SendMessage ("SetRSVP", rsvpID, SendMessageOptions.DontRequireReceiver);
+		}, true);
+	}
+
+	//The mantras of an agenda: one mantra, or a session with its "session_mantras"
+	private List<Dictionary<string, object>> AgendaMantras (string agenda)
+	{
+		List<Dictionary<string, object>> mantras = new List<Dictionary<string, object>> ();
+		if (string.IsNullOrEmpty (agenda))
+		{
+			return mantras;
+		}
+		Dictionary<string, object> definition = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
+		if (definition.ContainsKey ("session_mantras"))
+		{
+			foreach (KeyValuePair<string, object> mantra in (Dictionary<string, object>) definition["session_mantras"])
+			{
+				mantras.Add ((Dictionary<string, object>) mantra.Value);
+			}
+		}
+		else if (definition.ContainsKey ("id"))
+		{
+			mantras.Add (definition);
+		}
+		return mantras;
 	}
 
 	/* ---------------CREATING A PARTY--------------- */
@@ -410,18 +460,121 @@ public class PersistenceManager : MonoBehaviour
 	}
 
 	/* ---------------THE PRACTICE LOG--------------- */
+	//The log of the last twelve months, one month object each; the answer goes to the target's RetrievedData
 	public void GetLogData (GameObject target)
 	{
-		// TODO(issue 9)
+		logTarget = target;
+		DateTime now = DateTime.Now;
+		LoginManager.Instance.clientServerAPI.uniMedGetLog (new DateTime (now.Year, now.Month, 1).AddMonths (-11), now, LogRetrieved, LogNotRetrieved);
 	}
 
+	private void LogRetrieved ()
+	{
+		logTarget.SendMessage ("RetrievedData", _Data);
+	}
+
+	private void LogNotRetrieved ()
+	{
+		logTarget.SendMessage ("FailedToRetrieveData");
+	}
+
+	//Events: {"id", "name", "timestamp" (local time), "data"}. A "workoutDidEnd" is a practice (data: title, difficulty,
+	//beads, malas, description, position, attentiveness, and party when it was a See & Do session); a "noteEdited"
+	//(read after the practices) replaces the text of the practice whose id is its data's note.
 	public void GetNotesFromLog (string log)
 	{
-		// TODO(issue 9)
+		System.Array events = JsonReader.Deserialize<System.Array> (log);
+		foreach (string name in new string[] { "workoutDidEnd", "noteEdited" })
+		{
+			foreach (object entry in events)
+			{
+				Dictionary<string, object> logEvent = (Dictionary<string, object>) entry;
+				Dictionary<string, object> data = logEvent.ContainsKey ("data") ? (Dictionary<string, object>) logEvent["data"] : new Dictionary<string, object> ();
+				if (logEvent["name"].ToString () != name)
+				{
+					continue;
+				}
+				if (name == "noteEdited")
+				{
+					Note edited = FindNote (LogText (data, "note"));
+					if (edited != null)
+					{
+						SetNoteText (edited, data);
+					}
+					continue;
+				}
+				DateTime time = DateTime.Parse (logEvent["timestamp"].ToString ());
+				GameObject month = LogManager.Instance.Months.Find (m => m.name.Contains (GetMonth (time.Month)));
+				GameObject noteObject = new GameObject ("Note");
+				noteObject.transform.parent = month.transform;
+				Note note = noteObject.AddComponent<Note> ();
+				note.ID = logEvent["id"].ToString ();
+				note.Year = time.Year;
+				note.Month = time.Month;
+				note.Day = time.Day;
+				note.DayOfWeek = time.DayOfWeek.ToString ();
+				note.Hour = time.Hour;
+				note.Minute = time.Minute;
+				note.Second = time.Second;
+				note.TT = time.Hour < 12 ? "am" : "pm";
+				note.Title = LogText (data, "title");
+				note.Difficulty = LogText (data, "difficulty");
+				note.Beads = System.Convert.ToInt32 (data.ContainsKey ("beads") ? data["beads"] : 0);
+				note.Malas = System.Convert.ToInt32 (data.ContainsKey ("malas") ? data["malas"] : 0);
+				note.MantraNote = LogText (data, "party") == string.Empty || LogText (data, "party") == "0";
+				SetNoteText (note, data);
+				month.GetComponent<NoteManager> ().Notes.Add (noteObject);
+			}
+		}
 	}
 
+	//Stores the note's text back to the account log (a "noteEdited" event), and into the note at once
 	public void EditNote (string id, string description, string position, string attentiveness)
 	{
-		// TODO(issue 9)
+		Dictionary<string, object> data = new Dictionary<string, object> ();
+		data["note"] = id;
+		data["description"] = description;
+		data["position"] = position;
+		data["attentiveness"] = attentiveness;
+		SetNoteText (FindNote (id), data);
+		Dictionary<string, object> edit = new Dictionary<string, object> ();
+		edit["name"] = "noteEdited";
+		edit["timestamp"] = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		edit["data"] = data;
+		LoginManager.Instance.clientServerAPI.uniMedSendEvents (JsonWriter.Serialize (edit), "noteEdited", NoteEdited, NoteNotEdited);
+	}
+
+	private void NoteEdited ()
+	{
+	}
+
+	private void NoteNotEdited ()
+	{
+		PopUpManager.Instance.CreateErrorOverlay (LoginManager.Instance.clientServerAPI.error);
+	}
+
+	private Note FindNote (string id)
+	{
+		foreach (GameObject month in LogManager.Instance.Months)
+		{
+			GameObject found = month.GetComponent<NoteManager> ().Notes.Find (n => n.GetComponent<Note> ().ID == id);
+			if (found != null)
+			{
+				return found.GetComponent<Note> ();
+			}
+		}
+		return null;
+	}
+
+	private void SetNoteText (Note note, Dictionary<string, object> data)
+	{
+		note.Description = LogText (data, "description");
+		note.Position = LogText (data, "position");
+		note.Attentiveness = LogText (data, "attentiveness");
+	}
+
+	private string LogText (Dictionary<string, object> data, string key)
+	{
+		return data.ContainsKey (key) && data[key] != null ? System.Convert.ToString (data[key], CultureInfo.InvariantCulture) : string.Empty;
 	}
 }

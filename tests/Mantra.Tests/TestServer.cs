@@ -61,7 +61,7 @@ public static class TestServer
 		{
 			if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException ();
 			Engine.Step (1f / 30f);
-			System.Threading.Thread.Sleep (2);
+			System.Threading.Thread.Sleep (5);
 		}
 	}
 }
