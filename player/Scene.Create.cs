@@ -100,7 +100,12 @@ public static partial class Scene
 		Button (verify, "VerifyOk", Invite.gameObject);
 		Button (verify, "Cancel", Invite.gameObject);
 		Invite.VerifyOverlayView = verify;
+		Invite.MyEvents = MyEvents.gameObject;
 		Fill (Invite);
+
+		//My Events' NewEvent starts here, a party's Invite (Manage) adds invitees
+		MyEvents.SelectDate = SelectDate.gameObject;
+		ManageEvent.Invite = Invite.gameObject;
 	}
 
 	static GameObject TimePlaceHolder (string tag)

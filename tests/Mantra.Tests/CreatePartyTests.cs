@@ -29,20 +29,21 @@ public class CreatePartyTests
 
 	static bool Enabled (string name) { return Display.Find (name, 1).GetComponent<BoxCollider> ().enabled; }
 
-	/// <summary>Logs in, then does what My Events' NewEvent does (MyEventsState.CreateEventTemplate) and shows the week.</summary>
-	static void NewEvent ()
+	static void LogIn ()
 	{
 		TestServer.StartApp ();
 		Type ("Email", "alice@example.com");
 		Type ("Password", "alice123");
 		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn);
-		Note note = new GameObject ("NewEvent").AddComponent<Note> ();
-		note.Title = note.Description = " ";
-		note.SessionID = "Empty";
-		note.Visibility = "Public";
-		note.Organization = "Yes";
-		PersistenceManager.Instance.currentParty = note;
-		AppStateManager.Instance.PushState (Scene.SelectDate.gameObject);
+	}
+
+	/// <summary>Logs in, opens My Events and clicks NewEvent: the week to pick the day in.</summary>
+	static void NewEvent ()
+	{
+		LogIn ();
+		Click ("SeeAndDo", "SDMain");
+		Click ("MyEvents", "MyEventsState");
+		Click ("NewEvent", "SelectDateState");
 		TestServer.Run (() => Scene.SelectDate.WeekLabel.text.StartsWith ("Week of"));
 	}
 
@@ -113,7 +114,7 @@ public class CreatePartyTests
 		TestServer.Click ("Next", () => Showing ("[VerifyOk]"));
 		Assert.Contains ("DatePeopleInvited: \"10:30am " + start.ToString ("MMMM d, yyyy", CultureInfo.InvariantCulture) + " - 1 invited\"", Display.Show ());
 		Wait (0.6f);
-		TestServer.Click ("VerifyOk", () => PersistenceManager.Instance.IndividualEmails.Count == 0);
+		Click ("VerifyOk", "MyEventsState");
 		Wait (0.5f);
 
 		JsonElement party = Assert.Single (Invitations ("bob@example.com", "bob123").EnumerateArray (), p => p.GetProperty ("name").GetString () == "Evening calm");
@@ -135,7 +136,7 @@ public class CreatePartyTests
 		string start = DateTime.UtcNow.AddDays (2).ToString ("yyyy-MM-dd HH:mm:ss");
 		int id = Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Shared\",\"start_time\":\"" + start + "\",\"public\":\"false\"").GetProperty ("party").GetInt32 ();
 		Api ("alice@example.com", "alice123", "rsvpCreate", ",\"party\":\"" + id + "\",\"email\":\"bob@example.com\"");
-		NewEvent ();
+		LogIn ();
 		PersistenceManager.Instance.TempPartyID = id;			//what Manage's Invite does
 		PersistenceManager.Instance.FromEventManager = true;
 		AppStateManager.Instance.PushState (Scene.Invite.gameObject);
@@ -143,7 +144,7 @@ public class CreatePartyTests
 		Assert.False (Display.Find ("bob@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
 		AddInvitee ("Carol", "carol@example.com");
 		Assert.True (Display.Find ("carol@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
-		TestServer.Click ("Invite", () => Top == "SelectDateState");
+		TestServer.Click ("Invite", () => Top == "MainState");
 		Wait (0.5f);
 		Assert.Contains (Invitations ("carol@example.com", "carol123").EnumerateArray (), p => p.GetProperty ("id").GetString () == id.ToString ());
 		Assert.Equal (3, Api ("alice@example.com", "alice123", "userListForParty", ",\"party\":\"" + id + "\"").GetArrayLength ());
@@ -152,7 +153,7 @@ public class CreatePartyTests
 	[Fact]
 	public void InviteesMustBeRegisteredOthersAndNew ()
 	{
-		NewEvent ();
+		LogIn ();
 		AppStateManager.Instance.PushState (Scene.Invite.gameObject);
 		AddInvitee ("Me", "alice@example.com");
 		Assert.Equal ("You can not invite yourself.\nYou're already planning on going!", PopUpManager.Instance.ErrorLabel.text);
