@@ -6,7 +6,7 @@ using UnityEngine;
 public static partial class Scene
 {
 	public static SelectDateState SelectDate;
-	public static InviteIndividualsState Invite;
+	public static InviteIndividualsState Invite, ManageInvite;
 
 	static partial void BuildCreate ()
 	{
@@ -16,7 +16,9 @@ public static partial class Scene
 		SelectSessionState session = State<SelectSessionState> ("SelectSessionState", "Beginner", "Intermediate", "Advanced", "Custom");
 		MakePublicPrivateState visibility = State<MakePublicPrivateState> ("MakePublicPrivateState", "Public", "Private", "Next");
 		InviteOrganizationState organization = State<InviteOrganizationState> ("InviteOrganizationState", "Yes", "No", "Next");
-		Invite = State<InviteIndividualsState> ("InviteIndividualsState", "Add");
+		//The invitees of the party being created, and (a state of its own, whose Next becomes Invite) of a party's Manage
+		Invite = InviteState ("InviteIndividualsState");
+		ManageInvite = InviteState ("ManageInviteState");
 
 		//Date: a week of day buttons, instantiated once; the hilight of today
 		SelectDate.SelectTime = time.gameObject;
@@ -71,41 +73,45 @@ public static partial class Scene
 
 		//Public or private
 		visibility.InviteOrganization = organization.gameObject;
-		visibility.InviteIndividuals = Invite.gameObject;
+		visibility.InviteIndividuals = organization.InviteIndividuals = Invite.gameObject;
 		visibility.Public = Add<UISlicedSprite> (visibility.transform.Find ("Public").gameObject);
 		visibility.Private = Add<UISlicedSprite> (visibility.transform.Find ("Private").gameObject);
 
 		//The organization (nothing pushes this state)
-		organization.InviteIndividuals = Invite.gameObject;
 		organization.YesCheck = Child (organization.transform.Find ("Yes").gameObject, "YesCheck");
 		organization.NoCheck = Child (organization.transform.Find ("No").gameObject, "NoCheck");
 		Fill (organization);
 
-		//Invitees: a row each (with Delete), the overlay to add one, the overlay to verify the party
-		Invite.Next = Button (Invite.gameObject, "Next", Invite.gameObject);
-		Invite.NextLabel = Label (Invite.Next, "NextLabel", "Next");
-		Invite.ThisUIGrid = Child (Invite.gameObject, "Invitees");
-		Invite.CustomDark = InviteeRow ("InviteeDark");
-		Invite.CustomLight = InviteeRow ("InviteeLight");
+		//My Events' NewEvent starts here, a party's Invite (Manage) adds invitees
+		MyEvents.SelectDate = SelectDate.gameObject;
+		ManageEvent.Invite = ManageInvite.gameObject;
+	}
+
+	/// <summary>The invitees: a row each (with Delete), the overlay to add one, the overlay to verify the party.</summary>
+	static InviteIndividualsState InviteState (string name)
+	{
+		InviteIndividualsState invite = State<InviteIndividualsState> (name, "Add");
+		GameObject state = invite.gameObject;
+		invite.Next = Button (state, "Next", state);
+		invite.NextLabel = Label (invite.Next, "NextLabel", "Next");
+		invite.ThisUIGrid = Child (state, "Invitees");
+		invite.CustomDark = InviteeRow (state, "InviteeDark");
+		invite.CustomLight = InviteeRow (state, "InviteeLight");
 		GameObject add = Prefab ("AddOverlay");
 		AddOverlayData person = Add<AddOverlayData> (add);
 		person.Name = TextInput (add, "Name", "NameText").label;
 		person.Email = TextInput (add, "Email", "EmailText").label;
-		Button (add, "OkAddOverlay", Invite.gameObject);
-		Button (add, "CancelAddOverlay", Invite.gameObject);
-		Invite.AddOverlayView_iOS = add;
+		Button (add, "OkAddOverlay", state);
+		Button (add, "CancelAddOverlay", state);
+		invite.AddOverlayView_iOS = add;
 		GameObject verify = Prefab ("VerifyOverlay");
-		VerifyOverlayData party = Add<VerifyOverlayData> (verify);
-		Fill (party);
-		Button (verify, "VerifyOk", Invite.gameObject);
-		Button (verify, "Cancel", Invite.gameObject);
-		Invite.VerifyOverlayView = verify;
-		Invite.MyEvents = MyEvents.gameObject;
-		Fill (Invite);
-
-		//My Events' NewEvent starts here, a party's Invite (Manage) adds invitees
-		MyEvents.SelectDate = SelectDate.gameObject;
-		ManageEvent.Invite = Invite.gameObject;
+		Fill (Add<VerifyOverlayData> (verify));
+		Button (verify, "VerifyOk", state);
+		Button (verify, "Cancel", state);
+		invite.VerifyOverlayView = verify;
+		invite.MyEvents = MyEvents.gameObject;
+		Fill (invite);
+		return invite;
 	}
 
 	static GameObject TimePlaceHolder (string tag)
@@ -148,12 +154,12 @@ public static partial class Scene
 		return row;
 	}
 
-	static GameObject InviteeRow (string name)
+	static GameObject InviteeRow (GameObject state, string name)
 	{
 		GameObject row = Prefab (name);
 		Add<CustomButtonBehavior> (row).Title = Label (row, "Title");
 		Add<ManageMasks> (row).Masks = new List<GameObject> ();
-		Button (row, "Delete", Invite.gameObject);
+		Button (row, "Delete", state);
 		return row;
 	}
 }

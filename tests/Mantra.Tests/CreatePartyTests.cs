@@ -139,7 +139,7 @@ public class CreatePartyTests
 		LogIn ();
 		PersistenceManager.Instance.TempPartyID = id;			//what Manage's Invite does
 		PersistenceManager.Instance.FromEventManager = true;
-		AppStateManager.Instance.PushState (Scene.Invite.gameObject);
+		AppStateManager.Instance.PushState (Scene.ManageInvite.gameObject);
 		TestServer.Run (() => Showing ("Bob (bob@example.com)"));
 		Assert.False (Display.Find ("bob@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
 		AddInvitee ("Carol", "carol@example.com");
