@@ -59,5 +59,16 @@ public static partial class Scene
 		MyEvents.NoteLight = Button (MantraRow ("Party"), me);
 		MyEvents.NoteDark.tag = MyEvents.NoteLight.tag = "ViewParty";
 		Fill (MyEvents);
+
+		//The invitations: a list like Find Event's
+		Invitations.JoinEvent = JoinEvent.gameObject;
+		PartyList (Invitations, Invitations.gameObject);
+		Fill (Invitations);
+
+		//A party's details: the host's Invite or a guest's Leave (shown as the party calls for), and the map of arrivals
+		GameObject manage = ManageEvent.gameObject;
+		ManageEvent.InviteButton = Button (Child (manage, "Invite", false), manage);
+		ManageEvent.LeaveButton = Button (Child (manage, "Leave", false), manage);
+		Fill (ManageEvent);
 	}
 }

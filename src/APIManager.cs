@@ -177,19 +177,45 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	}
 
 	/* ---------------MY PARTIES, INVITATIONS, LEAVING--------------- */
+	//The user's parties in the range with that RSVP status: 1 accepted, 0 invited
 	public void GetParties (bool party, bool sortParty, bool invitationParty, GameObject target, DateTime rangeStart, DateTime rangeEnd, int status, bool skipCache)
 	{
-		// TODO(issue 6)
+		Dictionary<string, string> args = RangeArgs (rangeStart, rangeEnd);
+		args.Add ("status", status.ToString ());
+		adapter.userParties.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
+			PartiesTo (target, parties, error);
+		}, skipCache);
 	}
 
 	public void GetRsvpID (int partyID, GameObject target)
 	{
-		// TODO(issue 6)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("party", partyID.ToString ());
+		adapter.rsvpForParty.Call (args, null, delegate (int rsvpID, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				target.SendMessage ("failedToGetRSVPID", SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			target.SendMessage ("rsvpIDRetrieved", rsvpID, SendMessageOptions.DontRequireReceiver);
+		}, true);
 	}
 
+	//response 1 accepts, -1 leaves the party
 	public void RsvpRespond (int rsvpID, int response, GameObject target, string errorText)
 	{
-		// TODO(issue 6)
+		Dictionary<string, string> args = new Dictionary<string, string> ();
+		args.Add ("rsvp", rsvpID.ToString ());
+		args.Add ("response", response.ToString ());
+		adapter.rsvpRespond.Call (args, null, delegate (int rsvp, object tag, ExceptionWithCode error) {
+			if (error != null)
+			{
+				PopUpManager.Instance.CreateErrorOverlay (errorText);
+				target.SendMessage ("RespondedError", SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			target.SendMessage ("Responded", rsvp, SendMessageOptions.DontRequireReceiver);
+		}, true);
 	}
 
 	/* ---------------CREATING A PARTY--------------- */

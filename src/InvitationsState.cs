@@ -178,7 +178,7 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 			PopSort.transform.Rotate(0.0f,0.0f,-180.0f);
 			TogglePopulation = !TogglePopulation;
 			FilteredParties.Sort(
-				(a, b) => a.Rsvps.Count.CompareTo(b.Rsvps.Count) * -1 //decending
+				(a, b) => a.NumberParticipants.CompareTo(b.NumberParticipants) * -1 //decending
 			);
 		}
 		else
@@ -186,7 +186,7 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 			PopSort.transform.Rotate(0.0f,0.0f,180.0f);
 			TogglePopulation = !TogglePopulation;
 			FilteredParties.Sort(
-				(a, b) => a.Rsvps.Count.CompareTo(b.Rsvps.Count) //ascending
+				(a, b) => a.NumberParticipants.CompareTo(b.NumberParticipants) //ascending
 			);
 		}
 

@@ -16,8 +16,26 @@ public class LocationManager : MonoBehaviour {
 		Instance = this;
 	}
 	
+	//The participants who arrived at the party (partyLocationInfo) as points on the map: a point each, named after its location, with the first name
 	public void PrepareLocations (int partyID, GameObject earthMap, GameObject target) {
-		// TODO(issue 6)
+		Dictionary<string, string> args = new Dictionary<string, string>();
+		args.Add("party", partyID.ToString());
+		PersistenceManager.Instance.adapter.partyLocationInfo.Call(args, null, delegate(System.Array locations, object tag, ExceptionWithCode error) {
+			if (error != null || StopLocationGrab) {
+				return;
+			}
+			ClearPoints();
+			foreach (Dictionary<string, object> location in locations) {
+				GameObject point = new GameObject("Location " + location["location"]);
+				point.transform.parent = earthMap.transform;
+				UILabel name = point.AddComponent<UILabel>();
+				name.text = location["first_name"].ToString();
+				if (System.Convert.ToInt32(location["user_id"]) == PersistenceManager.Instance.adapter.UserId) {
+					userLocPointCreated = true;
+				}
+				PulseList.Add(point);
+			}
+		}, true);
 	}
 	
 	public void PrepareLocations (Party party, GameObject earthMap, GameObject target, int userLocation) {
@@ -25,6 +43,9 @@ public class LocationManager : MonoBehaviour {
 	}
 	
 	public void ClearPoints () {
-		// TODO(issue 6)
+		foreach (GameObject point in PulseList) {
+			Destroy(point);
+		}
+		PulseList.Clear();
 	}
 }

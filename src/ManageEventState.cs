@@ -60,6 +60,8 @@ public class ManageEventState : MonoBehaviour, IStateControl {
 		thisTime.text = month + " " + currentParty.Day + ", " + hoursTwelve + ":" + MinWF + currentParty.TT.ToLower() + "  " + currentParty.Duration + "(Min)" ;
 		Description.text = currentParty.Description;
 		
+		InviteButton.SetActive(false);
+		LeaveButton.SetActive(false);
 		if(PersistenceManager.Instance.adapter.UserId == currentParty.createdBy){
 			InviteButton.SetActive(true);
 		}else{

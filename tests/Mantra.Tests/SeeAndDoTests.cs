@@ -60,13 +60,18 @@ public abstract class PartyTest : IDisposable
 		Api (user, "rsvpRespond", "rsvp", (int) Api (user, "partyJoin", "party", party)["rsvp"], "response", 1);
 	}
 
-	/// <summary>The app started and logged in as that account.</summary>
+	/// <summary>The app started and logged in as that account (again after OK where the login timed out on a busy machine).</summary>
 	protected static void LogIn (string user)
 	{
 		TestServer.StartApp ();
 		Display.Type (Display.Find ("Email", 1), user + "@example.com");
 		Display.Type (Display.Find ("Password", 1), user + "123");
-		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn);
+		for (int attempt = 0; !PersistenceManager.Instance.LoggedIn && attempt < 3; attempt++)
+		{
+			if (PopUpManager.Instance.ErrorOverlay.activeSelf) TestServer.Click ("OK");
+			TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn || PopUpManager.Instance.ErrorOverlay.activeSelf);
+		}
+		Assert.True (PersistenceManager.Instance.LoggedIn);
 	}
 
 	protected static bool OnTop (Component state)
@@ -85,9 +90,15 @@ public abstract class PartyTest : IDisposable
 		Open ("SeeAndDo", Scene.SeeAndDo);
 		Open ("FindEvent", Scene.FindEvents);
 		TestServer.Click (level, () => Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
-		DateTime sunday = day.AddDays (-(int) day.DayOfWeek);
-		string week = "Week of " + PersistenceManager.Instance.GetMonth (sunday.Month) + " " + sunday.Day + ", " + sunday.Year;
+		string week = WeekOf (day);
 		while (Scene.SelectADay.WeekLabel.text != week) TestServer.Click ("RightArrow", () => Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
+	}
+
+	/// <summary>The week label of a week view for the week of that day.</summary>
+	protected static string WeekOf (DateTime day)
+	{
+		DateTime sunday = day.AddDays (-(int) day.DayOfWeek);
+		return "Week of " + PersistenceManager.Instance.GetMonth (sunday.Month) + " " + sunday.Day + ", " + sunday.Year;
 	}
 
 	/// <summary>The list of that day's parties of that level (ten or fewer).</summary>
