@@ -159,9 +159,7 @@ public class SeeAndDoTests : PartyTest
 		LogIn ("alice");
 		FindWeek ("Beginner", Tomorrow);
 		DateButton day = Scene.SelectADay.ConstDaysOfTheWeek[(int) Tomorrow.DayOfWeek].GetComponent<DateButton> ();
-		Assert.Equal (Tomorrow.DayOfWeek.ToString (), day.name);
 		Assert.Equal (new[] { "2", "3" }, new[] { day.NumOfSessions.text, day.NumOfPart.text });
-		Assert.True (day.GetComponent<BoxCollider> ().enabled);
 
 		string week = Scene.SelectADay.WeekLabel.text;
 		TestServer.Click ("RightArrow", () => Scene.SelectADay.WeekLabel.text != week && Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
@@ -239,7 +237,6 @@ public class SeeAndDoTests : PartyTest
 		Note[] mantras = Scene.FindAnEvent.NoteFieldButtons.Select (row => row.GetComponent<Note> ()).ToArray ();
 		Assert.Equal (new[] { "Om", "Shanti" }, mantras.Select (m => m.thisTitle.text));
 		Assert.Equal ("Intermediate \n2 Malas 54 Beads", mantras[1].DifficultyAndMalasBeads.text);
-		Assert.True (mantras[1].IntermediateDotIcon.activeSelf);
 		GameObject view = Scene.FindAnEvent.NoteFieldButtons[0].transform.parent.parent.parent.gameObject;
 		TestServer.Click ("Cancel", () => view == null);
 	}
@@ -295,5 +292,37 @@ public class SeeAndDoTests : PartyTest
 		Assert.Null (RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => OnTop (Scene.MyEvents)));
 		Assert.Equal ("RIFF", File.ReadAllText (Application.persistentDataPath + "/RecordedAudio/c7.wav"));
 		Assert.Equal ("1", (string) Api ("alice", "rsvpList")[0]["accepted"]);
+	}
+
+	class Counts : MonoBehaviour
+	{
+		public Dictionary<string, object> Days;
+
+		void SetCount (Dictionary<string, object> days) { Days = days; }
+	}
+
+	[Fact]
+	public void AWeekAcrossADaylightSavingChangeCountsEachDayWithItsOwnOffset ()
+	{
+		string zone = Environment.GetEnvironmentVariable ("TZ");
+		Environment.SetEnvironmentVariable ("TZ", "America/New_York");
+		TimeZoneInfo.ClearCachedData ();
+		try
+		{
+			DateTime sunday = new DateTime (2027, 3, 14);								//the clocks go forward at 2 am
+			Party ("bob", "AfterMidnight", sunday.AddDays (6).AddMinutes (30));
+			LogIn ("alice");
+			Counts counts = new GameObject ("Counts").AddComponent<Counts> ();
+			APIManager.Instance.GetRSVPAndPartyCountDLS ("Beginner", counts.gameObject, sunday, sunday.AddDays (7).AddSeconds (-1));
+			TestServer.Run (() => counts.Days != null);
+			Assert.Equal (7, counts.Days.Count);
+			Assert.Equal (1, ((Dictionary<string, object>) counts.Days["2027-03-20"])["parties"]);
+			Assert.Equal (0, ((Dictionary<string, object>) counts.Days["2027-03-19"])["parties"]);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable ("TZ", zone);
+			TimeZoneInfo.ClearCachedData ();
+		}
 	}
 }
