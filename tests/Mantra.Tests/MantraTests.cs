@@ -100,7 +100,7 @@ public class MantraTests
 		Assert.Equal ("So Ham", Text ("CompletedTitle"));
 		TestServer.Run (() => PopUpManager.Instance.StatusLabel.text == "Success");
 
-		JsonElement workout = Log ("carol@example.com", "carol123").Last ();
+		JsonElement workout = Log ("carol@example.com", "carol123").OrderBy (e => e.GetProperty ("id").GetInt32 ()).Last ();
 		Assert.Equal ("workoutDidEnd", workout.GetProperty ("name").GetString ());
 		Assert.True ((DateTime.Now - DateTime.Parse (workout.GetProperty ("timestamp").GetString ())).TotalSeconds < 30);
 		Assert.Equal ("So Ham", workout.GetProperty ("data").GetProperty ("title").GetString ());
@@ -206,7 +206,7 @@ public class MantraTests
 		Assert.Equal ("Dawn", Text ("CompletedTitle"));
 		Assert.Equal ("1", Rsvps (party).Single (r => r.GetProperty ("email").GetString () == "alice@example.com").GetProperty ("arrived").GetString ());
 		TestServer.Run (() => PopUpManager.Instance.StatusLabel.text == "Success");
-		JsonElement workout = Log ("alice@example.com", "alice123").Last ();
+		JsonElement workout = Log ("alice@example.com", "alice123").OrderBy (e => e.GetProperty ("id").GetInt32 ()).Last ();
 		Assert.Equal ("Dawn", workout.GetProperty ("data").GetProperty ("title").GetString ());
 		Assert.Equal (21, workout.GetProperty ("data").GetProperty ("beads").GetInt32 ());
 
