@@ -115,7 +115,8 @@ public class CreatePartyTests
 		Assert.Contains ("DatePeopleInvited: \"10:30am " + start.ToString ("MMMM d, yyyy", CultureInfo.InvariantCulture) + " - 1 invited\"", Display.Show ());
 		Wait (0.6f);
 		Click ("VerifyOk", "MyEventsState");
-		Wait (0.5f);
+		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		TestServer.Run (() => Showing ("[Evening calm]"));		//in My Events
 
 		JsonElement party = Assert.Single (Invitations ("bob@example.com", "bob123").EnumerateArray (), p => p.GetProperty ("name").GetString () == "Evening calm");
 		Assert.Equal (PersistenceManager.Instance.TempPartyID.ToString (), party.GetProperty ("id").GetString ());
@@ -133,18 +134,22 @@ public class CreatePartyTests
 	[Fact]
 	public void ManageInviteAddsInviteesToAnExistingParty ()
 	{
-		string start = DateTime.UtcNow.AddDays (2).ToString ("yyyy-MM-dd HH:mm:ss");
-		int id = Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Shared\",\"start_time\":\"" + start + "\",\"public\":\"false\"").GetProperty ("party").GetInt32 ();
+		DateTime start = DateTime.Now.AddHours (1);
+		int id = Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Shared\",\"start_time\":\"" + start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss") + "\",\"public\":\"false\"").GetProperty ("party").GetInt32 ();
 		Api ("alice@example.com", "alice123", "rsvpCreate", ",\"party\":\"" + id + "\",\"email\":\"bob@example.com\"");
 		LogIn ();
-		PersistenceManager.Instance.TempPartyID = id;			//what Manage's Invite does
-		PersistenceManager.Instance.FromEventManager = true;
-		AppStateManager.Instance.PushState (Scene.ManageInvite.gameObject);
+		Click ("SeeAndDo", "SDMain");
+		Click ("MyEvents", "MyEventsState");
+		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		TestServer.Run (() => Showing ("[Shared]"));
+		TestServer.Click ("Shared", () => Showing ("[Party(Clone)]"));
+		Click ("Party(Clone)", "ManageEventState");
+		Click ("Invite", "ManageInviteState");
 		TestServer.Run (() => Showing ("Bob (bob@example.com)"));
 		Assert.False (Display.Find ("bob@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
 		AddInvitee ("Carol", "carol@example.com");
 		Assert.True (Display.Find ("carol@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
-		TestServer.Click ("Invite", () => Top == "MainState");
+		Click ("Invite", "ManageEventState");
 		Wait (0.5f);
 		Assert.Contains (Invitations ("carol@example.com", "carol123").EnumerateArray (), p => p.GetProperty ("id").GetString () == id.ToString ());
 		Assert.Equal (3, Api ("alice@example.com", "alice123", "userListForParty", ",\"party\":\"" + id + "\"").GetArrayLength ());
