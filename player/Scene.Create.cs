@@ -52,7 +52,9 @@ public static partial class Scene
 		title.SelectSession = session.gameObject;
 		UIInput titleInput = TextInput (title.gameObject, "Title", "TitleText");
 		titleInput.label.text = "Title";
+		ExtendInput (titleInput);
 		UIInput description = TextInput (title.gameObject, "Description", "DescriptionText");
+		ExtendInput (description);
 		title.iOS_Title = titleInput.gameObject;
 		title.iOS_Title_Label = title.Title = titleInput.label;
 		title.iOS_Description = description.gameObject;
@@ -99,8 +101,8 @@ public static partial class Scene
 		invite.CustomLight = InviteeRow (state, "InviteeLight");
 		GameObject add = Prefab ("AddOverlay");
 		AddOverlayData person = Add<AddOverlayData> (add);
-		person.Name = TextInput (add, "Name", "NameText").label;
-		person.Email = TextInput (add, "Email", "EmailText").label;
+		person.Name = ExtendInput (TextInput (add, "Name", "NameText")).GetComponent<UIInput> ().label;
+		person.Email = ExtendInput (TextInput (add, "Email", "EmailText")).GetComponent<UIInput> ().label;
 		Button (add, "OkAddOverlay", state);
 		Button (add, "CancelAddOverlay", state);
 		invite.AddOverlayView_iOS = add;

@@ -70,5 +70,6 @@ public static partial class Scene
 		ManageEvent.InviteButton = Button (Child (manage, "Invite", false), manage);
 		ManageEvent.LeaveButton = Button (Child (manage, "Leave", false), manage);
 		Fill (ManageEvent);
+		ExtendLabel (ManageEvent.Description);
 	}
 }

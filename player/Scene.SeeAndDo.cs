@@ -120,6 +120,7 @@ public static partial class Scene
 		Button (verify, "VerifyCancel", je);
 		JoinEvent.VerifyOverlayView = verify;
 		Fill (JoinEvent);
+		ExtendLabel (JoinEvent.Description);
 	}
 
 	/// <summary>The component of that type on a root object (the managers).</summary>
