@@ -320,6 +320,10 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	//The party session is over (left or ended)
 	public void RemovePartyMantras ()
 	{
+		foreach (GameObject mantra in PersistenceManager.Instance.tempSessionMantras)
+		{
+			Destroy (mantra);
+		}
 		PersistenceManager.Instance.tempSessionMantras = new List<GameObject> ();
 		PersistenceManager.Instance.SeeAndDoSessionReady = false;
 	}
