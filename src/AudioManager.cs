@@ -40,6 +40,7 @@ public class AudioManager : MonoBehaviour {
 			for (int i = 0; i < def.MaxBeads * def.MaxMalas; i++) {
 				schedule.Add (def.Clip);
 			}
+			Destroy (mantra);
 		}
 	}
 	

@@ -326,18 +326,8 @@ public class PersistenceManager : MonoBehaviour
 	//The session's length in seconds: each mantra's clip for its beads and malas
 	private int GetAgendaDuration (string agenda)
 	{
-		Dictionary<string, object> mantra = JsonReader.Deserialize<Dictionary<string, object>> (agenda);
-		List<object> mantras = new List<object> ();
-		if (mantra.ContainsKey ("session_mantras"))
-		{
-			mantras.AddRange (((Dictionary<string, object>) mantra["session_mantras"]).Values);
-		}
-		else
-		{
-			mantras.Add (mantra);
-		}
 		float seconds = 0f;
-		foreach (Dictionary<string, object> m in mantras)
+		foreach (Dictionary<string, object> m in AgendaMantras (agenda))
 		{
 			seconds += System.Convert.ToSingle (m["clip_length"]) * System.Convert.ToInt32 (m["beads"]) * System.Convert.ToInt32 (m["malas"]);
 		}
