@@ -114,11 +114,14 @@ public static class Display
 		Click (go, 0, at);
 	}
 
-	/// <summary>Selects the input and types the text, a character a frame, then Enter.</summary>
+	/// <summary>Selects the input (unless it has the focus already) and types the text, a character a frame, then Enter.</summary>
 	public static void Type (GameObject go, string text)
 	{
-		Click (go);
-		Program.Run (0.2f);
+		if (UICamera.selectedObject != go)
+		{
+			Click (go);
+			Program.Run (0.2f);
+		}
 		foreach (char c in text + "\n")
 		{
 			UICamera.Type (c.ToString ());

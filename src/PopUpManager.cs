@@ -64,6 +64,7 @@ public class PopUpManager : MonoBehaviour
 	{
 		if (ErrorOverlayReady)
 		{
+			RemoveStatus ();
 			ErrorLabel.text = text;
 			ErrorOverlay.SetActive (true);
 		}

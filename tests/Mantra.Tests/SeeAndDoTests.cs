@@ -263,6 +263,7 @@ public class SeeAndDoTests : PartyTest
 		FindList ("Beginner", Tomorrow);
 		Assert.Equal (new[] { "Before", "Joined" }, Titles (Scene.FindAnEvent.HourButtons));
 		Assert.Equal ("You have already joined this party.", RsvpVerify (Scene.FindAnEvent.HourButtons[1], () => false));
+		Assert.False (PopUpManager.Instance.StatusOverlay.activeSelf);
 		TestServer.Click ("OK");
 		AppStateManager.Instance.PopState ();
 		TestServer.Run (() => OnTop (Scene.FindAnEvent) && Scene.FindAnEvent.HourButtons.Count == 2);

@@ -20,7 +20,13 @@ public class StartTests
 		Assert.False (PersistenceManager.Instance.LoggedIn);
 
 		TestServer.Click ("OK");
-		Display.Type (Display.Find ("Password", 1), "\b\b\b\b\balice123");
+		TestServer.Click ("Password");
+		foreach (string keys in new[] { "LeftControl+A", "Backspace" })
+		{
+			Display.Key (keys);
+			Program.Run (0.3f);
+		}
+		Display.Type (Display.Find ("Password", 1), "alice123");
 		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn);
 		Assert.False (Active ("LoginForm"));
 		Assert.Equal (101, PersistenceManager.Instance.adapter.UserId);
