@@ -357,16 +357,22 @@ public class UIInputExtended : MonoBehaviour
 			UpdateCaratChar();
 			
 			#region Carat Hold
+			if (Input.GetKey(KeyCode.LeftArrow) && !Input.GetKeyDown(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			{
+				mKeyUpdate = Time.time + mKeyRate;
+				MoveCaratLeft ();
+			}
+			
 			if (Input.GetKeyDown(KeyCode.LeftArrow))
 			{
 				mKeyPress = Time.time + mHoldKeyTime;
 				MoveCaratLeft ();
 			}
 			
-			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.RightArrow) && !Input.GetKeyDown(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratLeft ();
+				MoveCaratRight ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.RightArrow))
@@ -375,10 +381,10 @@ public class UIInputExtended : MonoBehaviour
 				MoveCaratRight();
 			}
 			
-			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.UpArrow) && !Input.GetKeyDown(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratRight ();
+				MoveCaratUp ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.UpArrow))
@@ -387,22 +393,16 @@ public class UIInputExtended : MonoBehaviour
 				MoveCaratUp ();
 			}
 			
-			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			if (Input.GetKey(KeyCode.DownArrow) && !Input.GetKeyDown(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratUp ();
+				MoveCaratDown ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.DownArrow))
 			{
 				mKeyPress = Time.time + mHoldKeyTime;
 				MoveCaratDown();
-			}
-			
-			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
-			{
-				mKeyUpdate = Time.time + mKeyRate;
-				MoveCaratDown ();
 			}
 			
 			if (Input.GetKeyDown(KeyCode.Home))

@@ -368,6 +368,16 @@ public class UILabelExtended : MonoBehaviour
 				UpdateCaratChar();
 			
 			// Check for key mods.
+			// LeftArrow
+			if (Input.GetKey(KeyCode.LeftArrow) && !Input.GetKeyDown(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			{
+				// Update the hold key time.
+				mKeyUpdate = Time.time + mKeyRate;
+				
+				// Move the carat to the left
+				MoveCaratLeft();
+			}
+			
 			// KeyDown for Left Arrow
 			if (Input.GetKeyDown(KeyCode.LeftArrow))
 			{
@@ -378,16 +388,15 @@ public class UILabelExtended : MonoBehaviour
 				MoveCaratLeft();
 			}
 			
-			// LeftArrow
-			if (Input.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			// RightArrow
+			if (Input.GetKey(KeyCode.RightArrow) && !Input.GetKeyDown(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat to the left
-				MoveCaratLeft();
+				// Move the carat to the right
+				MoveCaratRight();
 			}
-			
 			// KeyDown for Right Arrow
 			if (Input.GetKeyDown(KeyCode.RightArrow))
 			{
@@ -397,14 +406,15 @@ public class UILabelExtended : MonoBehaviour
 				// Move the carat to the right
 				MoveCaratRight();
 			}
-			// RightArrow
-			if (Input.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			
+			// UpArrow
+			if (Input.GetKey(KeyCode.UpArrow) && !Input.GetKeyDown(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat to the right
-				MoveCaratRight();
+				// Move the carat up
+				MoveCaratUp();
 			}
 			
 			// KeyDown for Up Arrow
@@ -417,30 +427,20 @@ public class UILabelExtended : MonoBehaviour
 				MoveCaratUp();
 			}
 			
-			// UpArrow
-			if (Input.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
+			// DownArrow
+			if (Input.GetKey(KeyCode.DownArrow) && !Input.GetKeyDown(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
 			{
 				// Update the hold key time.
 				mKeyUpdate = Time.time + mKeyRate;
 				
-				// Move the carat up
-				MoveCaratUp();
+				// Move the carat down
+				MoveCaratDown();
 			}
-			
 			// KeyDown for Down Arrow
 			if (Input.GetKeyDown(KeyCode.DownArrow))
 			{
 				// Update the hold key time.
 				mKeyPress = Time.time + mHoldKeyTime;
-				
-				// Move the carat down
-				MoveCaratDown();
-			}
-			// DownArrow
-			if (Input.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress)
-			{
-				// Update the hold key time.
-				mKeyUpdate = Time.time + mKeyRate;
 				
 				// Move the carat down
 				MoveCaratDown();

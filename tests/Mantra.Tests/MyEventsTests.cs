@@ -115,7 +115,6 @@ public class MyEventsTests : PartyTest
 		Assert.Equal (new[] { true, false }, buttons ("Mine"));
 		Assert.Equal (new[] { false, true }, buttons ("Theirs"));
 		Assert.Equal (new[] { false, false }, buttons ("Gone"));
-		Assert.Equal (new[] { true, false }, buttons ("Mine"));
 	}
 
 	[Fact]

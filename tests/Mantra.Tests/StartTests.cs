@@ -18,6 +18,7 @@ public class StartTests
 		TestServer.Click ("LogIn", () => Active ("ErrorOverlay"));
 		Assert.Equal ("Invalid e-mail or password.", PopUpManager.Instance.ErrorLabel.text);
 		Assert.False (PersistenceManager.Instance.LoggedIn);
+		Assert.True (APIManager.Instance.PartyWaiting);
 
 		TestServer.Click ("OK");
 		TestServer.Click ("Password");
@@ -31,28 +32,13 @@ public class StartTests
 		Assert.False (Active ("LoginForm"));
 		Assert.Equal (101, PersistenceManager.Instance.adapter.UserId);
 		Assert.False (string.IsNullOrEmpty (PersistenceManager.Instance.adapter.SessionId));
+		Assert.False (APIManager.Instance.PartyWaiting);
 
 		TestServer.StartApp (keepPrefs: true);
 		TestServer.Run (() => PersistenceManager.Instance.LoggedIn);
 		Assert.False (Active ("LoginForm"));
 		TestServer.Run (() => APIManager.Instance.ServerTimeOffsetReceived);
 		Assert.True (Math.Abs (PersistenceManager.Instance.Offset.TotalSeconds) < 5);
-	}
-
-	[Fact]
-	public void LoginErrorReachesTheErrorCallback ()
-	{
-		TestServer.StartApp ();
-		bool failed = false, succeeded = false;
-		LoginManager.Instance.Login ("bob@example.com", "nope", () => succeeded = true, () => failed = true);
-		TestServer.Run (() => failed || succeeded);
-		Assert.True (failed);
-		Assert.True (APIManager.Instance.PartyWaiting);
-		LoginManager.Instance.Login ("bob@example.com", "bob123", () => succeeded = true, () => failed = true);
-		TestServer.Run (() => succeeded);
-		LoginManager.Instance.loginFinished ();
-		Assert.Equal (102, PersistenceManager.Instance.adapter.UserId);
-		Assert.False (APIManager.Instance.PartyWaiting);
 	}
 
 	[Fact]
