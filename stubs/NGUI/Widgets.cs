@@ -65,7 +65,6 @@ public class UISlicedSprite : UISprite
 
 public class UIFilledSprite : UISprite
 {
-	public float fillAmount = 1f;
 }
 
 public class UITexture : UIWidget
@@ -75,7 +74,6 @@ public class UITexture : UIWidget
 
 public class UIAtlas : MonoBehaviour
 {
-	public Material spriteMaterial;
 }
 
 public class UIFont : MonoBehaviour

@@ -68,8 +68,6 @@ namespace UnityEngine
 
 		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
-		public static float Dot (Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01 (t); return a + (b - a) * t; }
 
 		public static Vector3 MoveTowards (Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -78,10 +76,6 @@ namespace UnityEngine
 			float m = d.magnitude;
 			return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
 		}
-
-		public static Vector3 Min (Vector3 a, Vector3 b) { return new Vector3 (Math.Min (a.x, b.x), Math.Min (a.y, b.y), Math.Min (a.z, b.z)); }
-
-		public static Vector3 Max (Vector3 a, Vector3 b) { return new Vector3 (Math.Max (a.x, b.x), Math.Max (a.y, b.y), Math.Max (a.z, b.z)); }
 
 		public override string ToString () { return "(" + x.ToString ("F1") + ", " + y.ToString ("F1") + ", " + z.ToString ("F1") + ")"; }
 	}
@@ -113,20 +107,6 @@ namespace UnityEngine
 		public static Quaternion Euler (Vector3 euler) { return Euler (euler.x, euler.y, euler.z); }
 
 		public static Quaternion Inverse (Quaternion q) { return new Quaternion (-q.x, -q.y, -q.z, q.w); }
-
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double sinX = 2.0 * (w * x - y * z);
-				double ex = Math.Abs (sinX) >= 1 ? Math.PI / 2 * Math.Sign (sinX) : Math.Asin (sinX);
-				double ey = Math.Atan2 (2.0 * (w * y + x * z), 1 - 2.0 * (x * x + y * y));
-				double ez = Math.Atan2 (2.0 * (w * z + x * y), 1 - 2.0 * (x * x + z * z));
-				return new Vector3 (Degrees (ex), Degrees (ey), Degrees (ez));
-			}
-		}
-
-		static float Degrees (double radians) { return (float) ((radians * 180.0 / Math.PI + 360.0) % 360.0); }
 
 		public static Quaternion operator * (Quaternion a, Quaternion b)
 		{
@@ -170,13 +150,6 @@ namespace UnityEngine
 		public override int GetHashCode () { return r.GetHashCode () ^ g.GetHashCode () << 2 ^ b.GetHashCode () >> 2 ^ a.GetHashCode () >> 1; }
 	}
 
-	public struct Rect
-	{
-		public float x, y, width, height;
-
-		public Rect (float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	}
-
 	public struct Bounds
 	{
 		public Vector3 center, size;
@@ -188,13 +161,6 @@ namespace UnityEngine
 		public Vector3 min { get { return center - extents; } }
 
 		public Vector3 max { get { return center + extents; } }
-
-		public void Encapsulate (Vector3 point)
-		{
-			Vector3 lo = Vector3.Min (min, point), hi = Vector3.Max (max, point);
-			center = (lo + hi) * 0.5f;
-			size = hi - lo;
-		}
 
 		public bool Contains (Vector3 p) { return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z; }
 	}
@@ -213,13 +179,9 @@ namespace UnityEngine
 
 		public static float Clamp (float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 
-		public static int Clamp (int value, int min, int max) { return value < min ? min : value > max ? max : value; }
-
 		public static float Clamp01 (float value) { return Clamp (value, 0f, 1f); }
 
 		public static int FloorToInt (float f) { return (int) Math.Floor (f); }
-
-		public static int RoundToInt (float f) { return (int) Math.Round (f); }
 
 		public static bool Approximately (float a, float b) { return Math.Abs (b - a) < Math.Max (1e-6f * Math.Max (Math.Abs (a), Math.Abs (b)), 1e-6f); }
 	}

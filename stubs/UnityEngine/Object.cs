@@ -48,15 +48,6 @@ namespace UnityEngine
 
 		public static Object Instantiate (Object original) { return Cloner.Clone (original); }
 
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Cloner.Clone (original);
-			GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
-			go.transform.position = position;
-			go.transform.rotation = rotation;
-			return copy;
-		}
-
 		public static void Destroy (Object obj) { Engine.DestroyLater (obj); }
 
 		public static void DestroyImmediate (Object obj) { Engine.DestroyNow (obj); }
@@ -66,8 +57,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component> ();
 		bool self = true;
-
-		public GameObject () : this ("New Game Object") { }
 
 		public GameObject (string name, params Type[] components)
 		{
@@ -116,8 +105,6 @@ namespace UnityEngine
 		public Component GetComponent (Type type) { return components.FirstOrDefault (c => type.IsInstanceOfType (c)); }
 
 		public T GetComponent<T> () { return (T) (object) GetComponent (typeof (T)); }
-
-		public T[] GetComponents<T> () { return components.OfType<T> ().ToArray (); }
 
 		public T GetComponentInChildren<T> () { return GetComponentsInChildren<T> (false).FirstOrDefault (); }
 

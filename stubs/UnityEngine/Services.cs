@@ -82,24 +82,12 @@ namespace UnityEngine
 
 		public static void SetString (string key, string value) { Set ("string", key, value); }
 
-		public static int GetInt (string key, int defaultValue = 0) { return Table ("int").TryGetValue (key, out JsonElement v) ? v.GetInt32 () : defaultValue; }
-
-		public static void SetInt (string key, int value) { Set ("int", key, value); }
-
-		public static float GetFloat (string key, float defaultValue = 0f) { return Table ("float").TryGetValue (key, out JsonElement v) ? v.GetSingle () : defaultValue; }
-
-		public static void SetFloat (string key, float value) { Set ("float", key, value); }
-
-		public static bool HasKey (string key) { return Table ("string").ContainsKey (key) || Table ("int").ContainsKey (key) || Table ("float").ContainsKey (key); }
-
 		public static void DeleteAll ()
 		{
 			Table ("string");
 			values.Clear ();
 			File.WriteAllText (loadedFrom, "{}");
 		}
-
-		public static void Save () { }
 	}
 
 	public enum KeyCode
@@ -110,7 +98,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode> (), down = new HashSet<KeyCode> (), up = new HashSet<KeyCode> ();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode> (), down = new HashSet<KeyCode> ();
 		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
 
 		public static Vector3 mousePosition { get; set; }
@@ -118,8 +106,6 @@ namespace UnityEngine
 		public static bool GetKey (KeyCode key) { return held.Contains (key); }
 
 		public static bool GetKeyDown (KeyCode key) { return down.Contains (key); }
-
-		public static bool GetKeyUp (KeyCode key) { return up.Contains (key); }
 
 		public static bool GetMouseButton (int button) { return mouseHeld[button]; }
 
@@ -143,8 +129,6 @@ namespace UnityEngine
 
 		internal static void EndFrame ()
 		{
-			up.Clear ();
-			up.UnionWith (held);
 			held.Clear ();
 			down.Clear ();
 			for (int i = 0; i < 3; i++)
@@ -171,7 +155,6 @@ namespace UnityEngine
 
 		public WWW (string url, byte[] postData)
 		{
-			this.url = url;
 			string server = Environment.GetEnvironmentVariable ("MANTRA_SERVER");
 			if (!string.IsNullOrEmpty (server)) url = Regex.Replace (url, @"^https?://[^/]+", server.TrimEnd ('/'));
 			Send (url, postData);
@@ -200,8 +183,6 @@ namespace UnityEngine
 			}
 			done = true;
 		}
-
-		public string url { get; private set; }
 
 		public bool isDone { get { return done; } }
 

@@ -63,23 +63,13 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse (parentTransform.rotation) * value; }
 		}
 
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler (value); } }
-
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public void Rotate (float x, float y, float z) { localRotation = localRotation * Quaternion.Euler (x, y, z); }
 
-		public void Rotate (Vector3 eulerAngles) { Rotate (eulerAngles.x, eulerAngles.y, eulerAngles.z); }
-
-		public void Translate (Vector3 translation) { localPosition += translation; }
-
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild (int index) { return children[index]; }
-
-		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
 		public Transform Find (string name)
 		{
@@ -93,8 +83,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild (string name) { return Find (name); }
-
-		public bool IsChildOf (Transform other) { return this == other || (parentTransform != null && parentTransform.IsChildOf (other)); }
 
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
 	}
