@@ -104,7 +104,6 @@ namespace UnityEngine
 				(float) (cx * cy * sz - sx * sy * cz), (float) (cx * cy * cz + sx * sy * sz));
 		}
 
-		public static Quaternion Euler (Vector3 euler) { return Euler (euler.x, euler.y, euler.z); }
 
 		public static Quaternion Inverse (Quaternion q) { return new Quaternion (-q.x, -q.y, -q.z, q.w); }
 

@@ -57,35 +57,31 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static string loadedFrom;
-		static Dictionary<string, Dictionary<string, JsonElement>> values;
+		static Dictionary<string, string> values;
 
-		static Dictionary<string, JsonElement> Table (string kind)
+		static Dictionary<string, string> Table ()
 		{
 			string file = Path.Combine (Application.persistentDataPath, "PlayerPrefs.json");
 			if (file != loadedFrom)
 			{
 				loadedFrom = file;
-				values = File.Exists (file) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, JsonElement>>> (File.ReadAllText (file)) : null;
-				values = values ?? new Dictionary<string, Dictionary<string, JsonElement>> ();
+				values = File.Exists (file) ? JsonSerializer.Deserialize<Dictionary<string, string>> (File.ReadAllText (file)) : null;
+				values = values ?? new Dictionary<string, string> ();
 			}
-			if (!values.ContainsKey (kind)) values[kind] = new Dictionary<string, JsonElement> ();
-			return values[kind];
+			return values;
 		}
 
-		static void Set (string kind, string key, object value)
+		public static string GetString (string key, string defaultValue = "") { return Table ().TryGetValue (key, out string v) ? v : defaultValue; }
+
+		public static void SetString (string key, string value)
 		{
-			Table (kind)[key] = JsonSerializer.SerializeToElement (value);
+			Table ()[key] = value;
 			File.WriteAllText (loadedFrom, JsonSerializer.Serialize (values));
 		}
 
-		public static string GetString (string key, string defaultValue = "") { return Table ("string").TryGetValue (key, out JsonElement v) ? v.GetString () : defaultValue; }
-
-		public static void SetString (string key, string value) { Set ("string", key, value); }
-
 		public static void DeleteAll ()
 		{
-			Table ("string");
-			values.Clear ();
+			Table ().Clear ();
 			File.WriteAllText (loadedFrom, "{}");
 		}
 	}
