@@ -10,7 +10,7 @@ namespace ApiServer;
 
 public class Party
 {
-    public int Id, Difficulty, Duration, Capacity, CreatedBy;   // Duration in seconds, as the client divides it by 60 for minutes
+    public int Id, Difficulty, Duration, CreatedBy;   // Duration in seconds, as the client divides it by 60 for minutes
     public string Name = "", Description = "", Agenda = "", Product = "";
     public DateTime Start;   // UTC
     public bool Public;
@@ -48,12 +48,12 @@ public static class PartyApi
 
     static readonly Dictionary<string, Func<Call, JsonNode?>> Methods = new()
     {
-        ["serverTime"] = c => new JsonObject { ["time"] = Dates.Show(DateTime.UtcNow), ["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() },
+        ["serverTime"] = c => new JsonObject { ["time"] = Dates.Show(DateTime.UtcNow) },
         ["partyListPublic"] = c => List(c, PublicInRange(c, c.OptTime("range_start"), c.OptTime("range_end"))),
         ["partyListPublicWithProductAndDifficulty"] = c => List(c, PublicInRange(c, c.Time("range_start"), c.Time("range_end"))),
         ["partyListFeatured"] = c => List(c, c.Store.Parties
             .Where(p => p.Public && p.Start.AddSeconds(p.Duration) > DateTime.UtcNow && Matches(c, p))
-            .OrderBy(p => p.Start).Take(c.OptInt("limit") ?? 10)),
+            .OrderBy(p => p.Start).Take(10)),
         ["partyInfo"] = c => PartyJson(c.Store, Visible(c, FindParty(c))),
         ["partyCreate"] = PartyCreate,
         ["partyJoin"] = PartyJoin,
@@ -63,8 +63,7 @@ public static class PartyApi
             var p = Visible(c, FindParty(c));
             return new JsonArray(c.Store.Rsvps.Where(r => r.PartyId == p.Id && r.Arrived).Select(r => (JsonNode)new JsonObject
             {
-                ["rsvp"] = r.Id, ["user_id"] = r.UserId, ["first_name"] = c.Store.AccountById(r.UserId)?.FirstName ?? "",
-                ["location"] = r.Location, ["host"] = r.Host ? "1" : "0",
+                ["user_id"] = r.UserId, ["first_name"] = c.Store.AccountById(r.UserId)?.FirstName ?? "", ["location"] = r.Location,
             }).ToArray());
         },
         ["rsvpList"] = c => RsvpList(c, c.Store.Rsvps.Where(r => r.UserId == c.User.Id && Status(c, r))),
@@ -90,7 +89,7 @@ public static class PartyApi
             catch (FormatException) { throw new ApiError(400, "Bad base64 in data"); }
             var f = c.Store.AddFile(c.Opt("name") ?? "", c.Opt("content_type") ?? "application/octet-stream", bytes);
             if (f.Name == "") f.Name = "file" + f.Id;
-            return new JsonObject { ["id"] = f.Id, ["dataUrl"] = FileUrl(c, f.Id) };
+            return new JsonObject { ["dataUrl"] = FileUrl(c, f.Id) };
         },
         ["fileUrlFromId"] = c => new JsonObject { ["dataUrl"] = FileUrl(c, c.Int("id")) },
         ["localFileUrlFromId"] = c => new JsonObject { ["dataUrl"] = FileUrl(c, c.Int("id")) },
@@ -126,7 +125,7 @@ public static class PartyApi
             Id = c.Store.NewId(), Name = c.Req("name"), Start = c.Time("start_time"), CreatedBy = c.User.Id,
             Description = Json.Str(c.Args, "description") ?? "", Agenda = Json.Str(c.Args, "agenda") ?? "",
             Product = c.Opt("product") ?? "mantra", Difficulty = c.OptInt("difficulty") ?? 0,
-            Duration = c.OptInt("duration") ?? 0, Capacity = c.OptInt("capacity") ?? 0,
+            Duration = c.OptInt("duration") ?? 0,
             Public = Bool(c.Opt("public") ?? "true"),
         };
         c.Store.Parties.Add(p);
@@ -157,9 +156,8 @@ public static class PartyApi
         DateTime Local(DateTime utc) => offset is int m ? utc.AddMinutes(m) : TimeZoneInfo.ConvertTimeFromUtc(utc, TimeZoneInfo.Local);
         string Key(DateTime d) => d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         var result = new JsonObject();
-        if ((to - from).TotalDays <= 400)
-            for (var d = Local(from).Date; d <= Local(to).Date; d = d.AddDays(1))
-                result[Key(d)] = new JsonObject { ["parties"] = 0, ["rsvps"] = 0 };
+        for (var d = Local(from).Date; d <= Local(to).Date; d = d.AddDays(1))
+            result[Key(d)] = new JsonObject { ["parties"] = 0, ["rsvps"] = 0 };
         foreach (var p in PublicInRange(c, from, to))
         {
             var key = Key(Local(p.Start));
@@ -173,15 +171,12 @@ public static class PartyApi
     static IEnumerable<Party> PublicInRange(Call c, DateTime? from, DateTime? to) => c.Store.Parties
         .Where(p => p.Public && (from == null || p.Start >= from) && (to == null || p.Start <= to) && Matches(c, p));
 
-    // Optional filters: product (by name) and difficulty (a number, or Beginner 1 / Intermediate 2 / Advanced 3 / Custom 4).
+    // Optional filters: product (by name) and difficulty (a number: Beginner 1 / Intermediate 2 / Advanced 3 / Custom 4).
     static bool Matches(Call c, Party p)
     {
         var product = c.Opt("product");
         if (product != null && !string.Equals(product, p.Product, StringComparison.OrdinalIgnoreCase)) return false;
-        var d = c.Opt("difficulty")?.ToLowerInvariant();
-        if (d == null || d == "all" || d == "any") return true;
-        int want = d switch { "beginner" => 1, "intermediate" => 2, "advanced" => 3, "custom" => 4, _ => c.Int("difficulty") };
-        return p.Difficulty == want;
+        return c.OptInt("difficulty") is not int want || p.Difficulty == want;
     }
 
     static JsonArray List(Call c, IEnumerable<Party> parties) =>
@@ -190,7 +185,7 @@ public static class PartyApi
     static JsonObject PartyJson(Store s, Party p) => new()
     {
         ["id"] = S(p.Id), ["name"] = p.Name, ["description"] = p.Description, ["difficulty"] = S(p.Difficulty),
-        ["duration"] = S(p.Duration), ["start_time"] = Dates.Show(p.Start), ["capacity"] = S(p.Capacity),
+        ["duration"] = S(p.Duration), ["start_time"] = Dates.Show(p.Start), ["capacity"] = "0",
         ["public"] = p.Public ? "true" : "false", ["agenda"] = p.Agenda, ["product"] = p.Product,
         ["created_by_user_id"] = S(p.CreatedBy), ["number_participants"] = S(Participants(s, p)),
     };
@@ -228,7 +223,6 @@ public static class PartyApi
             ["id"] = S(r.Id), ["user_id"] = S(r.UserId), ["party_id"] = S(r.PartyId), ["session_server"] = "",
             ["accepted"] = S(r.Accepted), ["arrived"] = r.Arrived ? "1" : "0", ["host"] = r.Host ? "1" : "0",
             ["first_name"] = a?.FirstName ?? "", ["last_name"] = a?.LastName ?? "", ["email"] = a?.Email ?? "",
-            ["location"] = S(r.Location),
         };
     }).ToArray());
 
@@ -254,22 +248,16 @@ public static class PartyApi
         return new JsonObject { ["rsvp"] = r.Id };
     }
 
-    // response 1 accepts, 0 sets back to invited, -1 leaves or declines (the RSVP is removed). Only its owner answers.
+    // response 1 accepts, -1 leaves or declines (the RSVP is removed). Only its owner answers.
     static JsonNode RsvpRespond(Call c)
     {
         var r = FindRsvp(c);
         if (r.UserId != c.User.Id) throw new ApiError(403, "This RSVP belongs to someone else.");
-        var response = c.Int("response");
-        var p = c.Store.Parties.First(x => x.Id == r.PartyId);
-        switch (response)
+        switch (c.Int("response"))
         {
-            case 1:
-                if (r.Accepted != 1 && p.Capacity > 0 && Participants(c.Store, p) >= p.Capacity) throw new ApiError(409, "The party is full.");
-                r.Accepted = 1;
-                break;
-            case 0: r.Accepted = 0; break;
+            case 1: r.Accepted = 1; break;
             case -1: c.Store.Rsvps.Remove(r); break;
-            default: throw new ApiError(400, "response must be 1, 0 or -1.");
+            default: throw new ApiError(400, "response must be 1 or -1.");
         }
         return new JsonObject { ["rsvp"] = r.Id };
     }
@@ -292,12 +280,12 @@ public static class PartyApi
         return new JsonObject { ["count"] = rsvps.Count(r => Status(c, r)) };
     }
 
-    // Marks the caller's arrival ("rsvp", or "party" for the caller's RSVP there); "location" if given, else the arrival order.
+    // Marks the caller's arrival at the party; "location" unless 0, else the arrival order.
     static JsonNode RsvpArrive(Call c)
     {
-        var r = c.Opt("rsvp") != null ? FindRsvp(c) : MyRsvp(c, FindParty(c)) ?? throw new ApiError(404, "You have no RSVP for this party.");
-        if (r.UserId != c.User.Id) throw new ApiError(403, "This RSVP belongs to someone else.");
-        if (c.OptInt("location") is int loc && loc != 0) r.Location = loc;
+        var r = MyRsvp(c, FindParty(c)) ?? throw new ApiError(404, "You have no RSVP for this party.");
+        var loc = c.Int("location");
+        if (loc != 0) r.Location = loc;
         else if (r.Location == 0) r.Location = c.Store.Rsvps.Count(x => x.PartyId == r.PartyId && x.Arrived) + 1;
         r.Arrived = true;
         return new JsonObject { ["location"] = r.Location };
@@ -310,8 +298,8 @@ public static class PartyApi
 
     static bool Bool(string v) => v.ToLowerInvariant() switch
     {
-        "true" or "1" or "yes" or "public" => true,
-        "false" or "0" or "no" or "private" => false,
+        "true" => true,
+        "false" => false,
         _ => throw new ApiError(400, "Bad value in public: " + v),
     };
 

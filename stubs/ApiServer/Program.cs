@@ -60,19 +60,14 @@ public static class Program
         return ctx.Response.WriteAsync(answer.ToJsonString(Json.Output));
     }
 
-    // The client posts raw JSON (ASCII or UTF-8; logout.php sends UTF-16 little endian, as Encoding.Unicode makes it).
+    // The client posts raw JSON (ASCII or UTF-8; logout.php sends UTF-16 little endian without a BOM, as Encoding.Unicode makes it).
     static async Task<JsonObject?> ReadJson(HttpRequest request)
     {
         using var ms = new MemoryStream();
         await request.Body.CopyToAsync(ms);
         var b = ms.ToArray();
-        string text;
-        if (b.Length >= 2 && b[0] == 0xFF && b[1] == 0xFE) text = Encoding.Unicode.GetString(b, 2, b.Length - 2);
-        else if (b.Length >= 2 && b[0] == 0xFE && b[1] == 0xFF) text = Encoding.BigEndianUnicode.GetString(b, 2, b.Length - 2);
-        else if (b.Length >= 2 && b[1] == 0) text = Encoding.Unicode.GetString(b);
-        else if (b.Length >= 2 && b[0] == 0) text = Encoding.BigEndianUnicode.GetString(b);
-        else text = Encoding.UTF8.GetString(b);
-        return Json.Parse(text.Trim('\uFEFF', '\0', ' ', '\r', '\n', '\t')) as JsonObject;
+        var text = b.Length >= 2 && b[1] == 0 ? Encoding.Unicode.GetString(b) : Encoding.UTF8.GetString(b);
+        return Json.Parse(text) as JsonObject;
     }
 }
 
@@ -104,20 +99,15 @@ public static class Json
 public static class Dates
 {
     public const string Format = "yyyy-MM-dd HH:mm:ss";
-    static readonly string[] IsoLike = { "yyyy-M-d H:mm:ss", "yyyy-M-d H:mm", "yyyy-M-d", "yyyy-M-d'T'H:mm:ss", "yyyy-M-d'T'H:mm", "yyyy-M-d H:mm:ss.FFFFFFF" };
+    static readonly string[] IsoLike = { "yyyy-M-d H:mm:ss", "yyyy-M-d H:mm" };
 
-    // Accepts "yyyy-MM-dd HH:mm:ss" (also unpadded, without seconds, with T, fractions, Z or an offset),
-    // DateTime.ToString() output of the current, invariant ("MM/dd/yyyy HH:mm:ss") and en-US ("M/d/yyyy h:mm:ss tt") cultures,
-    // and unix seconds. utc: texts without a zone are UTC and the result is UTC; else the text is kept as written.
+    // Accepts "yyyy-MM-dd HH:mm:ss" (also unpadded and without seconds, as get_log's "yyyy-M-d 23:59")
+    // and DateTime.ToString() output of the current, invariant ("MM/dd/yyyy HH:mm:ss") and en-US ("M/d/yyyy h:mm:ss tt") cultures.
+    // utc: the text is UTC and the result is UTC; else the text is kept as written.
     public static DateTime? Parse(string? s, bool utc)
     {
         if (string.IsNullOrWhiteSpace(s)) return null;
         s = s.Trim();
-        if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var unix) && s.Length >= 9)
-        {
-            var d = DateTime.UnixEpoch.AddSeconds(unix);
-            return utc ? d : d.ToLocalTime();
-        }
         var style = utc ? DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal : DateTimeStyles.AllowWhiteSpaces;
         if (DateTime.TryParseExact(s, IsoLike, CultureInfo.InvariantCulture, style, out var r)) return r;
         foreach (var c in new[] { CultureInfo.CurrentCulture, CultureInfo.InvariantCulture, CultureInfo.GetCultureInfo("en-US") })
@@ -157,7 +147,6 @@ public static class AccountApi
                     return SessionInfo(store.NewSession(a), a);
                 }
                 case "logout.php":
-                case "logout":
                     return store.EndSession(Json.Str(req, "session_id")) ? Ok() : Error("Invalid session.");
             }
             var sid = Json.Str(req, "session_id");
@@ -183,22 +172,20 @@ public static class AccountApi
                 }
                 case "send_event":
                 {
-                    // Usually an object (the client strips the escaping of its string); a JSON string is accepted too.
-                    var d = req["data"] as JsonObject ?? Json.Parse(Json.Str(req, "data") ?? "") as JsonObject;
+                    // An object: the client strips the escaping of its string.
+                    var d = req["data"] as JsonObject;
                     if (d == null || Json.Str(d, "name") == null || Json.Str(d, "timestamp") == null)
                         return Error("The event needs a name and a timestamp.");
-                    var ev = store.AddEvent(user, appName, (JsonObject)d.DeepClone());
-                    var r = Ok();
-                    r["id"] = ev.Id;
-                    return r;
+                    store.AddEvent(user, appName, (JsonObject)d.DeepClone());
+                    return Ok();
                 }
                 case "get_log":
                 {
-                    var start = Dates.Parse(Json.Str(req, "start"), false) ?? DateTime.MinValue;
-                    var end = Dates.Parse(Json.Str(req, "end"), false) ?? DateTime.MaxValue.AddMinutes(-1);
-                    if (end.Second == 0 && end.Millisecond == 0) end = end.AddMinutes(1);   // "23:59" covers the whole minute
+                    var start = Dates.Parse(Json.Str(req, "start"), false);
+                    var end = Dates.Parse(Json.Str(req, "end"), false)?.AddMinutes(1);   // "23:59" covers the whole minute
+                    if (start == null || end == null) return Error("The log needs a start and an end.");
                     var r = Ok();
-                    r["events"] = new JsonArray(store.Events(user, appName, start, end).Select(e => (JsonNode)e.Data.DeepClone()).ToArray());
+                    r["events"] = new JsonArray(store.Events(user, appName, start.Value, end.Value).Select(e => (JsonNode)e.Data.DeepClone()).ToArray());
                     return r;
                 }
             }
@@ -215,8 +202,6 @@ public static class AccountApi
         ["session_id"] = sessionId,
         ["email"] = a.Email,
         ["user_id"] = a.Id,
-        ["first_name"] = a.FirstName,
-        ["last_name"] = a.LastName,
         ["organization"] = a.Organization.DeepClone(),
     };
 }
@@ -269,7 +254,7 @@ public class Store
     public LogEvent AddEvent(Account user, string app, JsonObject data)
     {
         var e = new LogEvent { Id = NewId(), UserId = user.Id, App = app, Data = data, Time = Dates.Parse(Json.Str(data, "timestamp"), false) };
-        if (!data.ContainsKey("id")) data["id"] = e.Id;
+        data["id"] = e.Id;
         events.Add(e);
         return e;
     }
