@@ -131,11 +131,8 @@ public static partial class Scene
 		GameObject panel = Child (time.gameObject, name + "Panel");
 		Add<UIPanel> (panel);
 		Add<UIDraggablePanel> (panel);
-		GameObject grid = Child (panel, name);
-		grid.transform.localPosition = new Vector3 (x, 0f, 0f);
-		ray = Child (time.gameObject, name + "Ray");
-		ray.transform.localPosition = new Vector3 (x, 0f, -50f);
-		return grid;
+		ray = At (Child (time.gameObject, name + "Ray"), x, 0f, -50f);
+		return At (Child (panel, name), x, 0f, 0f);
 	}
 
 	static void NextButton (GameObject state, out GameObject button, out UILabel label, out UISlicedSprite sprite)

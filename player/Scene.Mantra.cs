@@ -88,15 +88,14 @@ public static partial class Scene
 		Main.MantraSelect = select.gameObject;
 		Button (MainButtons, "Mantra", Main.gameObject);
 
-		Roots.Find (root => root.name == "APIManager").GetComponent<APIManager> ().Mantra = mantra;
-		Roots.Find (root => root.name == "AudioManager").GetComponent<AudioManager> ().audioSource_Party = Add<AudioSource> (Roots.Find (root => root.name == "AudioManager"));
+		Manager<APIManager> ().Mantra = mantra;
+		AudioManager audio = Manager<AudioManager> ();
+		audio.audioSource_Party = Add<AudioSource> (audio.gameObject);
 	}
 
 	/// <summary>A place things move to.</summary>
 	static GameObject Location (GameObject parent, string name, float x, float y)
 	{
-		GameObject go = Child (parent, name);
-		go.transform.localPosition = new Vector3 (x, y, 0f);
-		return go;
+		return At (Child (parent, name), x, y, 0f);
 	}
 }

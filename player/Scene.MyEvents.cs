@@ -40,7 +40,7 @@ public static partial class Scene
 		FieldManager hours = Add<FieldManager> (field);
 		hours.DaysOfTheWeek = new List<GameObject> ();
 		hours.SpawnLocs = new List<GameObject> ();
-		foreach (string day in System.Enum.GetNames (typeof (System.DayOfWeek)))
+		foreach (string day in DayNames)
 		{
 			GameObject dayOfWeek = Label (field, day).gameObject;
 			hours.DaysOfTheWeek.Add (dayOfWeek);

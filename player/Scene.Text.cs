@@ -16,7 +16,7 @@ public static partial class Scene
 		cursor.atlas = Add<UIAtlas> (Prefab ("CursorAtlas"));
 		Add<UITextCursor> (cursor.gameObject);
 
-		Data form = Roots.Find (root => root.name == "LoginManager").transform.Find ("LoginForm").GetComponent<Data> ();
+		Data form = Manager<LoginManager> ().LoginForm.GetComponent<Data> ();
 		ExtendInput (form.Input1.GetComponent<UIInput> ());
 		ExtendInput (form.Input2.GetComponent<UIInput> ());
 	}

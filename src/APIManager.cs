@@ -287,10 +287,7 @@ public class APIManager : MonoBehaviour, ITimeOutControl
 	private void GetStartingParty ()
 	{
 		DateTime now = DateTime.Now.Add (PersistenceManager.Instance.Offset);
-		Dictionary<string, string> args = new Dictionary<string, string> ();
-		args.Add ("product", "mantra");
-		args.Add ("range_start", now.ToUniversalTime ().ToString ());
-		args.Add ("range_end", now.AddSeconds (30).ToUniversalTime ().ToString ());
+		Dictionary<string, string> args = RangeArgs (now, now.AddSeconds (30));
 		args.Add ("status", "1");
 		adapter.userParties.Call (args, null, delegate (List<Party> parties, object tag, ExceptionWithCode error) {
 			if (error == null && parties.Count > 0 && !PersistenceManager.Instance.SeeAndDoSessionReady)

@@ -225,7 +225,7 @@ public class PersistenceManager : MonoBehaviour
 			definition.MaxMalas = System.Convert.ToInt32 (mantra["malas"]);
 			definition.CustomURL = mantra.ContainsKey ("url") ? mantra["url"].ToString () : string.Empty;
 			Definition builtIn = DefinitionManager.Instance.GetDefinition (definition.ID, definition.Difficulty, false);
-			float clipLength = mantra.ContainsKey ("clip_length") ? float.Parse (mantra["clip_length"].ToString (), CultureInfo.InvariantCulture) : 0f;
+			float clipLength = mantra.ContainsKey ("clip_length") ? System.Convert.ToSingle (mantra["clip_length"]) : 0f;
 			definition.Clip = builtIn != null ? builtIn.Clip : AudioClip.Create (definition.Title, (int) (clipLength * 44100), 1, 44100, false);
 			mantras.Add (definition.gameObject);
 		}

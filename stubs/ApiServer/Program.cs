@@ -251,12 +251,11 @@ public class Store
     public Account? UserOf(string? sessionId) => sessionId != null && sessions.TryGetValue(sessionId, out var a) ? a : null;
     public bool EndSession(string? sessionId) => sessionId != null && sessions.Remove(sessionId);
 
-    public LogEvent AddEvent(Account user, string app, JsonObject data)
+    public void AddEvent(Account user, string app, JsonObject data)
     {
         var e = new LogEvent { Id = NewId(), UserId = user.Id, App = app, Data = data, Time = Dates.Parse(Json.Str(data, "timestamp"), false) };
         data["id"] = e.Id;
         events.Add(e);
-        return e;
     }
     public IEnumerable<LogEvent> Events(Account user, string app, DateTime start, DateTime endExclusive) =>
         events.Where(e => e.UserId == user.Id && e.App == app && e.Time >= start && e.Time < endExclusive).OrderBy(e => e.Time);

@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -29,18 +27,10 @@ public class CreatePartyTests
 
 	static bool Enabled (string name) { return Display.Find (name, 1).GetComponent<BoxCollider> ().enabled; }
 
-	static void LogIn ()
-	{
-		TestServer.StartApp ();
-		Type ("Email", "alice@example.com");
-		Type ("Password", "alice123");
-		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn);
-	}
-
 	/// <summary>Logs in, opens My Events and clicks NewEvent: the week to pick the day in.</summary>
 	static void NewEvent ()
 	{
-		LogIn ();
+		TestServer.LogIn ("alice@example.com", "alice123");
 		Click ("SeeAndDo", "SDMain");
 		Click ("MyEvents", "MyEventsState");
 		Click ("NewEvent", "SelectDateState");
@@ -71,14 +61,8 @@ public class CreatePartyTests
 
 	static JsonElement Api (string email, string password, string method, string args)
 	{
-		string session = TestServer.Login (email, password).GetProperty ("session_id").GetString ();
-		return Post ("/api", "{\"method\":\"" + method + "\",\"session_id\":\"" + session + "\"" + args + "}").GetProperty ("response");
-	}
-
-	static JsonElement Post (string path, string body)
-	{
-		var content = new StringContent (body, Encoding.UTF8);
-		return JsonDocument.Parse (new HttpClient ().PostAsync (TestServer.Address + path, content).Result.Content.ReadAsStringAsync ().Result).RootElement;
+		string session = TestServer.Session (email, password);
+		return TestServer.Post ("/api", "{\"method\":\"" + method + "\",\"session_id\":\"" + session + "\"" + args + "}").GetProperty ("response");
 	}
 
 	static JsonElement Invitations (string email, string password)
@@ -90,10 +74,10 @@ public class CreatePartyTests
 	[Fact]
 	public void CreatesAPrivatePartyWithACustomSessionAndInvitesBob ()
 	{
-		string session = TestServer.Login ("alice@example.com", "alice123").GetProperty ("session_id").GetString ();
+		string session = TestServer.Session ("alice@example.com", "alice123");
 		string prefs = "{\"sessions\":[{\"id\":\"evening\",\"title\":\"Evening\",\"mantras\":[{\"id\":\"beginner-om\",\"difficulty\":\"Beginner\",\"beads\":9,\"malas\":2},"
 			+ "{\"id\":\"recorded-1\",\"difficulty\":\"Custom\",\"beads\":1,\"malas\":1},{\"id\":\"advanced-gayatri\",\"difficulty\":\"Advanced\",\"beads\":3,\"malas\":1}]}]}";
-		Post ("/api/set_preferences", "{\"session_id\":\"" + session + "\",\"app\":\"universal_meditation\",\"prefs\":" + JsonSerializer.Serialize (prefs) + "}");
+		TestServer.Post ("/api/set_preferences", "{\"session_id\":\"" + session + "\",\"app\":\"universal_meditation\",\"prefs\":" + JsonSerializer.Serialize (prefs) + "}");
 		NewEvent ();
 		DateTime start = DateTime.Today.AddDays (1).AddHours (10).AddMinutes (30);
 		PickDayAndTime (start);
@@ -137,7 +121,7 @@ public class CreatePartyTests
 		DateTime start = DateTime.Now.AddHours (1);
 		int id = Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Shared\",\"start_time\":\"" + start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss") + "\",\"public\":\"false\"").GetProperty ("party").GetInt32 ();
 		Api ("alice@example.com", "alice123", "rsvpCreate", ",\"party\":\"" + id + "\",\"email\":\"bob@example.com\"");
-		LogIn ();
+		TestServer.LogIn ("alice@example.com", "alice123");
 		Click ("SeeAndDo", "SDMain");
 		Click ("MyEvents", "MyEventsState");
 		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
@@ -158,7 +142,7 @@ public class CreatePartyTests
 	[Fact]
 	public void InviteesMustBeRegisteredOthersAndNew ()
 	{
-		LogIn ();
+		TestServer.LogIn ("alice@example.com", "alice123");
 		AppStateManager.Instance.PushState (Scene.Invite.gameObject);
 		AddInvitee ("Me", "alice@example.com");
 		Assert.Equal ("You can not invite yourself.\nYou're already planning on going!", PopUpManager.Instance.ErrorLabel.text);

@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -18,20 +16,11 @@ public class LogTests
 
 	static void Practice (string email, string password, DateTime time, string title, string difficulty, int party = 0)
 	{
-		string session = TestServer.Login (email, password).GetProperty ("session_id").GetString ();
+		string session = TestServer.Session (email, password);
 		string practice = "{\"name\":\"workoutDidEnd\",\"timestamp\":\"" + time.ToString ("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)
 			+ "\",\"data\":{\"title\":\"" + title + "\",\"difficulty\":\"" + difficulty + "\",\"beads\":108,\"malas\":2,\"position\":\"Sitting\",\"party\":" + party + "}}";
 		string body = "{\"session_id\":\"" + session + "\",\"app\":\"universal_meditation\",\"data\":" + practice + "}";
-		string answer = new HttpClient ().PostAsync (TestServer.Address + "/api/send_event", new StringContent (body, Encoding.UTF8)).Result.Content.ReadAsStringAsync ().Result;
-		Assert.Contains ("\"error\":\"\"", answer);
-	}
-
-	static void LogIn (string email, string password)
-	{
-		TestServer.StartApp ();
-		Display.Type (Display.Find ("Email", 1), email);
-		Display.Type (Display.Find ("Password", 1), password);
-		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn && !PopUpManager.Instance.StatusOverlay.activeSelf);
+		Assert.Equal ("", TestServer.Post ("/api/send_event", body).GetProperty ("error").GetString ());
 	}
 
 	static void OpenLog (string shown = null)
@@ -66,7 +55,7 @@ public class LogTests
 		Practice ("carol@example.com", "carol123", lastSunday.AddHours (7.17), "Aum", "Intermediate", 7);
 		Practice ("carol@example.com", "carol123", lastSunday.AddDays (2).AddHours (7.5), "Ram", "Advanced");
 		Practice ("carol@example.com", "carol123", lastSunday.AddDays (2).AddHours (7.75), "Seven", "Guided");
-		LogIn ("carol@example.com", "carol123");
+		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ("Shanti");
 
 		Assert.Equal ("Week of " + Month (Sunday) + " " + Sunday.Day + ", " + Sunday.Year, Log.WeekLabel.text);
@@ -98,7 +87,7 @@ public class LogTests
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (12.5), "Noon", "Beginner");
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (10.08), "Morning", "Beginner");
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (0.25), "Night", "Beginner");
-		LogIn ("carol@example.com", "carol123");
+		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ();
 		TestServer.Click ("LeftArrow");
 		TestServer.Click ("LeftArrow");
@@ -120,7 +109,7 @@ public class LogTests
 		DateTime last = new DateTime (Today.Year, Today.Month, 1).AddMonths (-1);
 		Practice ("carol@example.com", "carol123", last.AddDays (19).AddHours (18), "Soham", "Custom");
 		for (int i = 0; i < 4; i++) Practice ("carol@example.com", "carol123", last.AddDays (4).AddHours (6 + i * 0.1), "Many", "Beginner");
-		LogIn ("carol@example.com", "carol123");
+		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ();
 		TestServer.Click ("ToggleMonthWeek", () => Seen ("LeftArrow") == null);
 		Assert.Equal ("View Week Log", Log.ViewLabel.text);
@@ -150,7 +139,7 @@ public class LogTests
 	public void APracticeOpensItsNoteAndAnEditedDescriptionIsKeptAfterReopeningAndOnTheNextLoad ()
 	{
 		Practice ("carol@example.com", "carol123", Today.AddHours (17.67), "Edited", "Advanced");
-		LogIn ("carol@example.com", "carol123");
+		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ("Edited");
 
 		EditNote ("Edited");
@@ -180,7 +169,7 @@ public class LogTests
 	public void WithoutAConnectionTheLogShowsWhatWasStoredWithItsMessage ()
 	{
 		Practice ("bob@example.com", "bob123", Today.AddHours (20.17), "Stored", "Beginner");
-		LogIn ("bob@example.com", "bob123");
+		TestServer.LogIn ("bob@example.com", "bob123");
 		OpenLog ("Stored");
 		TestServer.StartApp (keepPrefs: true);
 		TestServer.Run (() => PersistenceManager.Instance.LoggedIn && !PopUpManager.Instance.StatusOverlay.activeSelf);
@@ -205,7 +194,7 @@ public class LogTests
 	public void ALogOpenedWhileLoggedOutLogsInAgainFirst ()
 	{
 		Practice ("bob@example.com", "bob123", Today.AddHours (21.5), "Again", "Beginner");
-		LogIn ("bob@example.com", "bob123");
+		TestServer.LogIn ("bob@example.com", "bob123");
 		string session = PersistenceManager.Instance.adapter.SessionId;
 		PersistenceManager.Instance.LoggedIn = false;
 		OpenLog ("Again");

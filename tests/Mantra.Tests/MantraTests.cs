@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -17,17 +15,9 @@ public class MantraTests
 
 	static bool Top (string name) { return Display.Show ().StartsWith ("== " + name + "\n"); }
 
-	static void LogIn (string email, string password)
-	{
-		TestServer.StartApp ();
-		Display.Type (Display.Find ("Email", 1), email);
-		Display.Type (Display.Find ("Password", 1), password);
-		TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn);
-	}
-
 	static void Practise (string id)
 	{
-		LogIn ("carol@example.com", "carol123");
+		TestServer.LogIn ("carol@example.com", "carol123");
 		TestServer.Click ("Mantra", () => Shown ("MantraSelectState"));
 		Assert.False (PopUpManager.Instance.StatusOverlay.activeSelf);
 		TestServer.Click (id, () => Shown ("Resume"));
@@ -39,22 +29,14 @@ public class MantraTests
 		TestServer.Run (() => true);
 	}
 
-	static JsonElement Post (string path, string json)
-	{
-		string text = new HttpClient ().PostAsync (TestServer.Address + path, new StringContent (json, Encoding.UTF8)).Result.Content.ReadAsStringAsync ().Result;
-		return JsonDocument.Parse (text).RootElement;
-	}
-
 	static JsonElement Api (string session, string method, string args)
 	{
-		return Post ("/api", "{\"method\":\"" + method + "\",\"session_id\":\"" + session + "\"," + args + "}").GetProperty ("response");
+		return TestServer.Post ("/api", "{\"method\":\"" + method + "\",\"session_id\":\"" + session + "\"," + args + "}").GetProperty ("response");
 	}
-
-	static string Session (string email, string password) { return TestServer.Login (email, password).GetProperty ("session_id").GetString (); }
 
 	static JsonElement[] Log (string email, string password)
 	{
-		return Post ("/api/get_log", "{\"session_id\":\"" + Session (email, password) + "\",\"start\":\"2000-1-1 00:00\",\"end\":\"2100-1-1 23:59\"}").GetProperty ("events").EnumerateArray ().ToArray ();
+		return TestServer.Post ("/api/get_log", "{\"session_id\":\"" + TestServer.Session (email, password) + "\",\"start\":\"2000-1-1 00:00\",\"end\":\"2100-1-1 23:59\"}").GetProperty ("events").EnumerateArray ().ToArray ();
 	}
 
 	const string Om = "{\"id\":\"beginner-om\",\"difficulty\":\"Beginner\",\"title\":\"Om\",\"beads\":9,\"malas\":1}";
@@ -63,19 +45,19 @@ public class MantraTests
 	// Bob's party of these mantras starting in a few seconds, which alice has joined; alice's app then logs in.
 	static int JoinedParty (string agenda)
 	{
-		string bob = Session ("bob@example.com", "bob123"), alice = Session ("alice@example.com", "alice123");
+		string bob = TestServer.Session ("bob@example.com", "bob123"), alice = TestServer.Session ("alice@example.com", "alice123");
 		string start = DateTime.UtcNow.AddSeconds (4).ToString ("yyyy-MM-dd HH:mm:ss");
 		int party = Api (bob, "partyCreate", "\"name\":\"Dawn\",\"start_time\":\"" + start + "\",\"difficulty\":\"1\",\"agenda\":" + JsonSerializer.Serialize (agenda)).GetProperty ("party").GetInt32 ();
 		string rsvp = Api (alice, "partyJoin", "\"party\":\"" + party + "\"").GetProperty ("rsvp").ToString ();
 		Api (alice, "rsvpRespond", "\"rsvp\":\"" + rsvp + "\",\"response\":\"1\"");
-		LogIn ("alice@example.com", "alice123");
+		TestServer.LogIn ("alice@example.com", "alice123");
 		TestServer.Run (() => Shown ("CountDownLabel") && Text ("CountDownLabel") != "");
 		return party;
 	}
 
 	static JsonElement[] Rsvps (int party)
 	{
-		return Api (Session ("bob@example.com", "bob123"), "rsvpListParty", "\"party\":\"" + party + "\"").EnumerateArray ().ToArray ();
+		return Api (TestServer.Session ("bob@example.com", "bob123"), "rsvpListParty", "\"party\":\"" + party + "\"").EnumerateArray ().ToArray ();
 	}
 
 	[Fact]
@@ -233,7 +215,7 @@ public class MantraTests
 	public void AFailedLeaveStillEndsTheSessionWithAnError ()
 	{
 		int party = JoinedParty (Om);
-		string alice = Session ("alice@example.com", "alice123");
+		string alice = TestServer.Session ("alice@example.com", "alice123");
 		Api (alice, "rsvpRespond", "\"rsvp\":\"" + Api (alice, "rsvpForParty", "\"party\":\"" + party + "\"").GetProperty ("rsvp") + "\",\"response\":\"-1\"");
 		TestServer.Run (() => !AppStateManager.Instance.Transitioning);
 		TestServer.Click ("Stop", () => Shown ("ConfirmOverlay"));

@@ -27,22 +27,17 @@ public class OthersTests
 		Assert.True (Call ((ok, error) => LoginManager.Instance.Login (email, password, ok, error)));
 	}
 
-	static string Session (string email, string password)
-	{
-		return TestServer.Login (email, password).GetProperty ("session_id").GetString ();
-	}
-
 	[Fact]
 	public void GetSessInfoResumesASessionAndRefusesOneWithoutSubscription ()
 	{
 		TestServer.StartApp ();
-		string session = Session ("alice@example.com", "alice123");
+		string session = TestServer.Session ("alice@example.com", "alice123");
 		Assert.True (Call ((ok, error) => Api.getSessInfo (session, ok, error)));
 		Assert.Equal ("alice@example.com", PlayerPrefs.GetString ("email"));
 		Assert.Equal (session, JsonReader.Deserialize<Dictionary<string, object>> (PlayerPrefs.GetString ("login_info"))["session_id"]);
 
 		PlayerPrefs.SetString ("password", "nosub123");
-		session = Session ("nosub@example.com", "nosub123");
+		session = TestServer.Session ("nosub@example.com", "nosub123");
 		Assert.False (Call ((ok, error) => Api.getSessInfo (session, ok, error)));
 		Assert.Equal ("You don't have a subscription for Pranayama.", Api.error);
 		Assert.Equal ("", PlayerPrefs.GetString ("login_info") + PlayerPrefs.GetString ("email") + PlayerPrefs.GetString ("password"));

@@ -60,18 +60,10 @@ public abstract class PartyTest : IDisposable
 		Api (user, "rsvpRespond", "rsvp", (int) Api (user, "partyJoin", "party", party)["rsvp"], "response", 1);
 	}
 
-	/// <summary>The app started and logged in as that account (again after OK where the login timed out on a busy machine).</summary>
+	/// <summary>The app started and logged in as that account.</summary>
 	protected static void LogIn (string user)
 	{
-		TestServer.StartApp ();
-		Display.Type (Display.Find ("Email", 1), user + "@example.com");
-		Display.Type (Display.Find ("Password", 1), user + "123");
-		for (int attempt = 0; !PersistenceManager.Instance.LoggedIn && attempt < 3; attempt++)
-		{
-			if (PopUpManager.Instance.ErrorOverlay.activeSelf) TestServer.Click ("OK");
-			TestServer.Click ("LogIn", () => PersistenceManager.Instance.LoggedIn || PopUpManager.Instance.ErrorOverlay.activeSelf);
-		}
-		Assert.True (PersistenceManager.Instance.LoggedIn);
+		TestServer.LogIn (user + "@example.com", user + "123");
 	}
 
 	protected static bool OnTop (Component state)

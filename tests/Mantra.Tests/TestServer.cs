@@ -28,12 +28,33 @@ public static class TestServer
 		return url;
 	}
 
+	/// <summary>Posts the JSON to the server replacement; its answer.</summary>
+	public static JsonElement Post (string path, string body)
+	{
+		string text = new HttpClient ().PostAsync (Address + path, new StringContent (body, Encoding.UTF8)).Result.Content.ReadAsStringAsync ().Result;
+		return JsonDocument.Parse (text).RootElement;
+	}
+
 	/// <summary>A session of that account, from the account API's login.</summary>
 	public static JsonElement Login (string email, string password)
 	{
-		var body = new StringContent ("{\"email\":\"" + email + "\",\"password\":\"" + password + "\",\"install_guid\":\"test\"}", Encoding.UTF8);
-		string text = new HttpClient ().PostAsync (Address + "/api/login", body).Result.Content.ReadAsStringAsync ().Result;
-		return JsonDocument.Parse (text).RootElement;
+		return Post ("/api/login", "{\"email\":\"" + email + "\",\"password\":\"" + password + "\",\"install_guid\":\"test\"}");
+	}
+
+	public static string Session (string email, string password) { return Login (email, password).GetProperty ("session_id").GetString (); }
+
+	/// <summary>The app started and logged in through its form (again after OK where the login timed out on a busy machine).</summary>
+	public static void LogIn (string email, string password)
+	{
+		StartApp ();
+		Display.Type (Display.Find ("Email", 1), email);
+		Display.Type (Display.Find ("Password", 1), password);
+		for (int attempt = 0; !PersistenceManager.Instance.LoggedIn && attempt < 3; attempt++)
+		{
+			if (PopUpManager.Instance.ErrorOverlay.activeSelf) Click ("OK");
+			Click ("LogIn", () => PersistenceManager.Instance.LoggedIn || PopUpManager.Instance.ErrorOverlay.activeSelf);
+		}
+		Xunit.Assert.True (PersistenceManager.Instance.LoggedIn);
 	}
 
 	/// <summary>Starts the app as the player does, with empty PlayerPrefs unless kept, and lets its first frames run.</summary>
