@@ -243,7 +243,7 @@ public class LogState : MonoBehaviour, IStateControl
         for (int i=0;i<7;i++)
         {
             tmpDate = firstDayOfWeek.AddDays(i);
-            if (tmpDate.Day == currentDate.Day && tmpDate.Month == currentDate.Month && firstDayOfWeek.Year == currentDate.Year)
+            if (tmpDate.Day == currentDate.Day && tmpDate.Month == currentDate.Month && tmpDate.Year == currentDate.Year)
             {
                 SetHilight(currentDate.Month, tmpDate.Day, ConstDaysOfTheWeek[i]);
             }
@@ -629,7 +629,7 @@ public class LogState : MonoBehaviour, IStateControl
 
         NumOfDaysInMonth = DateTime.DaysInMonth(thisDate.Year, thisDate.Month);
 
-        firstDayOfTheMonthName = firstMonth.ToString("ddd");
+        firstDayOfTheMonthName = firstMonth.ToString("ddd", System.Globalization.CultureInfo.InvariantCulture);
         int firstDayOfTheMonth = PopulateFirstDayOfTheMonth(firstDayOfTheMonthName);
         PopulateDaysOfTheMonth(firstDayOfTheMonth);
         NumberOfNextAvailableDays = GetNextAvailableDays(firstDayOfTheMonthName);
@@ -674,7 +674,7 @@ public class LogState : MonoBehaviour, IStateControl
 
         if (newDate.Year == currentDate.Year && newDate.Day == currentDate.Day && newDate.Month == currentDate.Month)
         {
-            SetHilight(currentDate.Month, currentDate.Day, DayNumbers[element]);
+            SetHilight(currentDate.Month, currentDate.Day, DayNumbers[element-1]);
         }
 
         for (int i=element;i<Days.Count;i++)
@@ -786,6 +786,8 @@ public class LogState : MonoBehaviour, IStateControl
             newObject.GetComponent<UILabel>().text = NumOfNotes.ToString();
             Note newNote = newObject.GetComponent<Note>();
             newNote.Day = currentDay;
+            newNote.Month = thisMonth;
+            newNote.Year = currentDate.Year;
             MonthlyDayNotes.Add(newObject);
         }
 
@@ -907,7 +909,7 @@ public class LogState : MonoBehaviour, IStateControl
         NumOfButtons = NoteFieldButtons.Count-1;
         ButtonCounter = 0;
 
-        firstDayOfWeek = currentMonthDate;
+        adjusted_Month = new DateTime(viewThisNote.Year, viewThisNote.Month, viewThisNote.Day);
 
         SetCurrentMonth();
 
@@ -964,6 +966,10 @@ public class LogState : MonoBehaviour, IStateControl
                 if (tempHour > 12)
                 {
                     tempHour = tempHour-12;
+                }
+                else if (tempHour == 0)
+                {
+                    tempHour = 12;
                 }
 
                 if (thisNote.Difficulty.Contains("Beginner"))
@@ -1198,7 +1204,7 @@ public class LogState : MonoBehaviour, IStateControl
                 DateTime thisDate = Notes[i].Date;
                 string thisDayOfWeek = thisDate.DayOfWeek.ToString();
             
-                if ((thisDate.Hour == noteHours[j]) && Notes[i].TT == currentTT)
+                if ((thisDate.Hour == noteHours[j]) && Notes[i].TT == currentTT && Notes[i].NotePosted == false)
                 {
                     NoteCounter = 0;
                     NumOfNotes = 0;
@@ -1276,7 +1282,7 @@ public class LogState : MonoBehaviour, IStateControl
         for (int j=0;j<fieldButtonsCount;j++)
         {
             fieldManager = FieldButtons[j].GetComponent<FieldManager>();
-            if (fieldManager.ActiveNotes.Count > 0 && newDate.Hour == fieldManager.ActiveNotes[0].GetComponent<Note>().Hour)
+            if (fieldManager.ActiveNotes.Count > 0 && newDate.Hour == fieldManager.ActiveNotes[0].GetComponent<Note>().Hour && newTT == fieldManager.ActiveNotes[0].GetComponent<Note>().TT)
             {
                 dateMatch = false;
                 thisFieldButton = fieldManager;
@@ -1364,7 +1370,7 @@ public class LogState : MonoBehaviour, IStateControl
         for (int j=0; j<FieldButtonsCount;j++)
         {
             FieldManager = FieldButtons[j].GetComponent<FieldManager>();
-            if (FieldManager.ActiveNotes.Count > 0 && thisDate.Hour == FieldManager.ActiveNotes[0].GetComponent<Note>().Hour)
+            if (FieldManager.ActiveNotes.Count > 0 && thisDate.Hour == FieldManager.ActiveNotes[0].GetComponent<Note>().Hour && thisTT == FieldManager.ActiveNotes[0].GetComponent<Note>().TT)
             {
                 dateMatch = false;
                 thisFieldButton = FieldManager;
@@ -1416,9 +1422,9 @@ public class LogState : MonoBehaviour, IStateControl
 
             SetDayTaken(thisFieldButton, thisNote.DayOfWeek);
 
-            for (int j=0;j<NotesForThisWeek.Count;j++)
+            for (int j=0;j<MultipleNotes.Count;j++)
             {
-                Note thisNewNote = NotesForThisWeek[j].GetComponent<Note>();
+                Note thisNewNote = MultipleNotes[j];
                 if (thisNewNote.DayOfWeek == newNote.DayOfWeek)
                 {
                     thisNewNote.NotePosted = true;
@@ -1510,7 +1516,7 @@ public class LogState : MonoBehaviour, IStateControl
         {
             Note tempNote = Notes[i];
             DateTime newDate = tempNote.Date;
-            if (newDate.DayOfWeek.ToString() == DayOfWeek && newDate.Hour == Hour)
+            if (newDate.DayOfWeek.ToString() == DayOfWeek && newDate.Hour == Hour && tempNote.TT == currentTT)
             {
                 numOfDays++;
 

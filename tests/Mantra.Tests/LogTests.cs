@@ -87,14 +87,16 @@ public class LogTests
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (12.5), "Noon", "Beginner");
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (10.08), "Morning", "Beginner");
 		Practice ("carol@example.com", "carol123", wednesday.AddHours (0.25), "Night", "Beginner");
+		Practice ("carol@example.com", "carol123", wednesday.AddHours (9.08), "NineAm", "Beginner");
+		Practice ("carol@example.com", "carol123", wednesday.AddHours (21.08), "NinePm", "Beginner");
 		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ();
 		TestServer.Click ("LeftArrow");
 		TestServer.Click ("LeftArrow");
 		TestServer.Click ("LeftArrow", () => Seen ("Night") != null);
 
-		string[] icons = { "Night", "Morning", "Noon", "One" };
-		string[] times = { "12 am", "10 am", "12 pm", "1 pm" };
+		string[] icons = { "Night", "NineAm", "Morning", "Noon", "One", "NinePm" };
+		string[] times = { "12 am", "9 am", "10 am", "12 pm", "1 pm", "9 pm" };
 		for (int i = 0; i < icons.Length; i++)
 		{
 			Assert.Equal ("WednesdaySpawn", Seen (icons[i]).transform.parent.name);
@@ -111,7 +113,16 @@ public class LogTests
 		for (int i = 0; i < 4; i++) Practice ("carol@example.com", "carol123", last.AddDays (4).AddHours (6 + i * 0.1), "Many", "Beginner");
 		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ();
-		TestServer.Click ("ToggleMonthWeek", () => Seen ("LeftArrow") == null);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo ("fr-FR");	//a device in French
+		try
+		{
+			TestServer.Click ("ToggleMonthWeek", () => Seen ("LeftArrow") == null);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal ("View Week Log", Log.ViewLabel.text);
 		Assert.Null (Seen ("LeftArrow"));
 
@@ -133,6 +144,26 @@ public class LogTests
 		string fifth = Log.DayNumbers[first + 4].name;
 		Assert.Equal ("4", Seen (fifth + "/" + fifth).GetComponent<UILabel> ().text);	//more than three: their number
 		Assert.Null (Seen ("Many"));
+	}
+
+	[Fact]
+	public void ANoteOfAWeekOfTwoMonthsListsItsOwnDayAndTheArrowsGoOnFromThatWeek ()
+	{
+		DateTime sunday = Sunday.AddDays (-7);
+		while (sunday.Month == sunday.AddDays (6).Month) sunday = sunday.AddDays (-7);
+		DateTime saturday = sunday.AddDays (6);
+		Practice ("carol@example.com", "carol123", saturday.AddHours (4.25), "Split", "Beginner");
+		Practice ("carol@example.com", "carol123", saturday.AddMonths (-1).AddHours (4.5), "MonthAgo", "Beginner");
+		TestServer.LogIn ("carol@example.com", "carol123");
+		OpenLog ();
+		for (int i = (Sunday - sunday).Days / 7; i > 0; i--) TestServer.Click ("LeftArrow");
+		TestServer.Click ("Split", () => Seen ("EditNote(Clone)") != null);
+		Assert.Contains (Log.NoteFieldButtons, row => row.GetComponent<Note> ().thisTitle.text == "Split");
+		Assert.DoesNotContain (Log.NoteFieldButtons, row => row.GetComponent<Note> ().thisTitle.text == "MonthAgo");
+		TestServer.Click ("NoteViewCancel", () => Seen ("NoteViewCancel") == null);
+		TestServer.Click ("RightArrow");
+		sunday = sunday.AddDays (7);
+		Assert.Equal ("Week of " + Month (sunday) + " " + sunday.Day + ", " + sunday.Year, Log.WeekLabel.text);
 	}
 
 	[Fact]
