@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using JsonFx.Json;
 using System;
+using System.Globalization;
 
 public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
 {
@@ -398,8 +399,8 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         thisNote.Beads = (int)Mantra["beads"];
         thisNote.Malas = (int)Mantra["malas"];
         if (Mantra.ContainsKey("clip_length")) {
-            string clip_length = Mantra["clip_length"].ToString();//Seems to be either a string or a float. :/
-            thisNote.ClipLength = float.Parse(clip_length);
+            string clip_length = Convert.ToString(Mantra["clip_length"], CultureInfo.InvariantCulture);//Seems to be either a string or a float. :/
+            thisNote.ClipLength = float.Parse(clip_length, CultureInfo.InvariantCulture);
         }
 
         thisNote.BeginnerDotIcon.SetActive(false);
@@ -426,7 +427,7 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         string PartyMinute = "00";
         
         string TT = "am";
-        if(viewThisNote.Hour > 12)
+        if((viewThisNote.Hour + (int)(Duration + viewThisNote.Minute) / 60) % 24 >= 12)
         {
             TT = "pm";
         }
@@ -435,10 +436,10 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         
         if(Mins > 59)
         {
-            float Overtime = Mins - 59;
-            Mins = (int)Overtime;
+            float Overtime = (int)(Mins / 60);
+            Mins = Mins % 60;
             
-            PartyHour++;
+            PartyHour += (int)Overtime;
             
             if (PartyHour > 12)
             {
@@ -458,8 +459,8 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         
         thisNote.Duration = thisNote.ClipLength * (thisNote.Beads * thisNote.Malas);
         
-        Duration = thisNote.Duration / 60.0f;
-        thisNote.thisTime.text = PartyHour + ":" + PartyMinute + TT + " " + (int)Duration + " (Min)";
+        Duration += thisNote.Duration / 60.0f;
+        thisNote.thisTime.text = PartyHour + ":" + PartyMinute + TT + " " + (int)(thisNote.Duration / 60.0f) + " (Min)";
         
         GameObject DifficultyIcon = PersistenceManager.Instance.GetIcon(viewThisNote.Difficulty, viewThisNote.Visibility);
         
@@ -627,7 +628,7 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
 	
 	void ReceivedInput()
 	{
-		FilteredParties = Parties.FindAll(p => p.Name.ToUpper().Contains(TextInput.text.ToUpper().Substring(0,TextInput.text.Length - 1)));
+		FilteredParties = Parties.FindAll(p => p.StartTime > DateTime.Now.AddMinutes(1) && p.Name.ToUpper().Contains(TextInput.text.ToUpper().Substring(0,TextInput.text.Length - 1)));
 		
 		RemoveButtons();
 		

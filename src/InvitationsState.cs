@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using JsonFx.Json;
@@ -353,8 +354,8 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		thisNote.Beads = (int)Mantra["beads"];
 		thisNote.Malas = (int)Mantra["malas"];
 
-		string lengthString = Mantra["clip_length"].ToString();
-		thisNote.ClipLength = float.Parse(lengthString);
+		string lengthString = Convert.ToString(Mantra["clip_length"], CultureInfo.InvariantCulture);
+		thisNote.ClipLength = float.Parse(lengthString, CultureInfo.InvariantCulture);
 		
 		thisNote.BeginnerDotIcon.SetActive(false);
 		thisNote.IntermediateDotIcon.SetActive(false);
@@ -380,7 +381,7 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		string minute = "00";
 		string tod = "am";
 		
-		if(viewThisNote.Hour >= 12)
+		if((viewThisNote.Hour + ((int)Duration + (int)viewThisNote.Minute) / 60) % 24 >= 12)
 		{
 			tod = "pm";
 		}
@@ -388,9 +389,9 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		
 		if(minutesPlusDuration > 59)
 		{
-			float extraHour = minutesPlusDuration - 60;
-			minutesPlusDuration = (int)extraHour;
-			hour++;
+			float extraHour = (int)(minutesPlusDuration / 60);
+			minutesPlusDuration = minutesPlusDuration % 60;
+			hour += (int)extraHour;
 			
 			if(hour > 12)
 			{
@@ -408,9 +409,9 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		}
 		
 		thisNote.Duration = (thisNote.ClipLength * (thisNote.Beads * thisNote.Malas));
-		Duration = (thisNote.Duration / 60.0f);
+		Duration += (thisNote.Duration / 60.0f);
 		
-		thisNote.thisTime.text = hour + ":" + minute + tod + " " + (int)Duration + " (Min)";
+		thisNote.thisTime.text = hour + ":" + minute + tod + " " + (int)(thisNote.Duration / 60.0f) + " (Min)";
 		
 		GameObject icon = PersistenceManager.Instance.GetIcon(viewThisNote.Difficulty, viewThisNote.Visibility);
 		GameObject iconCopy = Instantiate(icon) as GameObject;

@@ -62,6 +62,24 @@ public class MyEventsTests : PartyTest
 	}
 
 	[Fact]
+	public void AnInvitationsViewStartsEachMantraAfterAllTheOnesBeforeItInAnyLocale ()
+	{
+		string session = "{\"id\":\"s2\",\"title\":\"Long\",\"session_mantras\":{\"0\":{\"id\":\"a\",\"title\":\"A\",\"difficulty\":\"Beginner\",\"beads\":120,"
+			+ "\"malas\":1,\"clip_length\":10},\"1\":{\"id\":\"b\",\"title\":\"B\",\"difficulty\":\"Beginner\",\"beads\":72,\"malas\":10,\"clip_length\":\"2.5\"},\"2\":" + Om + "}}";
+		Api ("bob", "rsvpCreate", "party", Party ("bob", "Morning", Tomorrow.AddHours (11).AddMinutes (50), 1, 60, session), "email", "alice@example.com");
+		LogIn ("alice");
+		Open ("SeeAndDo", Scene.SeeAndDo);
+		Open ("FindEvent", Scene.FindEvents);
+		TestServer.Click ("Invitations", () => OnTop (Scene.Invitations) && Scene.Invitations.HourButtons.Count == 1);
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("de-DE");		//a decimal comma
+		try { TestServer.Click ("ViewParty", () => Scene.Invitations.NoteFieldButtons.Count == 3); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		Assert.Equal (new[] { "11:50am 20 (Min)", "12:10pm 30 (Min)", "12:40pm 4 (Min)" },
+			Scene.Invitations.NoteFieldButtons.Select (m => m.GetComponent<NoteButton> ().thisTime.text));
+	}
+
+	[Fact]
 	public void MyEventsShowsTheWeeksPartiesOfTheUserAndTheArrowsChangeTheWeek ()
 	{
 		Join ("alice", Party ("bob", "Joined", Tomorrow.AddHours (9)));

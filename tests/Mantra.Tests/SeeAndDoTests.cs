@@ -234,6 +234,34 @@ public class SeeAndDoTests : PartyTest
 	}
 
 	[Fact]
+	public void ViewStartsEachMantraAfterAllTheOnesBeforeItAndReadsADottedClipLengthInAnyLocale ()
+	{
+		string session = "{\"id\":\"s2\",\"title\":\"Long\",\"session_mantras\":{\"0\":{\"id\":\"a\",\"title\":\"A\",\"difficulty\":\"Beginner\",\"beads\":120,"
+			+ "\"malas\":1,\"clip_length\":10},\"1\":{\"id\":\"b\",\"title\":\"B\",\"difficulty\":\"Beginner\",\"beads\":100,\"malas\":24,\"clip_length\":\"2.5\"},\"2\":" + Om + "}}";
+		Party ("bob", "Morning", Tomorrow.AddHours (11).AddMinutes (50), 1, 130, session);
+		Party ("bob", "Noon", Tomorrow.AddHours (12).AddMinutes (50), 1, 130, session);
+		LogIn ("alice");
+		FindList ("Beginner", Tomorrow);
+		List<GameObject> mantras = Scene.FindAnEvent.NoteFieldButtons;
+		Func<int, string[]> times = row =>
+		{
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("de-DE");		//a decimal comma
+			try
+			{
+				Display.Click (Scene.FindAnEvent.HourButtons[row].transform.Find ("ViewParty").gameObject);
+				TestServer.Run (() => mantras.Count == 3 && mantras[0] != null);
+			}
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			string[] shown = mantras.Select (m => m.GetComponent<Note> ().thisTime.text).ToArray ();
+			TestServer.Click ("Cancel", () => mantras[0] == null);
+			return shown;
+		};
+		Assert.Equal (new[] { "11:50am 20 (Min)", "12:10pm 100 (Min)", "1:50pm 4 (Min)" }, times (0));
+		Assert.Equal (new[] { "12:50pm 20 (Min)", "1:10pm 100 (Min)", "2:50pm 4 (Min)" }, times (1));
+	}
+
+	[Fact]
 	public void RsvpAndVerifyOkJoinThePartyAndMyEventsOpensAfterTheConfirmation ()
 	{
 		int party = Party ("bob", "Joinable", Tomorrow.AddHours (9));
