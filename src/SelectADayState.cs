@@ -87,7 +87,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
             firstDayOfWeek = thisDate;
             lastDayOfWeek = thisDate;
         } else {
-            thisDate = System.DateTime.Now;
+            thisDate = System.DateTime.Today;
             firstDayOfWeek = thisDate;
             lastDayOfWeek = thisDate;
         }
@@ -115,11 +115,11 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
         int intDifficulty = PersistenceManager.Instance.GetDifficulty(PersistenceManager.Instance.TempDifficulty);
         attemptDifficulty = intDifficulty;
         attemptThisDate = firstDayOfWeek;
-        attemptLastDate = lastDayOfWeek;
 
         lastDayOfWeek = lastDayOfWeek.AddHours(23);
         lastDayOfWeek = lastDayOfWeek.AddMinutes(59);
         lastDayOfWeek = lastDayOfWeek.AddSeconds(59);
+        attemptLastDate = lastDayOfWeek;
 
         TimeSpan DSTend = lastDayOfWeek.ToUniversalTime() - lastDayOfWeek;
         TimeSpan DSTstart = firstDayOfWeek.ToUniversalTime() - firstDayOfWeek;
@@ -280,6 +280,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
             CurrentCount = newCount;
         }
         StopCoroutine("Reconnect");
+        StopCoroutine("TimeOut");
         obtainingData = false;
         StopCoroutine("ObtainingData");
         SetDays();
@@ -288,17 +289,21 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
     public void ErrorRetrievingCount() {
         ActivateTimeOut(gameObject, 10f);
         StopCoroutine("Reconnect");
-        StartCoroutine(Reconnect(2f));
+        StartCoroutine("Reconnect", 2f);
     }
 
     IEnumerator Reconnect(float time) {
         yield return new WaitForSeconds(time);
-        APIManager.Instance.GetRSVPAndPartyCount(attemptDifficulty.ToString(), gameObject, attemptThisDate, attemptLastDate);        
+        if ((attemptLastDate.ToUniversalTime() - attemptLastDate).Hours != (attemptThisDate.ToUniversalTime() - attemptThisDate).Hours) {
+            APIManager.Instance.GetRSVPAndPartyCountDLS(attemptDifficulty.ToString(), gameObject, attemptThisDate, attemptLastDate);
+        } else {
+            APIManager.Instance.GetRSVPAndPartyCount(attemptDifficulty.ToString(), gameObject, attemptThisDate, attemptLastDate);
+        }
     }
 
     public void ActivateTimeOut(GameObject callBackTarget, float Duration) {
         TimeOutTarget = callBackTarget;
-        StartCoroutine(TimeOut(Duration));
+        StartCoroutine("TimeOut", Duration);
     }
 
     public void DeactivateTimeOut() {
@@ -331,7 +336,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
             firstDayOfWeek = thisDate;
             lastDayOfWeek = thisDate;
         } else {
-            thisDate = System.DateTime.Now;
+            thisDate = System.DateTime.Today;
             firstDayOfWeek = thisDate;
             lastDayOfWeek = thisDate;
         }
@@ -476,7 +481,8 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
     }
 
     public void ErrorRetrievingParty() {
-
+        SavedDate = false;
+        PopUpManager.Instance.CreateErrorOverlay("Unable to connect to server");
     }
 
     private void SetHilight(int Year, int Month, int Day, GameObject newObject) {

@@ -318,4 +318,31 @@ public class SeeAndDoTests : PartyTest
 			TimeZoneInfo.ClearCachedData ();
 		}
 	}
+
+	class CountCalls : MonoBehaviour
+	{
+		public int Calls;
+
+		void SetCount (Dictionary<string, object> days) { Calls++; }
+	}
+
+	[Fact]
+	public void CountsThatFailAreRetriedOnceAndShownWithNoConnectionError ()
+	{
+		LogIn ("alice");
+		Open ("SeeAndDo", Scene.SeeAndDo);
+		Open ("FindEvent", Scene.FindEvents);
+		CountCalls counts = Scene.SelectADay.gameObject.AddComponent<CountCalls> ();
+		string server = Environment.GetEnvironmentVariable ("MANTRA_SERVER");
+		Environment.SetEnvironmentVariable ("MANTRA_SERVER", "http://127.0.0.1:9");
+		TestServer.Click ("Beginner", () => Scene.SelectADay.WeekLabel != null);
+		TestServer.Click ("RightArrow");										//asked again while the first retry waits
+		Environment.SetEnvironmentVariable ("MANTRA_SERVER", server);
+		TestServer.Run (() => Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
+		float shown = Time.time;
+		TestServer.Run (() => Time.time > shown + 10f);
+		Assert.Equal (WeekOf (DateTime.Today.AddDays (7)), Scene.SelectADay.WeekLabel.text);
+		Assert.Equal (1, counts.Calls);
+		Assert.False (PopUpManager.Instance.ErrorOverlay.activeSelf);
+	}
 }
