@@ -476,6 +476,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
         if(newParties.Count > 10) {
             AppStateManager.Instance.PushState(SelectATime);
         } else { 
+            PersistenceManager.Instance.TempStartHour = PersistenceManager.Instance.TempEndHour = 0;
             AppStateManager.Instance.PushState(FindAEvent);
         }
     }

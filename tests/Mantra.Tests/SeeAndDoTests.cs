@@ -184,6 +184,10 @@ public class SeeAndDoTests : PartyTest
 		AppStateManager.Instance.PopState ();
 		TestServer.Run (() => OnTop (Scene.SelectATime) && Scene.SelectATime.BadgeSix.activeSelf);
 		Assert.Equal ("3", Scene.SelectATime.CountSixLabel.text);		//counted again, not added up
+
+		AppStateManager.Instance.PopTo (Scene.Main.gameObject);
+		FindWeek ("Beginner", Tomorrow);								//the whole day again, not the hours picked before
+		TestServer.Click (Tomorrow.DayOfWeek.ToString (), () => OnTop (Scene.FindAnEvent) && Titles (Scene.FindAnEvent.HourButtons).SequenceEqual (new[] { "Only" }));
 	}
 
 	[Fact]
