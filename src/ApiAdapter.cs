@@ -365,9 +365,18 @@ public class ApiAdapter : MonoBehaviour
 		{
 			var reader = new JsonReader (request.text);
 			var dict = new Dictionary<string, object> ();				
-			dict = reader.Deserialize<Dictionary<string, object>> ();
-			response = JsonReader.Deserialize<ApiResponse>(request.text);
-            response.Status = dict["status"].ToString();
+			try
+			{
+				dict = reader.Deserialize<Dictionary<string, object>> ();
+				response = JsonReader.Deserialize<ApiResponse>(request.text);
+				response.Status = dict["status"].ToString();
+			}
+			catch (System.Exception e)
+			{
+				dict = new Dictionary<string, object> ();
+				response = new ApiResponse ();
+				response.Message = e.Message;
+			}
 
 			object newValue;
             if (dict.TryGetValue("response", out newValue))

@@ -67,7 +67,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		session_id_ = data["session_id"].ToString();
 		Dictionary<string, object> organization = (Dictionary<string, object>)data["organization"];
 		System.Array appsArray = (System.Array)organization["apps"];
-		orginizationName_ = JsonWriter.Serialize(organization["name"]);
+		orginizationName_ = organization["name"].ToString();
 		System.Array customizationArray = (System.Array)organization["customizations"];
 		customizationsInfo_ = "{ }";
 		if(customizationArray.Length > 0)
@@ -86,7 +86,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		}
 		
 		
-		Dictionary<string, object> yogaApplication = (Dictionary<string, object>)appsArray.GetValue(yoga);
+		Dictionary<string, object> yogaApplication = yoga < 0 ? new Dictionary<string, object>() : (Dictionary<string, object>)appsArray.GetValue(yoga);
 		if(yogaApplication.ContainsKey("features")) 
 		{
 			appsInfo_Features_UniMed = JsonWriter.Serialize(yogaApplication["features"]);
@@ -145,7 +145,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 				PlayerPrefs.SetString("email",email_);
 				
 				Dictionary<string, object> organization = (Dictionary<string, object>)responseDictionary["organization"];
-				orginizationName_ = JsonWriter.Serialize (organization["name"]);
+				orginizationName_ = organization["name"].ToString();
 				System.Array customizationArray = (System.Array) organization["customizations"];
 				customizationsInfo_ = "{ }";
 				if(customizationArray.Length>0)
@@ -167,7 +167,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 				if(yoga >= 0)
 				{
 				Dictionary<string, object> yogaApp = (Dictionary<string, object>)apps.GetValue(yoga);
-				appsInfo_Features_UniMed = JsonWriter.Serialize (yogaApp["features"]);
+				appsInfo_Features_UniMed = yogaApp.ContainsKey("features") ? JsonWriter.Serialize (yogaApp["features"]) : "{\"symptom_details\":[],\"survey_question\":{}}";
 				success();
 				}
 				else
@@ -191,7 +191,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		string uid = PlayerPrefs.GetString("mantra_instanceid", System.Guid.NewGuid().ToString());
 		PlayerPrefs.SetString("mantra_instanceid", uid);
 
-		string json =  "{ \"install_guid\":\"" + uid + "\", \"email\":\"" + email + "\", \"password\":\"" + password + "\"}";
+		string json =  JsonWriter.Serialize(new Dictionary<string, string> { { "install_guid", uid }, { "email", email }, { "password", password } });
 		
 		ASCIIEncoding encoding = new ASCIIEncoding();
 
@@ -271,7 +271,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 
 		string postedJson =  "{ \"session_id\":\"" + session_id_ + "\"}";
 
-		WWW interwebs = new WWW(logoutURL, System.Text.Encoding.Unicode.GetBytes(postedJson));
+		WWW interwebs = new WWW(logoutURL, System.Text.Encoding.ASCII.GetBytes(postedJson));
 		yield return interwebs;
 
 		lastRequest_ = "logout";
@@ -282,6 +282,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		{
 			lastRequestSuccess_ = 0;
 			error_ = "Could not connect to the server.";
+			yield break;
 		}
 		
 		JsonReader data = new JsonReader(interwebs.text);
@@ -315,7 +316,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
         while(!interwebs.isDone && (timer < 10))
         {
             timer += Time.deltaTime;
-            yield return new WaitForSeconds(0.05f); 
+            yield return 1;
         }
 		lastRequest_ = "get_preferences";
 		error_ = string.Empty;
@@ -463,9 +464,9 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 
 	IEnumerator uniMedSendEventsCoroutine(string event_, string name_, finishedRequest success, attemptReturnedError error)
 	{
-        string postedJson = "{ \"session_id\":\"" + session_id_ + "\", \"app\":\"universal_meditation\", \"data\":\"" + PersistenceManager.Instance.stringWithinAString(event_) + "\"}";
+        string postedJson = "{ \"session_id\":\"" + session_id_ + "\", \"app\":\"universal_meditation\", \"data\":" + event_ + "}";
 		ASCIIEncoding encoding = new ASCIIEncoding();
-		WWW interwebs = new WWW(sendEventsURL, encoding.GetBytes(cleanUpForJson(postedJson)));
+		WWW interwebs = new WWW(sendEventsURL, encoding.GetBytes(postedJson));
 		yield return interwebs;
 		
 		lastRequest_ = "send_event";
@@ -522,7 +523,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 					} else if(infoWanted == "splash" && lastMod) {
 						JsonReader whyreaderdoyoudothistome = new JsonReader(customizationsInfo_);
 						Dictionary<string, object> ff = whyreaderdoyoudothistome.Deserialize<Dictionary<string, object>>();
-						if(ff.ContainsKey("S"))
+						if(ff.ContainsKey("last_modified"))
 						{
 							lookWantedData = ff["last_modified"].ToString();
 						}
@@ -649,7 +650,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 					}
 				}
 				
-				Dictionary<string, object> appMant = (Dictionary<string, object>)appsArray.GetValue(appIndex);
+				Dictionary<string, object> appMant = appIndex < 0 ? new Dictionary<string, object>() : (Dictionary<string, object>)appsArray.GetValue(appIndex);
 				if(appMant.ContainsKey("features"))
 				{
 						appsInforFeaturesUni = new JsonReader(JsonWriter.Serialize(appMant["features"]));
@@ -677,7 +678,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 					}
 				}
 				
-				Dictionary<string, object> appMant = (Dictionary<string, object>)appsArray.GetValue(appIndex);
+				Dictionary<string, object> appMant = appIndex < 0 ? new Dictionary<string, object>() : (Dictionary<string, object>)appsArray.GetValue(appIndex);
 				if(appMant.ContainsKey("features"))
 				{
 						appsInforFeaturesUni = new JsonReader(JsonWriter.Serialize(((Dictionary<string, object>)appMant["features"])[key]));

@@ -60,13 +60,12 @@ public static class Program
         return ctx.Response.WriteAsync(answer.ToJsonString(Json.Output));
     }
 
-    // The client posts raw JSON (ASCII or UTF-8; logout.php sends UTF-16 little endian without a BOM, as Encoding.Unicode makes it).
+    // The client posts raw JSON (ASCII or UTF-8).
     static async Task<JsonObject?> ReadJson(HttpRequest request)
     {
         using var ms = new MemoryStream();
         await request.Body.CopyToAsync(ms);
-        var b = ms.ToArray();
-        var text = b.Length >= 2 && b[1] == 0 ? Encoding.Unicode.GetString(b) : Encoding.UTF8.GetString(b);
+        var text = Encoding.UTF8.GetString(ms.ToArray());
         return Json.Parse(text) as JsonObject;
     }
 }
@@ -172,7 +171,7 @@ public static class AccountApi
                 }
                 case "send_event":
                 {
-                    // An object: the client strips the escaping of its string.
+                    // An object, as the client sends it.
                     var d = req["data"] as JsonObject;
                     if (d == null || Json.Str(d, "name") == null || Json.Str(d, "timestamp") == null)
                         return Error("The event needs a name and a timestamp.");

@@ -35,6 +35,8 @@ public class OthersTests
 		Assert.True (Call ((ok, error) => Api.getSessInfo (session, ok, error)));
 		Assert.Equal ("alice@example.com", PlayerPrefs.GetString ("email"));
 		Assert.Equal (session, JsonReader.Deserialize<Dictionary<string, object>> (PlayerPrefs.GetString ("login_info"))["session_id"]);
+		session = TestServer.Session ("bob@example.com", "bob123");		//his core_yoga app has no features
+		Assert.True (Call ((ok, error) => Api.getSessInfo (session, ok, error)));
 
 		PlayerPrefs.SetString ("password", "nosub123");
 		session = TestServer.Session ("nosub@example.com", "nosub123");
@@ -53,8 +55,22 @@ public class OthersTests
 		PlayerPrefs.SetString ("login_info", TestServer.Login ("carol@example.com", "carol123").GetRawText ());
 		Api.setUpInformation ();
 		Assert.Equal ("carol@example.com", PlayerPrefs.GetString ("email"));
+		Assert.Equal ("Sample Studio", Api.getInformationFromOrganization ("name", "", false));
 		Assert.Equal ("https://www.wellnessapi.example/splash/sample_studio.png", Api.getInformationFromOrganization ("customizations", "splash", false));
 		Assert.True (Call (Api.uniMedGetData));		//with the stored session
+	}
+
+	[Fact]
+	public void AStoredLoginWithoutTheAppsOrASplashDateReadsAsEmpty ()
+	{
+		TestServer.StartApp ();
+		PlayerPrefs.SetString ("login_info", "{\"email\":\"dan@example.com\",\"session_id\":\"s\",\"organization\":{\"name\":\"Studio\",\"customizations\":[{\"S\":\"splash.png\"}],\"apps\":[]}}");
+		Api.setUpInformation ();
+		Api.getMantraFeaturesFromServer ();
+		Assert.Equal (new[] { "symptom_details", "survey_question" }, Api.serverEventController.Features.Keys);
+		Assert.Equal ("", Api.getInformationFromOrganization ("customizations", "splash", true));
+		Assert.Equal (new[] { "symptom_details", "survey_question" }, Api.getFeaturesFromCache ("").Deserialize<Dictionary<string, object>> ().Keys);
+		Assert.Null (Api.getFeaturesFromCache ("see_and_do"));
 	}
 
 	[Fact]
@@ -124,8 +140,11 @@ public class OthersTests
 			string data = "{\"name\":\"" + parts[0] + "\",\"timestamp\":\"" + parts[1] + "\"}";
 			Assert.True (Call ((ok, error) => Api.uniMedSendEvents (data, parts[0], ok, error)));
 		}
+		string note = "{\"name\":\"noteEdited\",\"timestamp\":\"2019-03-02 09:00:00\",\"data\":{\"description\":\"Felt \\\"calm\\\" \\\\ slow\"}}";
+		Assert.True (Call ((ok, error) => Api.uniMedSendEvents (note, "noteEdited", ok, error)));
 		Assert.True (Call ((ok, error) => Api.uniMedGetLog (new DateTime (2019, 3, 1), new DateTime (2019, 3, 2), ok, error)));
 		Assert.Equal (new Dictionary<string, int> { { "3/1/2019", 2 }, { "3/2/2019", 1 } }, Api.getExerciseCounts ());
+		Assert.Contains ("Felt \\\"calm\\\" \\\\ slow", PersistenceManager.Instance._Data);
 	}
 
 	[Fact]

@@ -104,4 +104,23 @@ public class PartyApiClientTests
 		Assert.Equal (401, received.Code);
 		Assert.Equal ("Invalid session", received.Message);
 	}
+
+	[Fact]
+	public void AnAnswerWithoutAStatusComesBackAsAnError ()
+	{
+		TestServer.StartApp ();
+		string server = Environment.GetEnvironmentVariable ("MANTRA_SERVER");
+		ExceptionWithCode received = null;
+		try
+		{
+			Environment.SetEnvironmentVariable ("MANTRA_SERVER", server + "/api");		//the account API answers: {"error": ...}
+			PersistenceManager.Instance.adapter.partyInfo.Call (new Dictionary<string, string> { { "party", "1" } }, null, (p, tag, error) => received = error);
+			TestServer.Run (() => received != null);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable ("MANTRA_SERVER", server);
+		}
+		Assert.Equal (0, received.Code);
+	}
 }

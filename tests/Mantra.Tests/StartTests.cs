@@ -14,7 +14,7 @@ public class StartTests
 		TestServer.StartApp ();
 		Assert.True (Active ("LoginForm"));
 		Display.Type (Display.Find ("Email", 1), "alice@example.com");
-		Display.Type (Display.Find ("Password", 1), "wrong");
+		Display.Type (Display.Find ("Password", 1), "wrong \"pass\\word\"");
 		TestServer.Click ("LogIn", () => Active ("ErrorOverlay"));
 		Assert.Equal ("Invalid e-mail or password.", PopUpManager.Instance.ErrorLabel.text);
 		Assert.False (PersistenceManager.Instance.LoggedIn);
