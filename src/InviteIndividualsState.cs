@@ -48,7 +48,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
             removeDeleteButtons = true;
         }
 
-        if (PersistenceManager.Instance.IndividualEmails.Count != 0)
+        if (PersistenceManager.Instance.IndividualEmails.Count != 0 && !PersistenceManager.Instance.FromEventManager)
         {
             PopulateEmails();
         }
@@ -64,7 +64,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
 
     void PopulateEmails()
     {
-        EmailButtons.Clear();
+        RemoveButtons();
         NumOfButtons = EmailButtons.Count - 1;
         ButtonCounter = 0;
 
@@ -99,7 +99,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
 
                 if (removeDeleteButtons)
                 {
-                    alreadyInvited.Add(Rsvps[i].email);
+                    alreadyInvited.Add(Rsvps[i].email.ToLower());
                     newButton.transform.FindChild("Delete").gameObject.SetActive(false);
                 }
                 else
@@ -232,7 +232,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
 
         for(int i=0; i < PersistenceManager.Instance.IndividualEmails.Count;i++)
         {
-            if(PersistenceManager.Instance.IndividualEmails[i] == valueToDelete)
+            if(PersistenceManager.Instance.IndividualEmails[i] == valueToDelete.ToLower())
             {
                 PersistenceManager.Instance.IndividualEmails.RemoveAt(i);
                 PersistenceManager.Instance.emailNames.RemoveAt(i);
@@ -316,7 +316,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
 
         for (int i = 0; i < Rsvps.Count; i++)
         {
-            if (!PersistenceManager.Instance.IndividualEmails.Contains(Rsvps[i].email))
+            if (!PersistenceManager.Instance.IndividualEmails.Contains(Rsvps[i].email.ToLower()))
             {
                 PersistenceManager.Instance.IndividualEmails.Add(Rsvps[i].email.ToLower());
                 PersistenceManager.Instance.emailNames.Add(Rsvps[i].firstName);

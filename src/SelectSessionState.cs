@@ -90,6 +90,7 @@ public class SelectSessionState : MonoBehaviour, IStateControl
 		if (!SetIcon)																	//Only do this one time
 		{
 			SetIcon = true;																//check to prevent setting sprite on following iterations
+			Difficulty = "Beginner";													//the column shown, built again when the state is entered again
 			BuildButtons ("Beginner");														//Populate the buttons after picking the Beginner column...
 			SetListIcons ("Beginner");														//Set the icon accordingly.
 		}
@@ -109,7 +110,7 @@ public class SelectSessionState : MonoBehaviour, IStateControl
 	/// <param name="DifficultyCriteria">Difficulty criteria.</param>
 	private void BuildButtons(string DifficultyCriteria)
 	{
-		CustomButtons.Clear ();															//Clear any stale copies...
+		ClearButtons ();																//Clear any stale copies...
 		
 		NumOfButtons = CustomButtons.Count-1;											//Get the number of buttons
 		ButtonCounter = 0;																//Initialize the iteration counter

@@ -248,7 +248,7 @@ public class SelectTimeState : MonoBehaviour, IStateControl
                 GetTime();
                 if (PersistenceManager.Instance.currentParty.Date.Date == DateTime.Now.Date)
                 {
-                    if (SelectedHour < DateTime.Now.Hour || (SelectedHour == DateTime.Now.Hour && SelectedMinute <= DateTime.Now.Minute+6))
+                    if (PersistenceManager.Instance.currentParty.Date <= DateTime.Now.AddMinutes(6))
                     {
                         TimeRetrieved = false;
                         CheckForTime = false;

@@ -89,6 +89,9 @@ public class CreatePartyTests
 		Click ("Next", "SelectSessionState");
 		TestServer.Run (() => Showing ("[Om]"));				//the Beginner mantras first
 		Assert.False (Enabled ("Next"));						//none checked
+		AppStateManager.Instance.PopState ();					//out and in again, no level picked: the list is built again
+		Click ("Next", "SelectSessionState");
+		TestServer.Run (() => Showing ("[Om]"));
 		TestServer.Click ("Custom", () => Showing ("[Evening]"));
 		TestServer.Click ("Evening");
 		Click ("Next", "MakePublicPrivateState");
@@ -137,6 +140,32 @@ public class CreatePartyTests
 		Wait (0.5f);
 		Assert.Contains (Invitations ("carol@example.com", "carol123").EnumerateArray (), p => p.GetProperty ("id").GetString () == id.ToString ());
 		Assert.Equal (3, Api ("alice@example.com", "alice123", "userListForParty", ",\"party\":\"" + id + "\"").GetArrayLength ());
+		Click ("Invite", "ManageInviteState");					//again: Carol is a guest now, not to be deleted or invited again
+		TestServer.Run (() => Showing ("Carol (carol@example.com)"));
+		Assert.False (Display.Find ("carol@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ManageInviteTakesAnEmailInCapitalsOnceAndDeletesIt ()
+	{
+		DateTime start = DateTime.Now.AddHours (2);						//an hour of its own in My Events
+		Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Capitals\",\"start_time\":\"" + start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss") + "\",\"public\":\"false\"");
+		TestServer.LogIn ("alice@example.com", "alice123");
+		Click ("SeeAndDo", "SDMain");
+		Click ("MyEvents", "MyEventsState");
+		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		TestServer.Run (() => Showing ("[Capitals]"));
+		TestServer.Click ("Capitals", () => Showing ("[Party(Clone)]"));
+		Click ("Party(Clone)", "ManageEventState");
+		Click ("Invite", "ManageInviteState");
+		AddInvitee ("Carol", "Carol@Example.com");
+		AddInvitee ("Nora", "nosub@example.com");				//the list is loaded again
+		Assert.Equal (new[] { "alice@example.com", "carol@example.com", "nosub@example.com" }, PersistenceManager.Instance.IndividualEmails);
+		Display.Click (Display.Find ("Carol@Example.com", 1).transform.Find ("Delete").gameObject);
+		TestServer.Run (() => !Showing ("Carol@Example.com"));
+		Click ("Invite", "ManageEventState");
+		Wait (0.5f);
+		Assert.DoesNotContain (Invitations ("carol@example.com", "carol123").EnumerateArray (), p => p.GetProperty ("name").GetString () == "Capitals");
 	}
 
 	[Fact]
@@ -164,6 +193,10 @@ public class CreatePartyTests
 		TestServer.Click ("Delete", () => !Showing ("bob@example.com"));
 		Assert.Equal (new[] { "carol@example.com" }, PersistenceManager.Instance.IndividualEmails);
 		Assert.True (Showing ("Carol (carol@example.com)"));
+		AppStateManager.Instance.PopState ();						//out and in again: one row each
+		AppStateManager.Instance.PushState (Scene.Invite.gameObject);
+		Wait (0.6f);
+		Assert.Single (Display.Show ().Split ('\n'), line => line.Contains ("Carol (carol@example.com)"));
 	}
 
 	[Fact]
@@ -184,8 +217,17 @@ public class CreatePartyTests
 		Assert.Equal (week, Scene.SelectDate.WeekLabel.text);
 
 		DateTime now = DateTime.Now;
-		PickDayAndTime (now.Date.AddHours (now.Hour).AddMinutes (Math.Min (now.Minute + 6, 59)));
+		PickDayAndTime (now.Date.AddHours (now.Hour).AddMinutes (now.Minute > 54 && now.Hour < 23 ? now.Minute + 6 : Math.Min (now.Minute + 6, 59)));	//near an hour's end: the next hour
 		Assert.True (Showing ("Error: \"Start time must be more than six | minutes after current time.\""));
 		Assert.Equal ("SelectTimeState", Top);
+	}
+
+	[Fact]
+	public void AWeekIsNamedByItsSunday ()
+	{
+		NewEvent ();
+		Func<int, DateButton> day = i => Scene.SelectDate.ConstDaysOfTheWeek[i].GetComponent<DateButton> ();
+		while (day (0).Month == day (6).Month) TestServer.Click ("RightArrow");	//to a week across two months
+		Assert.Equal ("Week of " + new DateTime (day (0).Year, day (0).Month, day (0).Day).ToString ("MMMM d, yyyy", CultureInfo.InvariantCulture), Scene.SelectDate.WeekLabel.text);
 	}
 }
