@@ -81,6 +81,7 @@ public class FindEventsState : MonoBehaviour, IStateControl
         }
         else
         {
+            Badge.SetActive(false);
             InvitationText.color = Color.gray;
             InvitationsButton.GetComponent<BoxCollider>().enabled = false;
             InvitationsButton.GetComponent<UIButtonColor>().enabled = false;

@@ -60,6 +60,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		currentParty = PersistenceManager.Instance.TempNote;
 		Title.text = currentParty.Title;
 		Icon = PersistenceManager.Instance.GetIcon(currentParty.Difficulty, currentParty.Visibility);
+		Destroy(thisIcon);
 		thisIcon = Instantiate(Icon) as GameObject;
 		thisIcon.transform.parent = gameObject.transform;
 		thisIcon.transform.localScale = Icon.transform.localScale;
@@ -159,10 +160,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		if(OverlayReady)
 		{
 			Note thisParty = PersistenceManager.Instance.TempNote;
-			if(PersistenceManager.Instance.CheckForCustomMantra(thisParty.Agenda))
-			{
-				PartyContainsCustomMantra = true;
-			}
+			PartyContainsCustomMantra = PersistenceManager.Instance.CheckForCustomMantra(thisParty.Agenda);
 			
 			ScaleVerifyOverlay = true;
 			OverlayReady = false;
@@ -244,6 +242,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		UserPartiesCallback callback = delegate( List<Party> parties, object tag, ExceptionWithCode error ) {			
 			if ( error != null ) 
 			{
+				PopUpManager.Instance.CreateErrorOverlay("*Error* unable to join Party.");
 				return;
 			}
 			
@@ -272,7 +271,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 				Double endTime = newParties[i].Duration/60;
 				Double currentPartyEnd = currentParty.Duration;
 				if(newParties[i].StartTime >= today){
-					if((currentPartyStartTime >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) <= newParties[i].StartTime.AddMinutes(endTime))){
+					if((currentPartyStartTime >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime <= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(endTime))){
 						PopUpManager.Instance.CreateErrorOverlay("The party can not be joined. \nParty duration overlaps another party.");
 						return;
 					}
@@ -319,6 +318,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		
 		PersistenceManager.Instance.filesDownloaded = 0;
 		DownloadingCustomMantras = true;
+		TimeOutCheck = 0;
 		PopUpManager.Instance.EditStatus("Downloading Party Mantras");
 		for(int i=0; i<Mantras.Count; i++)
 		{
@@ -351,6 +351,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 				if(!System.IO.File.Exists(fileName))
 				{
 					MantrasVerified = false;
+					break;
 				}else{
 					MantrasVerified = true;
 				}
@@ -479,6 +480,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 				
 				if(TimeOutCheck >=5)
 				{
+					DownloadingCustomMantras = false;
 					AppStateManager.Instance.PopState();
 				}
 				

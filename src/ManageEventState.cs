@@ -42,6 +42,7 @@ public class ManageEventState : MonoBehaviour, IStateControl {
 		PersistenceManager.Instance.TempPartyID = int.Parse(currentParty.PartyID);
 		Title.text = currentParty.Title;
 		Icon = PersistenceManager.Instance.GetIcon(currentParty.Difficulty, currentParty.Visibility);
+		Destroy(thisIcon);
 		thisIcon = Instantiate(Icon) as GameObject;
 		thisIcon.transform.parent = gameObject.transform;
 		thisIcon.transform.localScale = Icon.transform.localScale;

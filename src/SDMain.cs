@@ -198,6 +198,10 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 				this.Invitations.text = text;
 			}
 		}
+		else
+		{
+			this.Badge.SetActive(false);
+		}
 	}
 
 	private void OnButtonPressed(GameObject thisButton)
@@ -441,6 +445,7 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 
 	public void PartyReady(List<Party> newParties)
 	{
+		base.StopCoroutine("TimeOut");
 		this.Parties = newParties;
 		if (this.Parties.Count > 0)
 		{

@@ -115,6 +115,7 @@ public class MyEventsTests : PartyTest
 		Assert.Equal (new[] { true, false }, buttons ("Mine"));
 		Assert.Equal (new[] { false, true }, buttons ("Theirs"));
 		Assert.Equal (new[] { false, false }, buttons ("Gone"));
+		Assert.Single (Scene.ManageEvent.transform.Cast<Transform> (), child => child.tag == "Party");		//the last party's icon only
 	}
 
 	[Fact]

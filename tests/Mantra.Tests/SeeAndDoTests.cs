@@ -272,6 +272,23 @@ public class SeeAndDoTests : PartyTest
 		TestServer.Click ("RSVP", () => GameObject.Find ("VerifyOk") != null);
 		TestServer.Click ("VerifyOk", () => PopUpManager.Instance.ErrorOverlay.activeSelf);
 		Assert.Equal ("Unable to join that close to the start time.", PopUpManager.Instance.ErrorLabel.text);
+
+		Join ("alice", Party ("carol", "Inside", Tomorrow.AddDays (1).AddHours (10), 2));
+		Party ("bob", "Around", Tomorrow.AddDays (1).AddHours (9), 1, 120);			//starts before Inside and ends after it
+		LogIn ("alice");
+		FindList ("Beginner", Tomorrow.AddDays (1));
+		Assert.Equal ("The party can not be joined. \nParty duration overlaps another party.", RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => OnTop (Scene.MyEvents)));
+	}
+
+	[Fact]
+	public void AJoinWhoseCheckOfTheUsersPartiesFailsEndsInAnError ()
+	{
+		Party ("bob", "Unchecked", Tomorrow.AddHours (9));
+		LogIn ("alice");
+		FindList ("Beginner", Tomorrow);
+		PersistenceManager.Instance.adapter.SessionId = "ended";
+		Assert.Equal ("*Error* unable to join Party.", RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => false));
+		Assert.False (PopUpManager.Instance.StatusOverlay.activeSelf);
 	}
 
 	[Fact]
@@ -285,6 +302,67 @@ public class SeeAndDoTests : PartyTest
 		Assert.Null (RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => OnTop (Scene.MyEvents)));
 		Assert.Equal ("RIFF", File.ReadAllText (Application.persistentDataPath + "/RecordedAudio/c7.wav"));
 		Assert.Equal ("1", (string) Api ("alice", "rsvpList")[0]["accepted"]);
+
+		Party ("bob", "Plain", Tomorrow.AddHours (12));								//then one without custom mantras
+		TestServer.Click ("Exit", () => OnTop (Scene.Main));
+		FindList ("Beginner", Tomorrow);
+		TestServer.Run (() => Titles (Scene.FindAnEvent.HourButtons).Contains ("Plain"));
+		Assert.Null (RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => OnTop (Scene.MyEvents)));
+	}
+
+	static string Custom (string id, string url)
+	{
+		return "{\"id\":\"" + id + "\",\"title\":\"" + id + "\",\"difficulty\":\"Custom\",\"beads\":10,\"malas\":1,\"clip_length\":3,\"url\":\"" + url + "\"}";
+	}
+
+	[Fact]
+	public void APartyWithACustomMantraThatCannotBeDownloadedIsNotJoined ()
+	{
+		string file = (string) Api ("bob", "uploadData", "name", "own.wav", "data", "UklGRg==", "encoding", "base64")["dataUrl"];
+		string missing = file.Replace ("/files/", "/files/9");
+		Party ("bob", "Missing", Tomorrow.AddHours (9), 4, 10, "{\"id\":\"s2\",\"title\":\"Two\",\"session_mantras\":{\"0\":" + Custom ("m8", missing) + ",\"1\":" + Custom ("m9", file) + "}}");
+		LogIn ("alice");
+		FindList ("Custom", Tomorrow);
+		Assert.Equal ("Party Mantras not present", RsvpVerify (Scene.FindAnEvent.HourButtons[0], () => OnTop (Scene.MyEvents)));
+		Assert.Empty (Api ("alice", "rsvpList").AsArray ());
+	}
+
+	[Fact]
+	public void AfterACustomMantraDownloadTimesOutPartiesCanBeOpenedAgain ()
+	{
+		Party ("bob", "Slow", Tomorrow.AddHours (9), 4, 10, Custom ("m10", "http://127.0.0.1/files/1"));
+		LogIn ("alice");
+		FindList ("Custom", Tomorrow);
+		var silent = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, 0);
+		silent.Start ();
+		//once the join has checked the user's parties, the server answers no more: the mantra's download hangs
+		PersistenceManager.Instance.adapter.userParties.RegisterCallback ((parties, tag, error) => Environment.SetEnvironmentVariable ("MANTRA_SERVER", "http://" + silent.LocalEndpoint));
+		Display.Click (Scene.FindAnEvent.HourButtons[0].transform.Find ("RSVP").gameObject);
+		TestServer.Run (() => OnTop (Scene.JoinEvent));
+		TestServer.Click ("RSVP", () => GameObject.Find ("VerifyOk") != null);
+		Display.Click (Display.Find ("VerifyOk", 1));
+		TestServer.Run (() => OnTop (Scene.FindAnEvent), 30f);
+		Display.Click (Scene.FindAnEvent.HourButtons[0].transform.Find ("RSVP").gameObject);
+		TestServer.Run (() => OnTop (Scene.JoinEvent));
+		int frame = Time.frameCount;
+		TestServer.Run (() => Time.frameCount > frame + 120 || !OnTop (Scene.JoinEvent), 30f);
+		Assert.True (OnTop (Scene.JoinEvent));
+		silent.Stop ();
+	}
+
+	[Fact]
+	public void FeaturedPartiesFetchedOnTheRetryBringNoConnectionError ()
+	{
+		Party ("bob", "Retried", Tomorrow.AddHours (9));
+		LogIn ("alice");
+		string session = PersistenceManager.Instance.adapter.SessionId;
+		PersistenceManager.Instance.adapter.SessionId = "ended";						//the first fetch fails
+		Open ("SeeAndDo", Scene.SeeAndDo);
+		PersistenceManager.Instance.adapter.SessionId = session;
+		TestServer.Run (() => Scene.SeeAndDo.FeatureButtons.Count == 3);
+		int frame = Time.frameCount;
+		TestServer.Run (() => Time.frameCount > frame + 300 || PopUpManager.Instance.ErrorOverlay.activeSelf, 30f);
+		Assert.False (PopUpManager.Instance.ErrorOverlay.activeSelf);
 	}
 
 	class Counts : MonoBehaviour
