@@ -104,6 +104,7 @@ public class UIInputExtended : MonoBehaviour
 			if (selectionStart < 0)
 			{
 				mSelection.x = mSelection.y = -1f;
+				return mSelection;
 			}
 			
 			if (selectionStart < caratTextPosition)
@@ -414,7 +415,7 @@ public class UIInputExtended : MonoBehaviour
 			if (Input.GetKeyDown(KeyCode.End))
 			{
 				ShiftSelection();
-				SetCaratTo(mInput.text.Length);
+				SetCaratTo(GetText(false).Length);
 			}
 			
 			// mouse hold down ; for text selection
@@ -715,7 +716,7 @@ public class UIInputExtended : MonoBehaviour
 	}
 	int LinePosToStringPos(int line, int pos, bool splitBySpace)
 	{
-		string str = GetFormattedText (GetText (false), true);
+		string str = GetFormattedText (GetText (false), splitBySpace);
 		
 		string[] lines = str.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		
@@ -827,6 +828,8 @@ public class UIInputExtended : MonoBehaviour
 				
 				if (isPressed && textSelection)
 				{
+					if (mInput.selected)
+						UpdateInput(false); // OnSelect reads the text from the label: without the classic carat
 					mInput.selected = true;
 					OnSelect(true);
 					
@@ -871,7 +874,7 @@ public class UIInputExtended : MonoBehaviour
 						return;
 					}
 					
-					if (!mForceSelect && !mInput.selected)
+					if (caratLabel && !mForceSelect && !mInput.selected)
 						NGUITools.SetActive(caratLabel.gameObject, false);
 					
 					UITextCursor.Hide();
@@ -960,7 +963,8 @@ public class UIInputExtended : MonoBehaviour
 					mInput.text = mText;
 			}
 			
-			NGUITools.SetActive(caratLabel.gameObject, false);
+			if (caratLabel)
+				NGUITools.SetActive(caratLabel.gameObject, false);
 			if(selectedState)
 				selectedState.alpha = 0;
 		}
@@ -998,8 +1002,9 @@ public class UIInputExtended : MonoBehaviour
 				}
 				else
 				{
-					// carat position corresponds to label's position
-					beforeCarat.Insert(0, mLabel.text);
+					// carat position corresponds to label's position (" " is an empty text's)
+					if (mLabel.text != " ")
+						beforeCarat.Insert(0, mLabel.text);
 					afterCarat.Remove(0, afterCarat.Length);
 				}
 				
@@ -1037,7 +1042,7 @@ public class UIInputExtended : MonoBehaviour
 			UpdateInput(false);
 			mForceSelect = true;
 			
-			if (!GetActive(caratLabel.gameObject))
+			if (caratLabel && !GetActive(caratLabel.gameObject))
 				NGUITools.SetActive(caratLabel.gameObject, true);
 		}
 	}
@@ -1049,7 +1054,7 @@ public class UIInputExtended : MonoBehaviour
 		{
 			string str = GetFormattedText (GetText (false), true);
 			
-			int nOf = str.LastIndexOf(" ");
+			int nOf = str.LastIndexOfAny(new char[] {' ', '\n'}, Mathf.Max(caratTextPosition - 1, 0));
 			
 			if (nOf < 0)
 				nOf = 0;
@@ -1072,7 +1077,7 @@ public class UIInputExtended : MonoBehaviour
 				if (nPos.Length == 2)
 				{
 					selectionStart = nOf;
-					SetCaratTo(LinePosToStringPos(nPos[0], nPos[1], true));
+					SetCaratTo(LinePosToStringPos(nPos[0], nPos[1], false));
 					mMouseSelect = true;
 				}
 			}
@@ -1121,7 +1126,8 @@ public class UIInputExtended : MonoBehaviour
 		mMenuSelect = menuSelect;
 		mForceSelect = true;
 		UICamera.selectedObject = gameObject;
-		NGUITools.SetActive(caratLabel.gameObject, true);
+		if (caratLabel)
+			NGUITools.SetActive(caratLabel.gameObject, true);
 	}
 	public void MoveCaratLeft()
 	{
@@ -1157,7 +1163,8 @@ public class UIInputExtended : MonoBehaviour
 	}
 	public void SetCaratTo(int line, int pos)
 	{
-		string str = GetFormattedText (GetText (false), false);
+		string text = GetText (false);
+		string str = GetFormattedText (text, false);
 		
 		string[] lineArray = str.Split(mSplit, System.StringSplitOptions.None);
 		
@@ -1182,6 +1189,10 @@ public class UIInputExtended : MonoBehaviour
 			if (j < lineArray.Length - 1)
 				afterCarat.Append("\n");
 		}
+		
+		// the carat's place is taken from the lines as shown, the text from the text (a wrap is no new line)
+		afterCarat = new StringBuilder(text.Substring(beforeCarat.Length));
+		beforeCarat = new StringBuilder(text.Substring(0, beforeCarat.Length));
 		
 		SpringDragPanelToCarat();
 		ResetBlink();
@@ -1208,7 +1219,7 @@ public class UIInputExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Can't actually calculate 'empty' text.
-				Bounds bBounds = GetTextBounds(caratChar);
+				Bounds bBounds = GetTextBounds(mCaratChar);
 				bBounds.center = new Vector3(bBounds.center.x - bBounds.extents.x * .5f, bBounds.center.y, bBounds.center.z);
 				bBounds.size = new Vector3(0, bBounds.size.y, bBounds.size.z);
 				
@@ -1237,7 +1248,7 @@ public class UIInputExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Can't actually calculate 'empty' text.
-				Bounds bBounds = GetTextBoundsLocal(caratChar);
+				Bounds bBounds = GetTextBoundsLocal(mCaratChar);
 				bBounds.center = new Vector3(bBounds.center.x - bBounds.extents.x * .5f, bBounds.center.y, bBounds.center.z);
 				bBounds.size = new Vector3(0, bBounds.size.y, bBounds.size.z);
 				
@@ -1295,11 +1306,13 @@ public class UIInputExtended : MonoBehaviour
 	}
 	string mFormatted;
 	string mFText;
+	bool mFFromInput;
 	
 	public string GetFormattedText(string text, bool fromInput)
 	{
-		if (mFText != text)
+		if (mFText != text || mFFromInput != fromInput)
 		{
+			mFFromInput = fromInput;
 			if (fromInput)
 			{
 				string before = mInput.text;
@@ -1360,7 +1373,7 @@ public class UIInputExtended : MonoBehaviour
 	public void SelectAll()
 	{
 		selectionStart = 0;
-		SetCaratTo(mInput.text.Length);
+		SetCaratTo(GetText(false).Length);
 	}
 	
 	public void Reset()

@@ -65,6 +65,7 @@ public class UILabelExtended : MonoBehaviour
 	private string mNumLinesText;
 	private string mFormatted;
 	private string mFText;
+	private bool mFFromInput;
 	private string[] mSplit = new string[] { "\n" };
 	private string[] mSplitSpace = new string[] { " " };
 	
@@ -145,6 +146,7 @@ public class UILabelExtended : MonoBehaviour
 			if (selectionStart < 0)
 			{
 				mSelection.x = mSelection.y = -1f;
+				return mSelection;
 			}
 			
 			// Check if the selection has started before the carat position, which is normal.
@@ -310,7 +312,7 @@ public class UILabelExtended : MonoBehaviour
 			caratLabel.font = mFont;
 			caratLabel.text = mCaratChar;
 			caratLabel.depth = mLabel.depth + 1;
-			caratLabel.color = Color.clear;
+			caratLabel.color = mLabel.color;
 			go.transform.localScale = mLabel.transform.localScale;
 			
 			// Disable by default.
@@ -746,7 +748,7 @@ public class UILabelExtended : MonoBehaviour
 	int LinePosToStringPos(int line, int pos, bool splitBySpace)
 	{
 		// Get the text bounds.
-		string text = GetFormattedText(GetText(), true);
+		string text = GetFormattedText(GetText(), splitBySpace);
 		
 		// Split the text.
 		string[] lines = text.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
@@ -968,6 +970,10 @@ public class UILabelExtended : MonoBehaviour
 				// Update the current selected text box.
 				current = this;
 				
+				// Activate the carat character.
+				if (caratLabel != null)
+					caratLabel.enabled = true;
+				
 				// Remove the beforeCarat content.
 				if (beforeCarat.Length > 0)
 					beforeCarat.Remove(0, beforeCarat.Length);
@@ -1021,8 +1027,8 @@ public class UILabelExtended : MonoBehaviour
 			// Get the formatted text.
 			string text = GetFormattedText(GetText(), true);
 			
-			// Get the last space position starting from the right.
-			int pos = text.LastIndexOf(" ");
+			// Get the last space or new line before the carat (which the press put under the mouse).
+			int pos = text.LastIndexOfAny(new char[] { ' ', '\n' }, Mathf.Max(caratTextPosition - 1, 0));
 			
 			if (pos < 0)
 				pos = 0;
@@ -1054,7 +1060,7 @@ public class UILabelExtended : MonoBehaviour
 				selectionStart = pos;
 				
 				// Set the carat position.
-				SetCaratTo(LinePosToStringPos(result[0], result[1], true));
+				SetCaratTo(LinePosToStringPos(result[0], result[1], false));
 				
 				// Tell the mouse movement it's okay to select the text.
 				mMouseSelect = true;
@@ -1212,7 +1218,8 @@ public class UILabelExtended : MonoBehaviour
 	public void SetCaratTo(int line, int pos)
 	{
 		// Get the formatted text.
-		string useText = GetFormattedText(GetText(), false);
+		string text = GetText();
+		string useText = GetFormattedText(text, false);
 		
 		// Split the text up by lines.
 		string[] lines = useText.Split(mSplit, StringSplitOptions.None);
@@ -1245,6 +1252,10 @@ public class UILabelExtended : MonoBehaviour
 			if (i < lines.Length - 1)
 				afterCarat.Append("\n");
 		}
+		
+		// Keep the text itself: the lines only give the carat's place, as a wrapped line ends in no new line of the text.
+		afterCarat = new StringBuilder(text.Substring(beforeCarat.Length));
+		beforeCarat = new StringBuilder(text.Substring(0, beforeCarat.Length));
 	}
 	
 	/// <summary>
@@ -1431,9 +1442,11 @@ public class UILabelExtended : MonoBehaviour
 	/// <param name="fromInput">If set to <c>true</c> from input.</param>
 	public string GetFormattedText(string text, bool fromInput)
 	{
-		// Check if the contents of the text has changed.
-		if (mFText != text)
+		// Check if the contents of the text or its source has changed.
+		if (mFText != text || mFFromInput != fromInput)
 		{
+			mFFromInput = fromInput;
+			
 			// Check if this is coming from the input.
 			if (fromInput)
 			{

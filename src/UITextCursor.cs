@@ -47,8 +47,8 @@ public class UITextCursor : MonoBehaviour
 			uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
 		}
 
-        // Enable the component.
-        enabled = true;
+        // Disable the component until Show (the sprite is hidden).
+        enabled = false;
     }
 
     // Update by frame.
@@ -85,6 +85,7 @@ public class UITextCursor : MonoBehaviour
             {
                 pos.x -= Screen.width  * 0.5f;
                 pos.y -= Screen.height * 0.5f;
+                mTrans.localPosition = pos;
             }
         }
     }

@@ -188,6 +188,7 @@ public class UITextMenu : MonoBehaviour
 
 			mPos.x -= Screen.width  * 0.5f;
 			mPos.y -= Screen.height * 0.5f;
+			mTrans.localPosition = mPos;
 		}
 	}
 

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -35,6 +37,13 @@ public class TextControlTests
 		Frames ();
 	}
 
+	static void DoubleClick (GameObject go, int column, int line = 0)
+	{
+		Frames (16);
+		Display.DoubleClick (go, Display.Glyph (go, column, line));
+		Frames ();
+	}
+
 	static string[] Menu ()
 	{
 		return Display.Find ("Drop-down List", 1).GetComponentsInChildren<BoxCollider> ().Select (c => c.name + (c.enabled ? "" : " (off)")).ToArray ();
@@ -51,6 +60,9 @@ public class TextControlTests
 	public void TypingPutsTheCaretAfterTheTextAndBackspaceDeletesBeforeIt ()
 	{
 		TestServer.StartApp ();
+		Click (Email, 0);
+		Click (Email, 0);								// into the empty field that has the focus: nothing added
+		Frames (16);
 		Display.Type (Email, "hello big");
 		Assert.Equal (9, Input.caratTextPosition);
 		Display.Type (Email, " world");
@@ -124,6 +136,9 @@ public class TextControlTests
 		Display.DoubleClick (Email, Display.Glyph (Email, 30, 0));
 		Frames ();
 		Assert.Equal ("world", Input.selectedText);
+		DoubleClick (Email, 8);
+		DoubleClick (Email, 8);							// from the word's start to the mouse
+		Assert.Equal ("big", Input.selectedText);
 	}
 
 	[Fact]
@@ -164,6 +179,8 @@ public class TextControlTests
 		UILabelExtended selectable = Scene.ExtendLabel (label);
 
 		Click (go, 40);
+		UILabel carat = Display.Find ("Description_Carat", 1).GetComponent<UILabel> ();
+		Assert.True (carat.enabled && carat.alpha == 1f);
 		Key ("LeftShift+LeftArrow", 7);
 		Assert.Equal ("breathe", selectable.selectedText);
 		Click (go, 40, 0, 1);
@@ -179,6 +196,17 @@ public class TextControlTests
 		Click (Email, 30);
 		Key ("LeftControl+V");
 		Assert.Equal ("breatheSit quietly and breathe", Text);
+		Assert.Equal ("Sit quietly and breathe", label.text);
+
+		DoubleClick (go, 10);
+		DoubleClick (go, 10);
+		Assert.Equal ("quietly", selectable.selectedText);
+		label.lineWidth = 6;							// 12 glyphs a line: "Sit quietly" over "and breathe"
+		Click (go, 1, 1);
+		Assert.Equal (14, selectable.caratTextPosition);
+		DoubleClick (go, 10, 1);
+		DoubleClick (go, 10, 1);
+		Assert.Equal ("breathe", selectable.selectedText);
 		Assert.Equal ("Sit quietly and breathe", label.text);
 	}
 
@@ -210,5 +238,79 @@ public class TextControlTests
 		var boxes = Email.GetComponentsInChildren<UITexture> ().Where (t => t.alpha > 0f).OrderBy (t => t.name)
 			.Select (t => (Vector2) t.transform.localPosition + " " + (Vector2) t.transform.localScale).ToArray ();
 		Assert.Equal (new[] { new Vector2 (-16.5f, 0f) + " " + new Vector2 (3f, 1f), new Vector2 (-19f, -1f) + " " + new Vector2 (2f, 1f) }, boxes);
+
+		DoubleClick (Email, 5, 1);
+		DoubleClick (Email, 5, 1);
+		Assert.Equal ("second", Input.selectedText);
+	}
+
+	[Fact]
+	public void AWrappedLineIsNoNewLineOfTheText ()
+	{
+		TestServer.StartApp ();
+		UILabel label = Email.GetComponent<UIInput> ().label;
+		label.multiLine = true;
+		label.lineWidth = 5;							// 10 glyphs a line: "hello big" over "world"
+		Email.GetComponent<UIInput> ().text = "hello big world";
+		Click (Email, 2, 1);
+		Assert.Equal (13, Input.caratTextPosition);
+		Key ("UpArrow");
+		Assert.Equal (3, Input.caratTextPosition);
+		Assert.Equal ("hello big world", Text);
+	}
+
+	[Fact]
+	public void HoveringAnInputShowsTheTextCursor ()
+	{
+		TestServer.StartApp ();
+		UICamera.Point (Email);
+		Frames ();
+		Assert.Equal (1f, Display.Find ("TextCursor", 1).GetComponent<UISprite> ().alpha);
+	}
+
+	// A multi-line input with the classic carat (a character in its text), beside the login form's
+	static UIInputExtended Classic ()
+	{
+		GameObject go = new GameObject ("Note");
+		go.SetActive (false);
+		go.transform.SetParent (Email.transform.parent, false);
+		go.AddComponent<BoxCollider> ();
+		UIInput input = go.AddComponent<UIInput> ();
+		input.label = new GameObject ("NoteText").AddComponent<UILabel> ();
+		input.label.transform.SetParent (go.transform, false);
+		input.label.font = Email.GetComponent<UIInput> ().label.font;
+		UIInputExtended classic = Scene.ExtendInput (input, 40f, 3f);
+		classic.useClassicCarat = true;
+		go.SetActive (true);
+		return classic;
+	}
+
+	[Fact]
+	public void TheClassicCaratStaysOutOfTheText ()
+	{
+		TextWriter stderr = Console.Error, errors = new StringWriter ();
+		Console.SetError (errors);
+		try
+		{
+			TestServer.StartApp ();
+			UIInputExtended note = Classic ();
+			GameObject go = note.gameObject;
+			Display.Type (go, "hello");					// and Enter: a new line
+			Key ("Home");
+			Key ("LeftControl+A");
+			Assert.Equal ("hello\n", note.selectedText);
+			Click (go, 1);								// the carat blinked off
+			Assert.Equal (2, note.caratTextPosition);
+			Frames (16);
+			Key ("RightArrow");							// the carat shows
+			Display.Click (go, 0, Display.Glyph (go, 3, 0));
+			Click (Email, 0);
+			Assert.Equal ("hello\n", go.GetComponent<UIInput> ().text);
+		}
+		finally
+		{
+			Console.SetError (stderr);
+		}
+		Assert.DoesNotContain ("Exception", errors.ToString ());
 	}
 }
