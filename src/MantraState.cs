@@ -333,6 +333,11 @@ public class MantraState : MonoBehaviour, IStateControl
 	
 	private void OnApplicationPause(bool left) 
 	{
+		if(!left)
+		{
+			return;
+		}
+		
 		if( !PersistenceManager.Instance.SeeAndDoSessionReady )
 		{
 			Pause_Click();	
@@ -713,7 +718,7 @@ public class MantraState : MonoBehaviour, IStateControl
 	{
 		if(Input.GetKeyDown(KeyCode.UpArrow))
 		{
-			OnApplicationPause(false);
+			OnApplicationPause(true);
 		}
 
 		if(AudioManager.Instance.moveBead)
@@ -762,9 +767,9 @@ public class MantraState : MonoBehaviour, IStateControl
 			
 			TimeSpan DiffDate = currentPartyDate.Subtract(adjustedDate);
 			
-			if(DiffDate.Seconds > 0)
+			if(DiffDate.TotalSeconds > 0)
 			{
-				CountDownLabel.text = DiffDate.Seconds.ToString();
+				CountDownLabel.text = ((int)DiffDate.TotalSeconds).ToString();
 				
 				if(int.Parse(CountDownLabel.text) == 0)
 				{

@@ -322,6 +322,12 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 					{
 						FillInTheField(d);
 					}
+					
+					// the processed parties were removed: the next party has moved to this index
+					if(MultipleParties.Count > 1)
+					{
+						d--;
+					}
 				}
 				
 			}
@@ -427,8 +433,8 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 		thisNote.numAttending = newParty.NumberParticipants;
 				
         thisNote.Date = theHour;
-		int durationSecond = newParty.Duration / 60;
-		thisNote.Duration = durationSecond;
+		int Newduration = (int)Math.Ceiling((float)((float)newParty.Duration / (float)60));
+		thisNote.Duration = Newduration;
 
 		
 		
@@ -482,7 +488,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			
 			if(newFieldButton.ActiveNotes.Count > 0)
 			{
-				if(theHour.Hour == newFieldButton.ActiveNotes[0].GetComponent<Note>().Hour && IsDayFree(thisFieldButton, partyDayOfWeek))
+				if(theHour.Hour == newFieldButton.ActiveNotes[0].GetComponent<Note>().Hour && IsDayFree(newFieldButton, partyDayOfWeek))
 				{
 					noExistingField = false;
 					thisFieldButton = newFieldButton;
@@ -1111,6 +1117,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 	public void PartyReady(List<Party> newParties)
 	{
 		StopCoroutine("Reconnect");
+		StopCoroutine("TimeOut");
 		
 		Parties = newParties;
 		
@@ -1439,6 +1446,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			{
 				RemoveNoteView = false;
 				DestroyImmediate(thisNoteView);
+				NoteFieldButtons.Clear();
 				NoteReady = true;
 			}
 			else

@@ -179,6 +179,8 @@ public class MantraTests
 		Assert.False (Shown ("Resume"));
 		Assert.Equal ("Om", Text ("MantraTitle"));
 		Assert.InRange (int.Parse (Text ("CountDownLabel")), 1, 4);
+		TestServer.Run (() => !Shown ("CountDown"));
+		Assert.True (DateTime.Now.Add (PersistenceManager.Instance.Offset) >= PersistenceManager.Instance.currentPartyDate);		//not a second early
 		Assert.Equal (0, AudioManager.Instance.currentBead);
 		TestServer.Run (() => Text ("CurrentBeads") == "1", 10);
 		Assert.True (DateTime.Now.Add (PersistenceManager.Instance.Offset) > PersistenceManager.Instance.currentPartyDate.AddSeconds (-1));

@@ -136,4 +136,47 @@ public class MyEventsTests : PartyTest
 		Assert.Equal ("Staying", Assert.Single (Scene.MyEvents.NoteToRemove).name);
 		Assert.Single (Api ("bob", "rsvpListParty", "party", party).AsArray ());
 	}
+
+	[Fact]
+	public void TwoPartiesOfADayAndHourLeaveTheNextDaysPartyAtThatHourShown ()
+	{
+		DateTime sunday = Tomorrow.AddDays (7 - (int) Tomorrow.DayOfWeek);
+		Party ("alice", "First", sunday.AddHours (9));
+		Party ("alice", "Second", sunday.AddHours (9));
+		Party ("alice", "Monday", sunday.AddDays (1).AddHours (9));
+		LogIn ("alice");
+		MyWeek (sunday);
+		Assert.Equal (new[] { "First", "Monday", "Second" }, Scene.MyEvents.NoteToRemove.Select (note => note.name).OrderBy (name => name));
+	}
+
+	[Fact]
+	public void ANoteViewOpenedAgainPlacesItsRowAsBefore ()
+	{
+		Party ("alice", "Again", Tomorrow.AddHours (9));
+		LogIn ("alice");
+		MyWeek (Tomorrow);
+		TestServer.Run (() => !AppStateManager.Instance.Transitioning);
+		TestServer.Click ("Again", () => Scene.MyEvents.NoteReady);
+		Vector3 row = Scene.MyEvents.NoteFieldButtons.Last ().transform.localPosition;
+		TestServer.Click ("CancelNote", () => Scene.MyEvents.thisNoteView == null);
+		TestServer.Click ("Again", () => Scene.MyEvents.NoteReady);
+		Assert.Equal (row, Scene.MyEvents.NoteFieldButtons.Last ().transform.localPosition);
+	}
+
+	[Fact]
+	public void AWeekLoadedOnTheRetryAfterAFailureShowsNoConnectionErrorLater ()
+	{
+		LogIn ("alice");
+		Open ("SeeAndDo", Scene.SeeAndDo);
+		string server = Environment.GetEnvironmentVariable ("MANTRA_SERVER");
+		Environment.SetEnvironmentVariable ("MANTRA_SERVER", "http://127.0.0.1:9");
+		float start = Time.time;
+		Shown (() =>
+		{
+			TestServer.Click ("MyEvents", () => Time.time > start + 1);		//the first fetch has gone to no server, the retry comes after two seconds
+			Environment.SetEnvironmentVariable ("MANTRA_SERVER", server);
+		});
+		TestServer.Run (() => Time.time > start + 15, 30);
+		Assert.False (PopUpManager.Instance.ErrorOverlay.activeSelf);
+	}
 }
