@@ -49,6 +49,19 @@ public class CreatePartyTests
 		TestServer.Click ("Next");
 	}
 
+	/// <summary>Logs in, opens alice's party of that name (starting then) from My Events, then Manage's Invite.</summary>
+	static void ManageInvite (string name, DateTime start)
+	{
+		TestServer.LogIn ("alice@example.com", "alice123");
+		Click ("SeeAndDo", "SDMain");
+		Click ("MyEvents", "MyEventsState");
+		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		TestServer.Run (() => Showing ("[" + name + "]"));
+		TestServer.Click (name, () => Showing ("[Party(Clone)]"));
+		Click ("Party(Clone)", "ManageEventState");
+		Click ("Invite", "ManageInviteState");
+	}
+
 	static void AddInvitee (string name, string email)
 	{
 		TestServer.Click ("Add", () => Showing ("[OkAddOverlay]"));
@@ -124,14 +137,7 @@ public class CreatePartyTests
 		DateTime start = DateTime.Now.AddHours (1);
 		int id = Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Shared\",\"start_time\":\"" + start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss") + "\",\"public\":\"false\"").GetProperty ("party").GetInt32 ();
 		Api ("alice@example.com", "alice123", "rsvpCreate", ",\"party\":\"" + id + "\",\"email\":\"bob@example.com\"");
-		TestServer.LogIn ("alice@example.com", "alice123");
-		Click ("SeeAndDo", "SDMain");
-		Click ("MyEvents", "MyEventsState");
-		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
-		TestServer.Run (() => Showing ("[Shared]"));
-		TestServer.Click ("Shared", () => Showing ("[Party(Clone)]"));
-		Click ("Party(Clone)", "ManageEventState");
-		Click ("Invite", "ManageInviteState");
+		ManageInvite ("Shared", start);
 		TestServer.Run (() => Showing ("Bob (bob@example.com)"));
 		Assert.False (Display.Find ("bob@example.com", 1).transform.Find ("Delete").gameObject.activeSelf);
 		AddInvitee ("Carol", "carol@example.com");
@@ -150,14 +156,7 @@ public class CreatePartyTests
 	{
 		DateTime start = DateTime.Now.AddHours (2);						//an hour of its own in My Events
 		Api ("alice@example.com", "alice123", "partyCreate", ",\"name\":\"Capitals\",\"start_time\":\"" + start.ToUniversalTime ().ToString ("yyyy-MM-dd HH:mm:ss") + "\",\"public\":\"false\"");
-		TestServer.LogIn ("alice@example.com", "alice123");
-		Click ("SeeAndDo", "SDMain");
-		Click ("MyEvents", "MyEventsState");
-		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
-		TestServer.Run (() => Showing ("[Capitals]"));
-		TestServer.Click ("Capitals", () => Showing ("[Party(Clone)]"));
-		Click ("Party(Clone)", "ManageEventState");
-		Click ("Invite", "ManageInviteState");
+		ManageInvite ("Capitals", start);
 		AddInvitee ("Carol", "Carol@Example.com");
 		AddInvitee ("Nora", "nosub@example.com");				//the list is loaded again
 		Assert.Equal (new[] { "alice@example.com", "carol@example.com", "nosub@example.com" }, PersistenceManager.Instance.IndividualEmails);

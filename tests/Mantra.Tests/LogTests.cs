@@ -113,16 +113,7 @@ public class LogTests
 		for (int i = 0; i < 4; i++) Practice ("carol@example.com", "carol123", last.AddDays (4).AddHours (6 + i * 0.1), "Many", "Beginner");
 		TestServer.LogIn ("carol@example.com", "carol123");
 		OpenLog ();
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo ("fr-FR");	//a device in French
-		try
-		{
-			TestServer.Click ("ToggleMonthWeek", () => Seen ("LeftArrow") == null);
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		TestServer.InCulture ("fr-FR", () => TestServer.Click ("ToggleMonthWeek", () => Seen ("LeftArrow") == null));	//a device in French
 		Assert.Equal ("View Week Log", Log.ViewLabel.text);
 		Assert.Null (Seen ("LeftArrow"));
 

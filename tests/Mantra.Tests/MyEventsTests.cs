@@ -71,10 +71,7 @@ public class MyEventsTests : PartyTest
 		Open ("SeeAndDo", Scene.SeeAndDo);
 		Open ("FindEvent", Scene.FindEvents);
 		TestServer.Click ("Invitations", () => OnTop (Scene.Invitations) && Scene.Invitations.HourButtons.Count == 1);
-		var culture = System.Globalization.CultureInfo.CurrentCulture;
-		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("de-DE");		//a decimal comma
-		try { TestServer.Click ("ViewParty", () => Scene.Invitations.NoteFieldButtons.Count == 3); }
-		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		TestServer.InCulture ("de-DE", () => TestServer.Click ("ViewParty", () => Scene.Invitations.NoteFieldButtons.Count == 3));		//a decimal comma
 		Assert.Equal (new[] { "11:50am 20 (Min)", "12:10pm 30 (Min)", "12:40pm 4 (Min)" },
 			Scene.Invitations.NoteFieldButtons.Select (m => m.GetComponent<NoteButton> ().thisTime.text));
 	}

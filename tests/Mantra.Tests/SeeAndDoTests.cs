@@ -249,14 +249,11 @@ public class SeeAndDoTests : PartyTest
 		List<GameObject> mantras = Scene.FindAnEvent.NoteFieldButtons;
 		Func<int, string[]> times = row =>
 		{
-			var culture = System.Globalization.CultureInfo.CurrentCulture;
-			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo ("de-DE");		//a decimal comma
-			try
+			TestServer.InCulture ("de-DE", () =>											//a decimal comma
 			{
 				Display.Click (Scene.FindAnEvent.HourButtons[row].transform.Find ("ViewParty").gameObject);
 				TestServer.Run (() => mantras.Count == 3 && mantras[0] != null);
-			}
-			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			});
 			string[] shown = mantras.Select (m => m.GetComponent<Note> ().thisTime.text).ToArray ();
 			TestServer.Click ("Cancel", () => mantras[0] == null);
 			return shown;

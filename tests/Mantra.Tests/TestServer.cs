@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -73,6 +74,15 @@ public static class TestServer
 		Display.Click (Display.Find (name, 1));
 		int frame = Time.frameCount;
 		Run (() => Time.frameCount > frame + 2 && (done == null || done ()));
+	}
+
+	/// <summary>Runs the steps as on a device set to that culture.</summary>
+	public static void InCulture (string name, Action steps)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo (name);
+		try { steps (); }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	public static void Run (Func<bool> done, float seconds = 10f)
