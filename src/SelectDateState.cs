@@ -131,8 +131,8 @@ public class SelectDateState : MonoBehaviour, IStateControl
 			ConstDaysOfTheWeek[i].GetComponent<DateButton>().DayOfWeek = thisDayLabel;																//Make sure we know what day we're dealing with
 		}
 		                                          
-		string lastMonth = GetMonth (firstDayOfWeek.Month);	
-		WeekLabel.text = "Week of " + lastMonth + " " + firstDayOfWeek.Day + ", " + firstDayOfWeek.Year;
+		string month = GetMonth (firstDayOfWeek.Month);	
+		WeekLabel.text = "Week of " + month + " " + firstDayOfWeek.Day + ", " + firstDayOfWeek.Year;
 		
 		//Check the date against the current date available to schedule events and remove date times before now and times that are later than a week...
 		currentDate = DateTime.Now;
