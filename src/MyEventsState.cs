@@ -433,8 +433,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 		thisNote.numAttending = newParty.NumberParticipants;
 				
         thisNote.Date = theHour;
-		int Newduration = (int)Math.Ceiling((float)((float)newParty.Duration / (float)60));
-		thisNote.Duration = Newduration;
+		thisNote.Duration = (int)Math.Ceiling(newParty.Duration / 60f);
 
 		
 		
@@ -553,8 +552,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 				thisNote.Visibility = mantraVisibility;
 				thisNote.numAttending = newParty.NumberParticipants;
 				thisNote.Date = newParty.StartTime;
-				int Newduration = (int)Math.Ceiling((float)((float)newParty.Duration / (float)60));
-				thisNote.Duration = Newduration;
+				thisNote.Duration = (int)Math.Ceiling(newParty.Duration / 60f);
 				
 				
 				thisNote.Agenda = newParty.Agenda;
@@ -601,8 +599,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			thisNote.Visibility = mantraVisibility;
 			thisNote.numAttending = newParty.NumberParticipants;
             thisNote.Date = newParty.StartTime;
-			int Newduration = (int)Math.Ceiling((float)((float)newParty.Duration / (float)60));
-			thisNote.Duration = Newduration;
+			thisNote.Duration = (int)Math.Ceiling(newParty.Duration / 60f);
 			thisNote.Agenda = newParty.Agenda;
 			thisNote.createdBy = newParty.CreatedBy; 
 
@@ -627,9 +624,8 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 		if(thisHour > 12)
 		{
 			int adjustedHour = thisHour - 12;
-			string thisTheHour = adjustedHour.ToString();
 			
-			thisFieldButton.TurnOnTime(thisDayOfTheWeek, thisTheHour + " " + tt, (thisHour - 12));
+			thisFieldButton.TurnOnTime(thisDayOfTheWeek, adjustedHour.ToString() + " " + tt, (thisHour - 12));
 		}
 		else
 		{
@@ -672,8 +668,6 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 		DateTime thisDay = new DateTime(currentDate.Year, Month, Day);
 		string Day_Of_The_Week = thisDay.DayOfWeek.ToString();
 		
-		GameObject currentHilight = WeekView_DayHilight_Weekend;
-		
 		Vector3 newCoords = Vector3.zero;
 		Vector3 newScale = new Vector3(16.886f, 3.915f, 0f);
 		
@@ -707,7 +701,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			newCoords = new Vector3(-0.215f, -9.068f, 0f);
 		}
 		
-		newHilight = Instantiate(currentHilight) as GameObject;
+		newHilight = Instantiate(WeekView_DayHilight_Weekend) as GameObject;
 		
 		newHilight.name = Day_Of_The_Week;
 		newHilight.transform.parent = newObject.transform;
@@ -926,8 +920,6 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 
 	private Transform GetParent(string Day, FieldManager currentField)
 	{
-		Transform newTransform = null;
-		
 		for(int i = 0; i < currentField.DaysOfTheWeek.Count; i++)
 		{
 			if(currentField.DaysOfTheWeek[i].name.Contains(Day))
@@ -936,13 +928,11 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			}
 		}
 		
-		return newTransform;
+		return null;
 	}
 	
 	private Transform GetSpawnLocParent(string Day, FieldManager currentField)
 	{
-		Transform newTransform = null;
-		
 		for(int i = 0; i < currentField.SpawnLocs.Count; i++)
 		{
 			if(currentField.SpawnLocs[i].name.Contains(Day))
@@ -951,13 +941,11 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			}
 		}
 		
-		return newTransform;
+		return null;
 	}
 	
 	private bool IsDayFree(FieldManager currentField, string noteDay)
 	{
-		bool isTaken = false;
-		
 		switch(noteDay)
 		{
 		case "Sunday"		: if(!currentField.SundayTaken){return true;}	break;
@@ -969,14 +957,12 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 		case "Saturday"		: if(!currentField.SaturdayTaken){return true;}	break;
 		}
 		
-		return isTaken;
+		return false;
 	}
 	
 	
 	private GameObject GetIcon(string Difficulty, string Visibility)
 	{
-		GameObject newObject = null;
-		
 		for(int i = 0; i < Icons.Count; i++)
 		{
 			if(Icons[i].name.Contains(Difficulty) && Icons[i].name.Contains(Visibility))
@@ -985,7 +971,7 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 			}
 		}
 		
-		return newObject;
+		return null;
 	}
 	
 	private int GetNextAvailableDays(string newDay)
@@ -1398,24 +1384,20 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 	
 	private void OnButtonPressed(GameObject thisButton)
 	{
-		string buttonName = thisButton.tag;
-		
-		switch(buttonName)
+		switch(thisButton.tag)
 		{
 			case "Party":
 				
 				Note thisNote = thisButton.GetComponent<Note>();
 				
-				int partyID = int.Parse(thisNote.PartyID);
-				PersistenceManager.Instance.TempPartyID = partyID;
+				PersistenceManager.Instance.TempPartyID = int.Parse(thisNote.PartyID);
 				
 				viewThisNote = thisButton.GetComponent<Note>();
 				viewThisManager = thisButton.transform.parent.transform.parent.transform.parent.transform.GetComponent<FieldManager>();
 				ToggleNote(thisButton);
 				break;
 			case "ViewParty":
-				Note newNote = thisButton.GetComponent<Note>();
-				PersistenceManager.Instance.TempNote = newNote;
+				PersistenceManager.Instance.TempNote = thisButton.GetComponent<Note>();
 				CancelNoteView();
 				ReturningFromState = true;
 				ReturnToTarget = null;
