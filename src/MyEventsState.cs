@@ -1302,25 +1302,25 @@ public class MyEventsState : MonoBehaviour, IPartyControl, IStateControl, ITimeO
 				
 
 				GameObject newNoteIcon = GetIcon(checkThisNote.Difficulty, checkThisNote.Visibility);
-				GameObject newNoteLoc = Instantiate(newNoteIcon) as GameObject;
-				newNoteLoc.transform.parent = newNoteField.transform;
-				newNoteLoc.GetComponent<BoxCollider>().enabled = false;
+				GameObject iconCopy = Instantiate(newNoteIcon) as GameObject;
+				iconCopy.transform.parent = newNoteField.transform;
+				iconCopy.GetComponent<BoxCollider>().enabled = false;
 				
-				newNoteLoc.transform.localPosition = newNote.DifficultyIcon.transform.localPosition;
+				iconCopy.transform.localPosition = newNote.DifficultyIcon.transform.localPosition;
 				
-				if(newNoteLoc.name.Contains("Custom"))
+				if(iconCopy.name.Contains("Custom"))
 				{
-					newNoteLoc.transform.localScale = new Vector3(45.653f, 76.089f, -6f);
-					newNoteLoc.transform.localPosition = new Vector3(-115.545f, -18.703f, -0.25f);
-					newNoteLoc.GetComponent<UIFilledSprite>().color = Color.white;
+					iconCopy.transform.localScale = new Vector3(45.653f, 76.089f, -6f);
+					iconCopy.transform.localPosition = new Vector3(-115.545f, -18.703f, -0.25f);
+					iconCopy.GetComponent<UIFilledSprite>().color = Color.white;
 				}
-				else if(newNoteLoc.name.Contains("Seven"))
+				else if(iconCopy.name.Contains("Seven"))
 				{
-					newNoteLoc.transform.localScale = new Vector3(40.01f, 74, -6f);
+					iconCopy.transform.localScale = new Vector3(40.01f, 74, -6f);
 				}
 				else
 				{
-					newNoteLoc.transform.localScale = newNote.DifficultyIcon.transform.localScale;
+					iconCopy.transform.localScale = newNote.DifficultyIcon.transform.localScale;
 				}
 			}
 			
