@@ -297,9 +297,8 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		NumOfButtons = NoteFieldButtons.Count - 1;
 		ButtonCounter = 0;
 
-		Dictionary<string, object> sessionMantras = new Dictionary<string, object>();
 		JsonReader reader = new JsonReader(viewThisNote.Agenda);
-		sessionMantras = reader.Deserialize<Dictionary<string, object>>();
+		Dictionary<string, object> sessionMantras = reader.Deserialize<Dictionary<string, object>>();
 		
 		//notification is here, single mantra
 		if(sessionMantras.ContainsKey("id") && sessionMantras.ContainsKey("session_mantras") == false)
@@ -377,15 +376,15 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		thisNote.thisTitle.text = thisNote.Title;
 		thisNote.DifficultyAndMalasBeads.text = thisNote.Difficulty + " " + "\n" + thisNote.Malas + " Malas " + thisNote.Beads + " Beads";
 		
-		int hour = PersistenceManager.Instance.ConvertHourToTwelve((int)viewThisNote.Hour);
+		int hour = PersistenceManager.Instance.ConvertHourToTwelve(viewThisNote.Hour);
 		string minute = "00";
 		string tod = "am";
 		
-		if((viewThisNote.Hour + ((int)Duration + (int)viewThisNote.Minute) / 60) % 24 >= 12)
+		if((viewThisNote.Hour + ((int)Duration + viewThisNote.Minute) / 60) % 24 >= 12)
 		{
 			tod = "pm";
 		}
-		float minutesPlusDuration = (int)Duration + (int)viewThisNote.Minute;
+		float minutesPlusDuration = (int)Duration + viewThisNote.Minute;
 		
 		if(minutesPlusDuration > 59)
 		{
@@ -563,9 +562,6 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		if (newParties.Count > 0)
 		{
 			Parties = newParties;
-			for (int i = 0; i < Parties.Count; i++)
-			{
-			}
 			FilteredParties = newParties;
 			ToggleStartTimeSort();
 		}
@@ -601,10 +597,9 @@ public class InvitationsState : MonoBehaviour, IPartyControl, IStateControl
 		TurnOffSortArrows();
 		CustomButton = CustomDark;
 		DateTime now = DateTime.Now;
-		DateTime fromDate = now;
 		DateTime toDate = now.AddDays (7);
-		DateTime toDateMinutes = new DateTime (toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
-		APIManager.Instance.GetParties(false, false, true, gameObject, fromDate, toDateMinutes, 0, true);
+		DateTime toDateEnd = new DateTime (toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
+		APIManager.Instance.GetParties(false, false, true, gameObject, now, toDateEnd, 0, true);
 
 	}
 }
