@@ -79,9 +79,9 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		int yoga = -1;
 		for (int i  = 0;i < appsArray.Length;i++) {
 			Dictionary<string, object> application = (Dictionary<string, object>)appsArray.GetValue(i);
-			if((string)application["name"].ToString() == "pranayama")
+			if(application["name"].ToString() == "pranayama")
 				continue;
-			if((string)application["name"].ToString() == "core_yoga")
+			if(application["name"].ToString() == "core_yoga")
 				yoga = i;
 		}
 		
@@ -223,29 +223,28 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 		}
 		else 
 		{
-            Dictionary<string, object> omg = JsonReader.Deserialize<Dictionary<string, object>>(interwebs.text);
-            if (omg["error"].ToString().Length > 0)
+            Dictionary<string, object> responseDictionary = JsonReader.Deserialize<Dictionary<string, object>>(interwebs.text);
+            if (responseDictionary["error"].ToString().Length > 0)
 			{
 				lastRequestSuccess_ = 0;
-				error_ = omg["error"].ToString();
+				error_ = responseDictionary["error"].ToString();
 
 				error();
 			}
 			else 
 			{
 				lastRequestSuccess_ = 1;
-                string theDataString = JsonWriter.Serialize(omg);
-                PlayerPrefs.SetString("login_info", theDataString);
+                PlayerPrefs.SetString("login_info", JsonWriter.Serialize(responseDictionary));
 				
-                Dictionary<string, object> organization = (Dictionary<string, object>)omg["organization"];
+                Dictionary<string, object> organization = (Dictionary<string, object>)responseDictionary["organization"];
 				
 				System.Array apps = (System.Array) organization["apps"];
 				
 				PlayerPrefs.SetString("password",password);
-                email_ = omg["email"].ToString();
+                email_ = responseDictionary["email"].ToString();
                 PlayerPrefs.SetString("email",email_);
 				
-				session_id_ = omg["session_id"].ToString();
+				session_id_ = responseDictionary["session_id"].ToString();
 				orginizationName_ = JsonWriter.Serialize (organization);
 				System.Array customizationArray = (System.Array)organization["customizations"];
 				customizationsInfo_ = "{ }";
@@ -516,16 +515,16 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 					if(infoWanted == "splash"&& !lastMod)
 					{
 						JsonReader data = new JsonReader(customizationsInfo_);
-						Dictionary<string, object> ff = data.Deserialize<Dictionary<string, object>>();
-						if(ff.ContainsKey("S")){
-							lookWantedData = ff["S"].ToString();
+						Dictionary<string, object> customizations = data.Deserialize<Dictionary<string, object>>();
+						if(customizations.ContainsKey("S")){
+							lookWantedData = customizations["S"].ToString();
 						}
 					} else if(infoWanted == "splash" && lastMod) {
-						JsonReader whyreaderdoyoudothistome = new JsonReader(customizationsInfo_);
-						Dictionary<string, object> ff = whyreaderdoyoudothistome.Deserialize<Dictionary<string, object>>();
-						if(ff.ContainsKey("last_modified"))
+						JsonReader data = new JsonReader(customizationsInfo_);
+						Dictionary<string, object> customizations = data.Deserialize<Dictionary<string, object>>();
+						if(customizations.ContainsKey("last_modified"))
 						{
-							lookWantedData = ff["last_modified"].ToString();
+							lookWantedData = customizations["last_modified"].ToString();
 						}
 					} else {
 						return "getInformationFromOrganization error";
@@ -550,10 +549,10 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
                    {
                        Dictionary<string, object> appln = (Dictionary<string, object>)ap.GetValue(i);
 
-                       if ((string)appln["name"].ToString() == app_name)
+                       if (appln["name"].ToString() == app_name)
                        {
                            if (appln.ContainsKey(infoWanted))
-                               lookWantedData = (string)appln[infoWanted].ToString();
+                               lookWantedData = appln[infoWanted].ToString();
                            break;
                        }
                    }
@@ -576,7 +575,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 						for (int i=0; i < ap.Length; i++)		
 						{
 							Dictionary<string, object> app = (Dictionary<string, object>)ap.GetValue(i);
-							if((string)app["name"].ToString() == app_name && app.ContainsKey(infoWanted))
+							if(app["name"].ToString() == app_name && app.ContainsKey(infoWanted))
 							{
 								 lookWantedData = JsonWriter.Serialize(app[infoWanted]);
 							}
@@ -588,7 +587,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 						for (int i=0; i < ap.Length; i++)		
 						{
 							Dictionary<string, object> app = (Dictionary<string, object>)ap.GetValue(i);
-							if((string)app["name"].ToString() == app_name)
+							if(app["name"].ToString() == app_name)
 							{
 								Dictionary<string, object> features = (Dictionary<string, object>)app["features"];
 								 lookWantedData = JsonWriter.Serialize(features[infoWanted]);
@@ -643,7 +642,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 				for (int i=0; i < appsArray.Length; i++)
 				{
 					Dictionary<string, object> app = (Dictionary<string, object>)appsArray.GetValue(i);
-					if((string)app["name"].ToString() == app_name)
+					if(app["name"].ToString() == app_name)
 					{
 						appIndex = i;
 						break;
@@ -671,7 +670,7 @@ public class ClientServerAPI : MonoBehaviour, ITimeOutControl {
 				for (int i=0; i < appsArray.Length; i++)
 				{
 					Dictionary<string, object> app = (Dictionary<string, object>)appsArray.GetValue(i);
-					if((string)app["name"].ToString() == app_name)
+					if(app["name"].ToString() == app_name)
 					{
 						appIndex = i;
 						break;
