@@ -348,8 +348,7 @@ public class ApiAdapter : MonoBehaviour
 			}
 		}
 	
-		var JsonSaved = JsonWriter.Serialize(args);
-		var data = new System.Text.UTF8Encoding ().GetBytes (JsonSaved);
+		var data = new System.Text.UTF8Encoding ().GetBytes (JsonWriter.Serialize(args));
 
 		WWW request = new WWW(ApiEndpoint, data);
 
@@ -364,7 +363,7 @@ public class ApiAdapter : MonoBehaviour
 		else
 		{
 			var reader = new JsonReader (request.text);
-			var dict = new Dictionary<string, object> ();				
+			Dictionary<string, object> dict;				
 			try
 			{
 				dict = reader.Deserialize<Dictionary<string, object>> ();
@@ -378,11 +377,10 @@ public class ApiAdapter : MonoBehaviour
 				response.Message = e.Message;
 			}
 
-			object newValue;
-            if (dict.TryGetValue("response", out newValue))
+			object responseValue;
+            if (dict.TryGetValue("response", out responseValue))
 			{
-				var responseSaved = JsonWriter.Serialize(newValue);
-				response.Response = responseSaved;
+				response.Response = JsonWriter.Serialize(responseValue);
 			}
 
 			if (response.Status != "ok")
