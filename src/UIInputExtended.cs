@@ -72,7 +72,7 @@ public class UIInputExtended : MonoBehaviour
 		get
 		{
 			if (beforeCarat == null)
-				return (Vector2)inputTransform.position;
+				return inputTransform.position;
 			
 			Bounds bounds = GetLineBounds(GetFormattedText(beforeCarat.ToString(), false), lineOfCarat);
 			
@@ -663,9 +663,9 @@ public class UIInputExtended : MonoBehaviour
 	}
 	int[] WorldToTextPos(Vector3 worldPos)
 	{
-		string str = GetFormattedText(GetText (false), false);
+		string formatted = GetFormattedText(GetText (false), false);
 		
-		string[] lineArray = str.Split(mSplit, System.StringSplitOptions.None);
+		string[] lineArray = formatted.Split(mSplit, System.StringSplitOptions.None);
 		
 		for (int i = 0, lineCount = lineArray.Length; i < lineCount; i++)
 		{
@@ -688,9 +688,9 @@ public class UIInputExtended : MonoBehaviour
 				}
 			}
 			
-			string versatile = new string('A', 200);
+			string sizeText = new string('A', 200);
 			
-			lineBoundsLocal = GetLineBounds(GetFormattedText(versatile, false), 0);
+			lineBoundsLocal = GetLineBounds(GetFormattedText(sizeText, false), 0);
 			lineBoundsLocal.center = new Vector3(lineBoundsLocal.center.x, lineBoundsLocal.center.y - lineBoundsLocal.size.y * i, lineBoundsLocal.center.z);
 			worldPos.z = lineBoundsLocal.center.z;
 			
@@ -716,9 +716,9 @@ public class UIInputExtended : MonoBehaviour
 	}
 	int LinePosToStringPos(int line, int pos, bool splitBySpace)
 	{
-		string str = GetFormattedText (GetText (false), splitBySpace);
+		string formatted = GetFormattedText (GetText (false), splitBySpace);
 		
-		string[] lines = str.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
+		string[] lines = formatted.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		
 		int strPos = pos;
 		
@@ -764,14 +764,14 @@ public class UIInputExtended : MonoBehaviour
 				float distance = 0;
 				if(caratHorVer.y > panelBounds.center.y)
 				{
-					Vector3 companion = new Vector3(caratHorVer.x, panelBounds.center.y + panelBounds.extents.y);
-					distance = Vector3.Distance(caratHorVer, companion) + caratHeight;
+					Vector3 edge = new Vector3(caratHorVer.x, panelBounds.center.y + panelBounds.extents.y);
+					distance = Vector3.Distance(caratHorVer, edge) + caratHeight;
 					SpringPanel.Begin(drgPanel.gameObject, new Vector3(panelSpringPos.x, panelSpringPos.y - distance, panelSpringPos.z), 100);
 				}
 				else
 				{
-					Vector3 companion = new Vector3(caratHorVer.x, panelBounds.center.y - panelBounds.extents.y);
-					distance = Vector3.Distance(caratHorVer, companion) + caratHeight;
+					Vector3 edge = new Vector3(caratHorVer.x, panelBounds.center.y - panelBounds.extents.y);
+					distance = Vector3.Distance(caratHorVer, edge) + caratHeight;
 					SpringPanel.Begin(drgPanel.gameObject, new Vector3(panelSpringPos.x, panelSpringPos.y + distance, panelSpringPos.z), 100);
 				}
 			}
@@ -1052,17 +1052,17 @@ public class UIInputExtended : MonoBehaviour
 		
 		if (!mSelectWord)
 		{
-			string str = GetFormattedText (GetText (false), true);
+			string formatted = GetFormattedText (GetText (false), true);
 			
-			int nOf = str.LastIndexOfAny(new char[] {' ', '\n'}, Mathf.Max(caratTextPosition - 1, 0));
+			int wordStart = formatted.LastIndexOfAny(new char[] {' ', '\n'}, Mathf.Max(caratTextPosition - 1, 0));
 			
-			if (nOf < 0)
-				nOf = 0;
+			if (wordStart < 0)
+				wordStart = 0;
 			else
-				nOf++;
+				wordStart++;
 			
-			if (nOf == str.Length)
-				nOf--;
+			if (wordStart == formatted.Length)
+				wordStart--;
 			
 			Vector3 mousePos = Input.mousePosition;
 			mousePos = UICamera.mainCamera.ScreenToWorldPoint(mousePos);
@@ -1076,7 +1076,7 @@ public class UIInputExtended : MonoBehaviour
 			{
 				if (nPos.Length == 2)
 				{
-					selectionStart = nOf;
+					selectionStart = wordStart;
 					SetCaratTo(LinePosToStringPos(nPos[0], nPos[1], false));
 					mMouseSelect = true;
 				}
@@ -1143,7 +1143,7 @@ public class UIInputExtended : MonoBehaviour
 	{
 		ShiftSelection();
 		
-		Vector3 pos = (Vector3)caratWorldPosition;
+		Vector3 pos = caratWorldPosition;
 		Bounds caratBounds = GetTextBounds(caratChar);
 		
 		pos.y += caratBounds.size.y;
@@ -1154,7 +1154,7 @@ public class UIInputExtended : MonoBehaviour
 	{
 		ShiftSelection();
 		
-		Vector3 pos = (Vector3)caratWorldPosition;
+		Vector3 pos = caratWorldPosition;
 		Bounds caratBounds = GetTextBounds(caratChar);
 		
 		pos.y -= caratBounds.size.y;
@@ -1164,9 +1164,9 @@ public class UIInputExtended : MonoBehaviour
 	public void SetCaratTo(int line, int pos)
 	{
 		string text = GetText (false);
-		string str = GetFormattedText (text, false);
+		string formatted = GetFormattedText (text, false);
 		
-		string[] lineArray = str.Split(mSplit, System.StringSplitOptions.None);
+		string[] lineArray = formatted.Split(mSplit, System.StringSplitOptions.None);
 		
 		beforeCarat = new StringBuilder();
 		afterCarat = new StringBuilder();
@@ -1219,21 +1219,21 @@ public class UIInputExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Can't actually calculate 'empty' text.
-				Bounds bBounds = GetTextBounds(mCaratChar);
-				bBounds.center = new Vector3(bBounds.center.x - bBounds.extents.x * .5f, bBounds.center.y, bBounds.center.z);
-				bBounds.size = new Vector3(0, bBounds.size.y, bBounds.size.z);
+				Bounds caratBounds = GetTextBounds(mCaratChar);
+				caratBounds.center = new Vector3(caratBounds.center.x - caratBounds.extents.x * .5f, caratBounds.center.y, caratBounds.center.z);
+				caratBounds.size = new Vector3(0, caratBounds.size.y, caratBounds.size.z);
 				
-				return bBounds;
+				return caratBounds;
 			}
 			
 			Vector2 size = mFont.CalculatePrintedSize(text, mLabel.supportEncoding, mLabel.symbolStyle);
 			
 			Vector3 scale = new Vector3(mLabelTrans.lossyScale.x * size.x, mLabelTrans.lossyScale.y * size.y, 1f);
 			
-			Vector3 test = new Vector3(mLabelTrans.position.x + (scale.x * .5f), mLabelTrans.position.y - (scale.y * .5f), mLabelTrans.position.z);
+			Vector3 center = new Vector3(mLabelTrans.position.x + (scale.x * .5f), mLabelTrans.position.y - (scale.y * .5f), mLabelTrans.position.z);
 			
 			mTextBounds = text;
-			mBounds.center = test;
+			mBounds.center = center;
 			mBounds.size = scale;
 		}
 		return mBounds;
@@ -1248,21 +1248,21 @@ public class UIInputExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Can't actually calculate 'empty' text.
-				Bounds bBounds = GetTextBoundsLocal(mCaratChar);
-				bBounds.center = new Vector3(bBounds.center.x - bBounds.extents.x * .5f, bBounds.center.y, bBounds.center.z);
-				bBounds.size = new Vector3(0, bBounds.size.y, bBounds.size.z);
+				Bounds caratBounds = GetTextBoundsLocal(mCaratChar);
+				caratBounds.center = new Vector3(caratBounds.center.x - caratBounds.extents.x * .5f, caratBounds.center.y, caratBounds.center.z);
+				caratBounds.size = new Vector3(0, caratBounds.size.y, caratBounds.size.z);
 				
-				return bBounds;
+				return caratBounds;
 			}
 			
 			Vector2 size = mFont.CalculatePrintedSize(text, mLabel.supportEncoding, mLabel.symbolStyle);
 			
 			Vector3 scale = new Vector3(mLabelTrans.localScale.x * size.x, mLabelTrans.localScale.y * size.y, 1f);
 			
-			Vector3 test = new Vector3(mLabelTrans.localPosition.x + (scale.x * .5f), mLabelTrans.localPosition.y - (scale.y * .5f), mLabelTrans.localPosition.z);
+			Vector3 center = new Vector3(mLabelTrans.localPosition.x + (scale.x * .5f), mLabelTrans.localPosition.y - (scale.y * .5f), mLabelTrans.localPosition.z);
 			
 			mTextBoundsLocal = text;
-			mBoundsLocal.center = test;
+			mBoundsLocal.center = center;
 			mBoundsLocal.size = scale;
 		}
 		return mBoundsLocal;
