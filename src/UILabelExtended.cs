@@ -630,22 +630,22 @@ public class UILabelExtended : MonoBehaviour
 		if (mUnused.Count > 0)
 		{
 			// Re-use it.
-			UITexture temp = mUnused[mUnused.Count - 1];
-			temp.color = selectionColor;
-			temp.gameObject.name = id;
+			UITexture reused = mUnused[mUnused.Count - 1];
+			reused.color = selectionColor;
+			reused.gameObject.name = id;
 			mUnused.RemoveAt(mUnused.Count - 1);
-			mList.Add(temp);
-			return temp;
+			mList.Add(reused);
+			return reused;
 		}
 		
 		// Create a new entity and return it.
-		UITexture temp1 = NGUITools.AddWidget<UITexture>(mLabelTrans.parent.gameObject);
-		temp1.gameObject.name = id;
-		temp1.gameObject.hideFlags = HideFlags.HideInHierarchy;
-		temp1.material = mSelectionMat;
-		temp1.color = selectionColor;
-		mList.Add(temp1);
-		return temp1;
+		UITexture background = NGUITools.AddWidget<UITexture>(mLabelTrans.parent.gameObject);
+		background.gameObject.name = id;
+		background.gameObject.hideFlags = HideFlags.HideInHierarchy;
+		background.material = mSelectionMat;
+		background.color = selectionColor;
+		mList.Add(background);
+		return background;
 	}
 	
 	// Sets the selection texture position and texts to default waiting for a new selection
@@ -1219,10 +1219,10 @@ public class UILabelExtended : MonoBehaviour
 	{
 		// Get the formatted text.
 		string text = GetText();
-		string useText = GetFormattedText(text, false);
+		string formatted = GetFormattedText(text, false);
 		
 		// Split the text up by lines.
-		string[] lines = useText.Split(mSplit, StringSplitOptions.None);
+		string[] lines = formatted.Split(mSplit, StringSplitOptions.None);
 		
 		// Store the labels.
 		beforeCarat = new StringBuilder();
@@ -1291,16 +1291,16 @@ public class UILabelExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Get the text bounds using the carat image (which is short).
-				Bounds boundsTest = GetTextBounds(mCaratChar);
+				Bounds caratBounds = GetTextBounds(mCaratChar);
 				
 				// Reset the bounds center to fit with the rest of the label.
-				boundsTest.center = new Vector3(boundsTest.center.x - boundsTest.extents.x * 0.5f, boundsTest.center.y, boundsTest.center.z);
+				caratBounds.center = new Vector3(caratBounds.center.x - caratBounds.extents.x * 0.5f, caratBounds.center.y, caratBounds.center.z);
 				
 				// Reset the bounds size to 0 since we've just been dealing with a carat.
-				boundsTest.size = new Vector3(0, boundsTest.size.y, boundsTest.size.z);
+				caratBounds.size = new Vector3(0, caratBounds.size.y, caratBounds.size.z);
 				
 				// Return the bounds.
-				return boundsTest;
+				return caratBounds;
 			}
 			
 			// Calculate the width & height of the text.
@@ -1336,16 +1336,16 @@ public class UILabelExtended : MonoBehaviour
 			if (string.IsNullOrEmpty(text))
 			{
 				// Get the text bounds using the carat image (which is short).
-				Bounds boundsTest = GetTextBoundsLocal(mCaratChar);
+				Bounds caratBounds = GetTextBoundsLocal(mCaratChar);
 				
 				// Reset the bounds center to fit with the rest of the label.
-				boundsTest.center = new Vector3(boundsTest.center.x - boundsTest.extents.x * 0.5f, boundsTest.center.y, boundsTest.center.z);
+				caratBounds.center = new Vector3(caratBounds.center.x - caratBounds.extents.x * 0.5f, caratBounds.center.y, caratBounds.center.z);
 				
 				// Reset the bounds size to 0 since we've just been dealing with a carat.
-				boundsTest.size = new Vector3(0, boundsTest.size.y, boundsTest.size.z);
+				caratBounds.size = new Vector3(0, caratBounds.size.y, caratBounds.size.z);
 				         
 				// Return the bounds.
-				return boundsTest;
+				return caratBounds;
 			}
 			
 			// Calculate the width & height of the text.
