@@ -51,9 +51,9 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 
 	private GameObject TargetFeature;
 
-	private GameObject offSetFeature1;
+	private GameObject offSetFeatureLeft;
 
-	private GameObject offSetFeature2;
+	private GameObject offSetFeatureRight;
 
 	private bool Transitioning;
 
@@ -153,14 +153,14 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 		ray = new Ray(this.LeftFeature.transform.position, this.LeftFeature.transform.forward);
 		if (Physics.Raycast(ray, out raycastHit) && raycastHit.collider.tag.Contains("Feature"))
 		{
-			this.offSetFeature1 = raycastHit.collider.gameObject;
-			this.offSetFeature1.transform.localPosition = new Vector3(this.offSetFeature1.transform.localPosition.x, this.offSetFeature1.transform.localPosition.y, -0.7f);
+			this.offSetFeatureLeft = raycastHit.collider.gameObject;
+			this.offSetFeatureLeft.transform.localPosition = new Vector3(this.offSetFeatureLeft.transform.localPosition.x, this.offSetFeatureLeft.transform.localPosition.y, -0.7f);
 		}
 		ray = new Ray(this.RightFeature.transform.position, this.RightFeature.transform.forward);
 		if (Physics.Raycast(ray, out raycastHit) && raycastHit.collider.tag.Contains("Feature"))
 		{
-			this.offSetFeature2 = raycastHit.collider.gameObject;
-			this.offSetFeature2.transform.localPosition = new Vector3(this.offSetFeature2.transform.localPosition.x, this.offSetFeature2.transform.localPosition.y, -0.7f);
+			this.offSetFeatureRight = raycastHit.collider.gameObject;
+			this.offSetFeatureRight.transform.localPosition = new Vector3(this.offSetFeatureRight.transform.localPosition.x, this.offSetFeatureRight.transform.localPosition.y, -0.7f);
 		}
 		this.AdjustLocationOfFeatures();
 	}
@@ -169,7 +169,7 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 	{
 		for (int i = 0; i < this.FeatureButtons.Count; i++)
 		{
-			if (this.FeatureButtons[i] != this.offSetFeature1 && this.FeatureButtons[i] != this.offSetFeature2 && this.FeatureButtons[i] != this.CurrentFeature)
+			if (this.FeatureButtons[i] != this.offSetFeatureLeft && this.FeatureButtons[i] != this.offSetFeatureRight && this.FeatureButtons[i] != this.CurrentFeature)
 			{
 				this.FeatureButtons[i].transform.localPosition = new Vector3(this.FeatureButtons[i].transform.localPosition.x, this.FeatureButtons[i].transform.localPosition.y, -0.7f);
 			}
@@ -206,8 +206,7 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 
 	private void OnButtonPressed(GameObject thisButton)
 	{
-		string tag;
-		if ((tag = thisButton.tag) != null && tag == "Feature_Center")
+		if (thisButton.tag == "Feature_Center")
 		{
 			PersistenceManager.Instance.FeatureEventSelected = true;
 			PersistenceManager.Instance.TempNote = thisButton.transform.GetComponent<Note>();
@@ -216,8 +215,7 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 			PersistenceManager.Instance.FromFindAnEvent = true;
 			return;
 		}
-		string name;
-		switch (name = thisButton.name)
+		switch (thisButton.name)
 		{
 		case "Exit":
 			this.InfoButton.SetActive(false);
@@ -364,74 +362,56 @@ public class SDMain : MonoBehaviour, IPartyControl, IStateControl, ITimeOutContr
 		this.NumOfButtons = 0;
 		this.ThisUIGrid.transform.parent.GetComponent<UIDraggablePanel>().enabled = true;
 		this.ButtonCounter = 0;
-		string str = "am";
-		GameObject gameObject = null;
-		gameObject = this.Short_Blank;
-		float num = 0f;
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject) as GameObject;
-		gameObject2.transform.parent = this.ThisUIGrid.transform;
-		gameObject2.transform.localScale = gameObject.transform.localScale;
-		num = this.Placeholder.transform.position.x - -680f;
-		gameObject2.transform.localPosition = Vector3.zero;
-		gameObject2.transform.localPosition = new Vector3(num, 0f, 0f);
-		this.FeatureButtons.Add(gameObject2);
+		string amPm = "am";
+		GameObject blank = this.Short_Blank;
+		GameObject button = UnityEngine.Object.Instantiate(blank) as GameObject;
+		button.transform.parent = this.ThisUIGrid.transform;
+		button.transform.localScale = blank.transform.localScale;
+		float x = this.Placeholder.transform.position.x + 680f;
+		button.transform.localPosition = new Vector3(x, 0f, 0f);
+		this.FeatureButtons.Add(button);
 		this.NumOfButtons = this.FeatureButtons.Count - 1;
 		this.ButtonCounter++;
 		for (int i = 0; i < this.SortedParties.Count; i++)
 		{
 			Party party = this.SortedParties[i];
 			DateTime startTime = party.StartTime;
-			str = startTime.ToString("tt").ToLower();
-			gameObject2 = (UnityEngine.Object.Instantiate(this.FeaturedPrefab) as GameObject);
-			gameObject2.transform.parent = this.ThisUIGrid.transform;
-			gameObject2.transform.localScale = this.Placeholder.transform.localScale;
-			gameObject2.transform.localPosition = Vector3.zero;
-			num = this.Placeholder.transform.position.x - (float)(260 * (this.NumOfButtons - 1));
-			gameObject2.transform.localPosition = new Vector3(num, 0f, -1f);
-			gameObject2.name = party.Name;
-			this.FeatureButtons.Add(gameObject2);
+			amPm = startTime.ToString("tt").ToLower();
+			button = UnityEngine.Object.Instantiate(this.FeaturedPrefab) as GameObject;
+			button.transform.parent = this.ThisUIGrid.transform;
+			button.transform.localScale = this.Placeholder.transform.localScale;
+			x = this.Placeholder.transform.position.x - 260 * (this.NumOfButtons - 1);
+			button.transform.localPosition = new Vector3(x, 0f, -1f);
+			button.name = party.Name;
+			this.FeatureButtons.Add(button);
 			this.NumOfButtons = this.FeatureButtons.Count - 1;
 			this.ButtonCounter++;
-			Note component = gameObject2.GetComponent<Note>();
-			component.ID = party.Id.ToString();
-			component.Day = startTime.Day;
-			component.DayOfWeek = startTime.DayOfWeek.ToString();
-			component.Month = startTime.Month;
-			component.Year = startTime.Year;
-			component.numAttending = party.NumberParticipants;
-			string difficulty = APIManager.Instance.GetDifficulty(party.Difficulty);
-			component.Difficulty = difficulty;
-			component.Title = party.Name;
-			component.Hour = startTime.Hour;
-			component.Minute = startTime.Minute;
-			component.Second = startTime.Second;
-			component.Description = party.Description;
-			component.TT = str;
-			string visibility = string.Empty;
-			if (party.Public)
-			{
-				visibility = "Public";
-			}
-			else
-			{
-				visibility = "Private";
-			}
-			component.Visibility = visibility;
-			int duration = party.Duration / 60;
-			component.Duration = duration;
-			component.PartyID = party.Id.ToString();
-			component.Agenda = party.Agenda;
-			component.thisTitle.text = party.Name;
+			Note note = button.GetComponent<Note>();
+			note.ID = party.Id.ToString();
+			note.Day = startTime.Day;
+			note.DayOfWeek = startTime.DayOfWeek.ToString();
+			note.Month = startTime.Month;
+			note.Year = startTime.Year;
+			note.numAttending = party.NumberParticipants;
+			note.Difficulty = APIManager.Instance.GetDifficulty(party.Difficulty);
+			note.Title = party.Name;
+			note.Hour = startTime.Hour;
+			note.Minute = startTime.Minute;
+			note.Second = startTime.Second;
+			note.Description = party.Description;
+			note.TT = amPm;
+			note.Visibility = party.Public ? "Public" : "Private";
+			note.Duration = party.Duration / 60;
+			note.PartyID = party.Id.ToString();
+			note.Agenda = party.Agenda;
+			note.thisTitle.text = party.Name;
 		}
-		gameObject = null;
-		gameObject = this.Short_Blank;
-		gameObject2 = (UnityEngine.Object.Instantiate(gameObject) as GameObject);
-		gameObject2.transform.parent = this.ThisUIGrid.transform;
-		gameObject2.transform.localScale = gameObject.transform.localScale;
-		num = this.Placeholder.transform.position.x - (float)(340 * (this.NumOfButtons - 1));
-		gameObject2.transform.localPosition = Vector3.zero;
-		gameObject2.transform.localPosition = new Vector3(num, 0f, 0f);
-		this.FeatureButtons.Add(gameObject2);
+		button = UnityEngine.Object.Instantiate(blank) as GameObject;
+		button.transform.parent = this.ThisUIGrid.transform;
+		button.transform.localScale = blank.transform.localScale;
+		x = this.Placeholder.transform.position.x - 340 * (this.NumOfButtons - 1);
+		button.transform.localPosition = new Vector3(x, 0f, 0f);
+		this.FeatureButtons.Add(button);
 		this.NumOfButtons = this.FeatureButtons.Count - 1;
 		this.ButtonCounter++;
 		this.FeaturesReady = true;
