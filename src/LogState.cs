@@ -780,7 +780,6 @@ public class LogState : MonoBehaviour, IStateControl
             GameObject newObject = Instantiate(NumOfMantrasText) as GameObject;
             newObject.name = SpawnLocParent.name;
             newObject.transform.parent = SpawnLocParent;
-            newObject.transform.localPosition = Vector3.zero;
             newObject.transform.localPosition = new Vector3(.0866f, 0f, 0f);
             newObject.transform.localScale = new Vector3(64f, 64f, 1f);
             newObject.GetComponent<UILabel>().text = NumOfNotes.ToString();
@@ -933,7 +932,6 @@ public class LogState : MonoBehaviour, IStateControl
                 GameObject newField = Instantiate(CustomButton) as GameObject;
                 newField.transform.parent = ThisNoteUIGrid.transform;
                 newField.transform.localScale = NotePlaceholder.transform.localScale;
-                newField.transform.localPosition = Vector3.zero;
                 float newY = NotePlaceholder.transform.position.y-(120*(NumOfButtons-1));
                 newField.transform.localPosition = new Vector3(0f, newY, -60f);
 
@@ -1393,7 +1391,6 @@ public class LogState : MonoBehaviour, IStateControl
             GameObject newObject = Instantiate(NumOfMantrasText) as GameObject;
             newObject.name = SpawnLocParent.name;
             newObject.transform.parent = SpawnLocParent;
-            newObject.transform.localPosition = Vector3.zero;
             newObject.transform.localPosition = new Vector3(.0866f, 0f, 0f);
             newObject.transform.localScale = new Vector3(64f, 64f, 1f);
             newObject.GetComponent<UILabel>().text = NumOfNotes.ToString();
@@ -1704,7 +1701,6 @@ public class LogState : MonoBehaviour, IStateControl
 
         newField.transform.parent = ThisUIGrid.transform;
         newField.transform.localScale = Placeholder.transform.localScale;
-        newField.transform.localPosition = Vector3.zero;
         float newY = Placeholder.transform.position.y-(83*(NumOfButtons-1));
         newField.transform.localPosition = new Vector3(.213f, newY, -6f);
 
