@@ -279,7 +279,6 @@ public class LogState : MonoBehaviour, IStateControl
     {
         DateTime currentDate = new DateTime(this.currentDate.Year, thisMonth, thisDay);
         string newDay = currentDate.DayOfWeek.ToString();
-        GameObject currentWeekend = WeekView_DayHilight_Weekend;
 
         Vector3 newPosition = new Vector3(0f,0f,-.5f);
         Vector3 newScale = new Vector3(18.152f, 3.915f, 0f);
@@ -320,7 +319,7 @@ public class LogState : MonoBehaviour, IStateControl
             newPosition = new Vector3(0f, -9.627f, -.5f);
         }
 
-        newHilight = Instantiate(currentWeekend) as GameObject;
+        newHilight = Instantiate(WeekView_DayHilight_Weekend) as GameObject;
         newHilight.name = newDay;
         newHilight.transform.parent = newObject.transform;
         newHilight.transform.localPosition = newPosition;
@@ -2082,11 +2081,8 @@ public class LogState : MonoBehaviour, IStateControl
         {
             AddNote = false;
 
-            string tempPosition = " ";
-            string tempAttentive = " ";
-
-            tempPosition = inputNote.Position;
-            tempAttentive = inputNote.Attentiveness;
+            string tempPosition = inputNote.Position;
+            string tempAttentive = inputNote.Attentiveness;
 
             PersistenceManager.Instance.EditNote(inputNote.ID, NoteDescription.text, tempPosition, tempAttentive);
 
