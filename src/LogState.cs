@@ -524,7 +524,7 @@ public class LogState : MonoBehaviour, IStateControl
     private void ProcessRange(DateTime range_start, DateTime range_end)
     {   
         int daysCount = 0;
-        GameObject tempObject = null;
+        GameObject monthObject = null;
         for (var day = range_start; day <= range_end; day = range_start.AddDays(daysCount))
         {   
             string thisMonth = PersistenceManager.Instance.GetMonth(day.Month);
@@ -533,7 +533,7 @@ public class LogState : MonoBehaviour, IStateControl
             {
                 if (LogManager.Instance.Months[j].name.Contains(thisMonth))
                 {
-                    tempObject = LogManager.Instance.Months[j];
+                    monthObject = LogManager.Instance.Months[j];
                 }
                 
                 else
@@ -542,7 +542,7 @@ public class LogState : MonoBehaviour, IStateControl
                 }
             }
 
-            currentNoteManager = tempObject.GetComponent<NoteManager>();
+            currentNoteManager = monthObject.GetComponent<NoteManager>();
 
             for (int i=0; i<currentNoteManager.Notes.Count;i++)
             {
