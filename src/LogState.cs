@@ -279,7 +279,6 @@ public class LogState : MonoBehaviour, IStateControl
     {
         DateTime currentDate = new DateTime(this.currentDate.Year, thisMonth, thisDay);
         string newDay = currentDate.DayOfWeek.ToString();
-        GameObject currentWeekend = WeekView_DayHilight_Weekend;
 
         Vector3 newPosition = new Vector3(0f,0f,-.5f);
         Vector3 newScale = new Vector3(18.152f, 3.915f, 0f);
@@ -320,7 +319,7 @@ public class LogState : MonoBehaviour, IStateControl
             newPosition = new Vector3(0f, -9.627f, -.5f);
         }
 
-        newHilight = Instantiate(currentWeekend) as GameObject;
+        newHilight = Instantiate(WeekView_DayHilight_Weekend) as GameObject;
         newHilight.name = newDay;
         newHilight.transform.parent = newObject.transform;
         newHilight.transform.localPosition = newPosition;
@@ -525,7 +524,7 @@ public class LogState : MonoBehaviour, IStateControl
     private void ProcessRange(DateTime range_start, DateTime range_end)
     {   
         int daysCount = 0;
-        GameObject tempObject = null;
+        GameObject monthObject = null;
         for (var day = range_start; day <= range_end; day = range_start.AddDays(daysCount))
         {   
             string thisMonth = PersistenceManager.Instance.GetMonth(day.Month);
@@ -534,7 +533,7 @@ public class LogState : MonoBehaviour, IStateControl
             {
                 if (LogManager.Instance.Months[j].name.Contains(thisMonth))
                 {
-                    tempObject = LogManager.Instance.Months[j];
+                    monthObject = LogManager.Instance.Months[j];
                 }
                 
                 else
@@ -543,7 +542,7 @@ public class LogState : MonoBehaviour, IStateControl
                 }
             }
 
-            currentNoteManager = tempObject.GetComponent<NoteManager>();
+            currentNoteManager = monthObject.GetComponent<NoteManager>();
 
             for (int i=0; i<currentNoteManager.Notes.Count;i++)
             {
@@ -780,7 +779,6 @@ public class LogState : MonoBehaviour, IStateControl
             GameObject newObject = Instantiate(NumOfMantrasText) as GameObject;
             newObject.name = SpawnLocParent.name;
             newObject.transform.parent = SpawnLocParent;
-            newObject.transform.localPosition = Vector3.zero;
             newObject.transform.localPosition = new Vector3(.0866f, 0f, 0f);
             newObject.transform.localScale = new Vector3(64f, 64f, 1f);
             newObject.GetComponent<UILabel>().text = NumOfNotes.ToString();
@@ -933,7 +931,6 @@ public class LogState : MonoBehaviour, IStateControl
                 GameObject newField = Instantiate(CustomButton) as GameObject;
                 newField.transform.parent = ThisNoteUIGrid.transform;
                 newField.transform.localScale = NotePlaceholder.transform.localScale;
-                newField.transform.localPosition = Vector3.zero;
                 float newY = NotePlaceholder.transform.position.y-(120*(NumOfButtons-1));
                 newField.transform.localPosition = new Vector3(0f, newY, -60f);
 
@@ -1393,7 +1390,6 @@ public class LogState : MonoBehaviour, IStateControl
             GameObject newObject = Instantiate(NumOfMantrasText) as GameObject;
             newObject.name = SpawnLocParent.name;
             newObject.transform.parent = SpawnLocParent;
-            newObject.transform.localPosition = Vector3.zero;
             newObject.transform.localPosition = new Vector3(.0866f, 0f, 0f);
             newObject.transform.localScale = new Vector3(64f, 64f, 1f);
             newObject.GetComponent<UILabel>().text = NumOfNotes.ToString();
@@ -1704,7 +1700,6 @@ public class LogState : MonoBehaviour, IStateControl
 
         newField.transform.parent = ThisUIGrid.transform;
         newField.transform.localScale = Placeholder.transform.localScale;
-        newField.transform.localPosition = Vector3.zero;
         float newY = Placeholder.transform.position.y-(83*(NumOfButtons-1));
         newField.transform.localPosition = new Vector3(.213f, newY, -6f);
 
@@ -2086,11 +2081,8 @@ public class LogState : MonoBehaviour, IStateControl
         {
             AddNote = false;
 
-            string tempPosition = " ";
-            string tempAttentive = " ";
-
-            tempPosition = inputNote.Position;
-            tempAttentive = inputNote.Attentiveness;
+            string tempPosition = inputNote.Position;
+            string tempAttentive = inputNote.Attentiveness;
 
             PersistenceManager.Instance.EditNote(inputNote.ID, NoteDescription.text, tempPosition, tempAttentive);
 
