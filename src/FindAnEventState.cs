@@ -225,8 +225,7 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
             thisNote.Year = thisStart.Year;
             thisNote.SortNumOfPeople.text = Item.NumberParticipants.ToString();
             thisNote.numAttending = Item.NumberParticipants;
-            string thisDifficulty = APIManager.Instance.GetDifficulty(Item.Difficulty);
-            thisNote.Difficulty = thisDifficulty;
+            thisNote.Difficulty = APIManager.Instance.GetDifficulty(Item.Difficulty);
             thisNote.Title = Item.Name;
             thisNote.Hour = thisStart.Hour;
             thisNote.Minute = thisStart.Minute;
@@ -247,7 +246,7 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
             
             thisNote.Visibility = Publicity;
             
-            int Mins = (int)Math.Ceiling((double)(Item.Duration / 60f));
+            int Mins = (int)Math.Ceiling(Item.Duration / 60f);
             
             thisNote.Duration = Mins;
             
@@ -503,9 +502,8 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         Duration = 0;
         
         //For Viewing Note and see what's inside.
-        Dictionary<string, object> mantra = new Dictionary<string,object>();
         JsonReader reader = new JsonReader(viewThisNote.Agenda);
-        mantra = reader.Deserialize<Dictionary<string,object>>();
+        Dictionary<string, object> mantra = reader.Deserialize<Dictionary<string,object>>();
         if(mantra.ContainsKey("id") && !mantra.ContainsKey("session_mantras")){
             CreateMantraField(mantra);
         }
@@ -537,22 +535,19 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
         //Convert Views Start Hour (From Time Picker) to DateTime
         DateTime thisStartDateTime = new DateTime(thisDateTime.Year, thisDateTime.Month, thisDateTime.Day, StartHour,0,0).ToUniversalTime();
 		
-		int NewEndHour = thisDateTime.Day;
+		int EndDay = thisDateTime.Day;
 		//Convert Views End Hour (From Time Picker) to DateTime
 		if(EndHour == 0)
 		{
 			thisDateTime = thisDateTime.AddDays(1);
-			NewEndHour = thisDateTime.Day;
+			EndDay = thisDateTime.Day;
 			
 		}
         
-        DateTime thisEndDateTime = new DateTime(thisDateTime.Year, thisDateTime.Month, NewEndHour, EndHour,59,59).ToUniversalTime();
-       
-	   DateTime thisStartUTCDateTime = thisStartDateTime;
-	   DateTime thisEndUTCDateTime = thisEndDateTime;
+        DateTime thisEndDateTime = new DateTime(thisDateTime.Year, thisDateTime.Month, EndDay, EndHour,59,59).ToUniversalTime();
         
         //Get Public Parties within the passed parameters.
-        APIManager.Instance.GetPublicParties(false, true , false,gameObject, thisStartUTCDateTime, thisEndUTCDateTime, PersistenceManager.Instance.TempDifficulty, false);
+        APIManager.Instance.GetPublicParties(false, true , false,gameObject, thisStartDateTime, thisEndDateTime, PersistenceManager.Instance.TempDifficulty, false);
     }
     
     
@@ -617,7 +612,7 @@ public class FindAnEventState : MonoBehaviour, IPartyControl, IStateControl
                 CancelNoteView();
                 break;
             case "RSVP":
-                PersistenceManager.Instance.TempNote = thisButton.transform.parent.gameObject.GetComponent<Note>() as Note;
+                PersistenceManager.Instance.TempNote = thisButton.transform.parent.gameObject.GetComponent<Note>();
                 PersistenceManager.Instance.FromFindAnEvent = true;
                 AppStateManager.Instance.PushState(JoinEvent);
                 break;
