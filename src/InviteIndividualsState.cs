@@ -480,9 +480,9 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
 
             thisVerifyOverlay.SessionTitle.text = "You're creating the party " + thisNote.Title;
             thisVerifyOverlay.PartyTitle.text = thisNote.Title;
-            int thisParties = PersistenceManager.Instance.IndividualEmails.Count;
+            int invitedCount = PersistenceManager.Instance.IndividualEmails.Count;
             System.DateTime thisDate = thisNote.Date;
-            string thisTime = thisDate.ToString("tt").ToLower();
+            string amPm = thisDate.ToString("tt").ToLower();
             string month = PersistenceManager.Instance.GetMonth(thisDate.Month);
             string minuteZero = "00";
             if (thisDate.Minute < 10)
@@ -495,7 +495,7 @@ public class InviteIndividualsState : MonoBehaviour, IStateControl, ITimeOutCont
             }
             int hour = PersistenceManager.Instance.ConvertHourToTwelve(thisDate.Hour);
             thisVerifyOverlay.DatePeopleInvited.text = hour.ToString() + ":" + minuteZero
-                + thisTime + " " + month + " " + thisDate.Day + ", " + thisDate.Year + " - " + thisParties + " invited";
+                + amPm + " " + month + " " + thisDate.Day + ", " + thisDate.Year + " - " + invitedCount + " invited";
 
             if (PersistenceManager.Instance.currentParty.Difficulty.Contains("Beginner"))
             {
