@@ -223,8 +223,8 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
 
             for (int i = 0; i < 7; i++) {
                 thisDate = firstDayOfWeek.AddDays(i);
-                System.DateTime secondDayOfWeek = currentDate.AddDays(7);
-                if (thisDate > currentDate && thisDate <= secondDayOfWeek) {
+                System.DateTime weekFromNow = currentDate.AddDays(7);
+                if (thisDate > currentDate && thisDate <= weekFromNow) {
                     DateButton thisDateButton = ConstDaysOfTheWeek[i].GetComponent<DateButton>();
                     ConstDaysOfTheWeek[i].GetComponent<BoxCollider>().enabled = true;
                     thisDateButton.NumOfPart.color = Color.black;
@@ -241,7 +241,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
                     thisDateButton.DayLabel.color = Color.black;
                     thisDateButton.Participants.color = Color.black;
                     thisDateButton.Sessions.color = Color.black;
-                } else if (thisDate < currentDate || thisDate > secondDayOfWeek) {
+                } else if (thisDate < currentDate || thisDate > weekFromNow) {
                     DateButton thisDateButton = ConstDaysOfTheWeek[i].GetComponent<DateButton>();
                     SetHilight(thisDate.Year, thisDate.Month, thisDate.Day, ConstDaysOfTheWeek[i]);
                     ConstDaysOfTheWeek[i].GetComponent<BoxCollider>().enabled = false;
@@ -446,8 +446,8 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
 
         if (!SavedDate) {
             SavedDate = true;
-            DateButton thisObject = thisButton.GetComponent<DateButton>();
-            System.DateTime date = new System.DateTime(thisObject.Year, thisObject.Month, thisObject.Day);
+            DateButton dateButton = thisButton.GetComponent<DateButton>();
+            System.DateTime date = new System.DateTime(dateButton.Year, dateButton.Month, dateButton.Day);
             PersistenceManager.Instance.TempDateTime = date;
         }
 
@@ -467,9 +467,7 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
         }
 
         var endDate = new System.DateTime(StartTime.Year, StartTime.Month, endDay, endHour, 59, 59).ToUniversalTime();
-        var StartTimeUTC1 = StartTimeUTC;
-        var endDate1 = endDate;
-        APIManager.Instance.GetPublicParties(false, true, false, gameObject, StartTimeUTC1, endDate1, PersistenceManager.Instance.TempDifficulty, true);
+        APIManager.Instance.GetPublicParties(false, true, false, gameObject, StartTimeUTC, endDate, PersistenceManager.Instance.TempDifficulty, true);
     }
 
     public void PartyReady(List<Party> newParties) {
@@ -488,8 +486,8 @@ public class SelectADayState : MonoBehaviour, IPartyControl, IStateControl, ITim
 
     private void SetHilight(int Year, int Month, int Day, GameObject newObject) {
 
-        var tempDate = new System.DateTime(Year, Month, Day);
-        var currentDay = tempDate.DayOfWeek.ToString();
+        var date = new System.DateTime(Year, Month, Day);
+        var currentDay = date.DayOfWeek.ToString();
         GameObject currentHilight = WeekView_DayHilight_Weekend;
         Vector3 newPos = Vector3.zero;
         Vector3 newScale = new Vector3(18.487f, 3.915f, 0f);
