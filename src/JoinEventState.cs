@@ -75,9 +75,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		}
 		
 		string month = PersistenceManager.Instance.GetMonth(currentParty.Month);
-		int hoursTwelve = 0;
-				
-		hoursTwelve = PersistenceManager.Instance.ConvertHourToTwelve(currentParty.Hour);
+		int hoursTwelve = PersistenceManager.Instance.ConvertHourToTwelve(currentParty.Hour);
 		
 		thisTime.text = month + " " + currentParty.Day + ", " + hoursTwelve + ":" + MinWF + currentParty.TT.ToLower() + "  " + currentParty.Duration + "(Min)" ;
 		Description.text = currentParty.Description;
@@ -169,7 +167,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 			thisOverlay.transform.localPosition = new Vector3(0f, 0f, -15f);
 			thisOverlay.transform.localScale = new Vector3(.001f, .001f, .001f); 
 			UtilitiesManager.Instance.ScaleTo(thisOverlay, true, .001f, 1f, this.gameObject, 0.5f);
-			VerifyOverlayData thisOverlayData = thisOverlay.GetComponent<VerifyOverlayData>() as VerifyOverlayData;
+			VerifyOverlayData thisOverlayData = thisOverlay.GetComponent<VerifyOverlayData>();
 			DateTime PartyTime = new DateTime(thisParty.Year, thisParty.Month, thisParty.Day, thisParty.Hour, thisParty.Minute, 0);
 			string month = PersistenceManager.Instance.GetMonth(thisParty.Month);
 			string MinWF = "00";
@@ -226,8 +224,6 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 	/* ----------Party Verification methods----------- */
 	public void VerifyIfPartyOverlaps(bool party, bool sortParty, bool invitationParty, GameObject target, DateTime Range_Start, DateTime Range_End, int Status, bool SkipCache)
 	{
-		GameObject targetState = target;
-		
 		DateTime StartTime = Range_Start.ToUniversalTime();
 		DateTime EndTime = Range_End.ToUniversalTime();
 		Debug.Log(StartTime);
@@ -246,7 +242,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 				return;
 			}
 			
-			if(targetState != null)
+			if(target != null)
 			{
 				target.BroadcastMessage("checkParties",parties, SendMessageOptions.DontRequireReceiver);
 			}
@@ -268,10 +264,10 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 					PopUpManager.Instance.CreateErrorOverlay("You have already joined this party.");
 					return;
 				}
-				Double endTime = newParties[i].Duration/60;
-				Double currentPartyEnd = currentParty.Duration;
+				Double duration = newParties[i].Duration/60;
+				Double currentPartyDuration = currentParty.Duration;
 				if(newParties[i].StartTime >= today){
-					if((currentPartyStartTime >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) <= newParties[i].StartTime.AddMinutes(endTime)) || (currentPartyStartTime <= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyEnd) >= newParties[i].StartTime.AddMinutes(endTime))){
+					if((currentPartyStartTime >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime <= newParties[i].StartTime.AddMinutes(duration)) || (currentPartyStartTime.AddMinutes(currentPartyDuration) >= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyDuration) <= newParties[i].StartTime.AddMinutes(duration)) || (currentPartyStartTime <= newParties[i].StartTime.AddMinutes(-15) && currentPartyStartTime.AddMinutes(currentPartyDuration) >= newParties[i].StartTime.AddMinutes(duration))){
 						PopUpManager.Instance.CreateErrorOverlay("The party can not be joined. \nParty duration overlaps another party.");
 						return;
 					}
@@ -340,8 +336,7 @@ public class JoinEventState : MonoBehaviour, IStateControl {
 		{
 			if(Mantras[i].GetComponent<Definition>().Difficulty.Contains("Custom"))
 			{
-				char[] delimiters;
-				delimiters = "/".ToCharArray();
+				char[] delimiters = "/".ToCharArray();
 				string[] tempUrl = Mantras[i].GetComponent<Definition>().CustomURL.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 				string newID = Mantras[i].GetComponent<Definition>().ID;
 				if(!newID.Contains(".wav"))
