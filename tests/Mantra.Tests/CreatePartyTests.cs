@@ -49,13 +49,20 @@ public class CreatePartyTests
 		TestServer.Click ("Next");
 	}
 
+	/// <summary>Waits for My Events' week to load, then goes on to the next week if the day lies in it.</summary>
+	static void ToMyEventsWeekOf (DateTime day)
+	{
+		TestServer.Run (() => Showing ("WeekLabel: \"Week of"));
+		if (day.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+	}
+
 	/// <summary>Logs in, opens alice's party of that name (starting then) from My Events, then Manage's Invite.</summary>
 	static void ManageInvite (string name, DateTime start)
 	{
 		TestServer.LogIn ("alice@example.com", "alice123");
 		Click ("SeeAndDo", "SDMain");
 		Click ("MyEvents", "MyEventsState");
-		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		ToMyEventsWeekOf (start);
 		TestServer.Run (() => Showing ("[" + name + "]"));
 		TestServer.Click (name, () => Showing ("[Party(Clone)]"));
 		Click ("Party(Clone)", "ManageEventState");
@@ -115,7 +122,7 @@ public class CreatePartyTests
 		Assert.Contains ("DatePeopleInvited: \"10:30am " + start.ToString ("MMMM d, yyyy", CultureInfo.InvariantCulture) + " - 1 invited\"", Display.Show ());
 		Wait (0.6f);
 		Click ("VerifyOk", "MyEventsState");
-		if (start.Date >= DateTime.Today.AddDays (7 - (int) DateTime.Today.DayOfWeek)) TestServer.Click ("RightArrow");
+		ToMyEventsWeekOf (start);
 		TestServer.Run (() => Showing ("[Evening calm]"));		//in My Events
 
 		JsonElement party = Assert.Single (Invitations ("bob@example.com", "bob123").EnumerateArray (), p => p.GetProperty ("name").GetString () == "Evening calm");
