@@ -83,7 +83,8 @@ public abstract class PartyTest : IDisposable
 		Open ("FindEvent", Scene.FindEvents);
 		TestServer.Click (level, () => Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
 		string week = WeekOf (day);
-		while (Scene.SelectADay.WeekLabel.text != week) TestServer.Click ("RightArrow", () => Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
+		for (string shown = Scene.SelectADay.WeekLabel.text; shown != week; shown = Scene.SelectADay.WeekLabel.text)
+			TestServer.Click ("RightArrow", () => Scene.SelectADay.WeekLabel.text != shown && Scene.SelectADay.WeekLabel.text.StartsWith ("Week of"));
 	}
 
 	/// <summary>The week label of a week view for the week of that day.</summary>
